@@ -1,0 +1,11 @@
+using System;
+
+public class GameStateChangedArgs : EventArgs
+{
+    public readonly GameState gameState;
+
+    public GameStateChangedArgs(GameState gameState)
+    {
+        this.gameState = gameState;
+    }
+}

@@ -1,0 +1,9 @@
+namespace Player
+{
+    public enum PlayerState
+    {
+        Normal,
+        Stun,
+        SkillFocus,
+    }
+}

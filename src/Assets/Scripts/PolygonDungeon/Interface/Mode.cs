@@ -1,0 +1,8 @@
+namespace PolygonDungeon
+{
+    public enum Mode
+    {
+        Move,
+        Around,
+    }
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class Tutorial02Mannequin : Tutorial01Mannequin
+{
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class MainSceneMap : MonoBehaviour
+{
+    public Transform spawnPoint;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class JointAction : MonoBehaviour
+{
+    public float interval;
+    JointData data;
+}

@@ -1,0 +1,7 @@
+public class PropertyAttach
+{
+    public int PowerLevel;
+    public int WeightLevel;
+    public int VelocityLevel;
+    public float EnergyCostReduce = 1;
+}
