@@ -6,9 +6,7 @@ using DG.Tweening;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.AI;
-using UnityEngine.Assertions;
 using UnityEngine.Networking;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;
 
@@ -189,7 +187,7 @@ public class PlayerObject : SceneObject
 
         foreach (var item in Equipments)
         {
-            if (item.equipmentType == EEquipmentType.Hat)
+            if (item.equipmentType == EquipmentType.Hat)
             {
                 item.gameObject.SetActive(false);
             }
@@ -205,7 +203,7 @@ public class PlayerObject : SceneObject
 
         foreach (var item in Equipments)
         {
-            if (item.equipmentType == EEquipmentType.Hat)
+            if (item.equipmentType == EquipmentType.Hat)
             {
                 item.gameObject.SetActive(true);
             }

@@ -1,5 +1,4 @@
 using Management;
-using Monster;
 using Player;
 using System.Collections;
 using System.Collections.Generic;

@@ -1741,7 +1741,7 @@ public class MainView : MonoBehaviour
 
         if (map.targetMapSeriesId == 0 && round == map.maps.Count - 1)
         {
-            if (Utils.GameUtility.GetProbability(40))
+            if (GameUtility.GetProbability(40))
             {
                 equipmentStarLevel = 3;
             }

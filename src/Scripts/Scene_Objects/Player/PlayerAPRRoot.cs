@@ -585,7 +585,7 @@ public class PlayerAPRRoot : SceneObject
         this.effectiveTimer = effectiveTimer + playerObject.GetPlayerData().Character.GetBuffBonus();
         originEffectiveTimer = effectiveTimer;
         GetBuffResult(provideForce, provideSpeed, provideSkillEnergyRadio);
-        if (buffType == BuffObject.BuffType.ForceBuff)
+        if (buffType == BuffObject.BuffType.PowerBuff)
         {
             playerObject.UpdateMeshrendererMat(getPowerBuffMat);
         }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Buff;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityStandardAssets.Effects;
 
 public class SwingAxis : MonoBehaviour
 {

@@ -9,7 +9,7 @@ namespace Audio
         public List<GameAudio> audios;
 
         /// <param name="loop">注意：不要超过99</param>
-        public void Play(string id, int loop)
+        public void Play(string id, int loop = 1)
         {
             var audio = audios.FirstOrDefault(s => s.id == id);
             if (audio)

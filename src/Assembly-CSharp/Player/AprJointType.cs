@@ -1,0 +1,11 @@
+namespace Player
+{
+    public enum AprJointType
+    {
+        Body,
+        UpperLeftArm,
+        LowerLeftArm,
+        UpperRightArm,
+        LowerRightArm,
+    }
+}

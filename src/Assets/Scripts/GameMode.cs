@@ -1,0 +1,10 @@
+public enum GameMode
+{
+    None,
+    Normal,
+    PointRace,
+    ArenaCompetition,
+    Marathon,
+    Knockout,
+    Tutorial,
+}

@@ -1,0 +1,8 @@
+public enum GameState
+{
+    Prepare,
+    Start,
+    Pause,
+    Spectators,
+    End,
+}

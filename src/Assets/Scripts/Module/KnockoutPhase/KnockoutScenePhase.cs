@@ -1,0 +1,5 @@
+public enum KnockoutScenePhase
+{
+    Normal,
+    Crazy,
+}

@@ -1,0 +1,5 @@
+public enum TutorialGoalType
+{
+    Single,
+    MultiSteps,
+}

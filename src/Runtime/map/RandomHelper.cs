@@ -1,0 +1,62 @@
+using System;
+using System.Collections.Generic;
+using Utils;
+
+public static class RandomHelper
+{
+    // values picked at random, each with the chance of its weight in the sum of the weights
+    public class Weight<T>
+    {
+        private readonly List<int> weights;
+        private readonly List<T> values;
+
+        public Weight(List<int> weights, List<T> values)
+        {
+            if (weights == null)
+            {
+                throw new ArgumentNullException(nameof(weights));
+            }
+            if (values == null)
+            {
+                throw new ArgumentNullException(nameof(values));
+            }
+            if (weights.Count != values.Count)
+            {
+                throw new ArgumentException("weights and values must have the same count");
+            }
+            this.weights = weights;
+            this.values = values;
+        }
+
+        public T GetRandomValue()
+        {
+            int total = 0;
+            for (int i = 0; i < weights.Count; i++)
+            {
+                if (weights[i] > 0)
+                {
+                    total += weights[i];
+                }
+            }
+            if (total <= 0)
+            {
+                return default;
+            }
+
+            int roll = GameRoll.Roll(0, total);
+            for (int i = 0; i < weights.Count; i++)
+            {
+                if (weights[i] <= 0)
+                {
+                    continue;
+                }
+                if (roll < weights[i])
+                {
+                    return values[i];
+                }
+                roll -= weights[i];
+            }
+            return default;
+        }
+    }
+}

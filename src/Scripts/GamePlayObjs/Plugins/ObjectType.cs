@@ -1,0 +1,12 @@
+public enum ObjectType
+{
+    Bomb,
+    Plunger,
+    Pickable,
+    PowerBuff,
+    SkillBuff,
+    SpeedBuff,
+    GoldBig,
+    GoldSmall,
+    Missile,
+}

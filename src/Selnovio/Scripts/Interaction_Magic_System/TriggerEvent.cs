@@ -1,0 +1,6 @@
+public enum TriggerEvent
+{
+    enter,
+    exit,
+    stay,
+}
