@@ -86,7 +86,10 @@ namespace UnityEngine
             {
                 go.isAsset = true;
                 go.active = true;
-                objects.Remove(go);
+                foreach (Transform t in Subtree(go.transform))
+                {
+                    objects.Remove(t.gameObject);
+                }
             }
             asset.name = path.Split('/').Last();
             assets[path] = asset;
@@ -114,9 +117,12 @@ namespace UnityEngine
             GameObject go = new GameObject(name ?? typeof(T).Name);
             go.active = false;
             T c = go.AddComponent<T>();
-            Cloner.Fill(c, 2);
+            Fill(c);
             return c;
         }
+
+        /// <summary>Gives a component's unset serialized references blank objects, as a scene with blank art would.</summary>
+        public static void Fill(Component component) => Cloner.Fill(component, 2);
 
         public static void Frames(int count)
         {
@@ -248,13 +254,36 @@ namespace UnityEngine
             {
                 return;
             }
-            object[] args = m.GetParameters().Length == 1 ? new[] { arg } : null;
+            object[] args = TakesArgument(m) ? new[] { arg } : null;
             object result = null;
             Guard(() => result = m.Invoke(c, args));
             if (result is IEnumerator routine)
             {
                 StartCoroutine(mb, routine);
             }
+        }
+
+        static readonly Dictionary<MethodInfo, bool> withArgument = new Dictionary<MethodInfo, bool>();
+
+        static bool TakesArgument(MethodInfo m)
+        {
+            if (!withArgument.TryGetValue(m, out bool takes))
+            {
+                withArgument[m] = takes = m.GetParameters().Length == 1;
+            }
+            return takes;
+        }
+
+        internal static bool Handles(GameObject go, string[] messages)
+        {
+            foreach (Component c in go.components)
+            {
+                if (c is MonoBehaviour && messages.Any(m => Find(c.GetType(), m) != null))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         internal static void SendToObject(GameObject go, string message, object arg)

@@ -97,12 +97,12 @@ namespace UnityEngine
             {
                 for (Transform t = ownTransform; t != null; t = t.parentTransform)
                 {
-                    if (!t.gameObject.active)
+                    if (!t.gameObject.active || t.gameObject.isAsset)
                     {
                         return false;
                     }
                 }
-                return !isAsset && !destroyed;
+                return !destroyed;
             }
         }
 

@@ -161,6 +161,7 @@ namespace UnityEngine
 
     public static class Physics
     {
+        static readonly string[] Messages = { "OnTriggerEnter", "OnTriggerStay", "OnTriggerExit", "OnCollisionEnter", "OnCollisionStay", "OnCollisionExit" };
         static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
         internal static void Clear() => touching = new HashSet<(Collider, Collider)>();
@@ -190,25 +191,31 @@ namespace UnityEngine
             List<Collider> all = Active();
             Bounds[] bounds = all.Select(c => c.WorldBounds()).ToArray();
             Rigidbody[] bodies = all.Select(c => c.attachedRigidbody).ToArray();
+            bool[] listens = all.Select((c, i) => Engine.Handles(c.gameObject, Messages) || bodies[i] != null && Engine.Handles(bodies[i].gameObject, Messages)).ToArray();
+            Transform[] roots = bodies.Select(b => b == null ? null : b.transform.Root).ToArray();
             HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < all.Count; i++)
             {
-                for (int j = i + 1; j < all.Count; j++)
+                if (!listens[i])
+                {
+                    continue;
+                }
+                for (int j = 0; j < all.Count; j++)
                 {
                     Rigidbody a = bodies[i];
                     Rigidbody b = bodies[j];
-                    if (a == null && b == null || a == b || a != null && b != null && a.transform.Root == b.transform.Root)
+                    if (i == j || listens[j] && j < i || a is null && b is null || ReferenceEquals(a, b) || roots[i] != null && ReferenceEquals(roots[i], roots[j]))
                     {
                         continue;
                     }
                     bool trigger = all[i].isTrigger || all[j].isTrigger;
-                    if (!trigger && (a == null || a.isKinematic) && (b == null || b.isKinematic))
+                    if (!trigger && (a is null || a.isKinematic) && (b is null || b.isKinematic))
                     {
                         continue;
                     }
                     if (bounds[i].Intersects(bounds[j]))
                     {
-                        now.Add((all[i], all[j]));
+                        now.Add(i < j ? (all[i], all[j]) : (all[j], all[i]));
                     }
                 }
             }

@@ -10,7 +10,7 @@ using Xunit;
 
 /// <summary>
 /// Base of every test: a fresh engine, SDK stand-in and save folder, and the game's static singletons cleared,
-/// as at a new launch of the game.
+/// as at a new launch of the game (data tables that static constructors fill are kept).
 /// </summary>
 public abstract class GameTest : IDisposable
 {
@@ -42,7 +42,8 @@ public abstract class GameTest : IDisposable
                 }
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (!f.IsLiteral && !f.IsInitOnly && !f.FieldType.IsValueType)
+                    bool singleton = typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType) || typeof(Delegate).IsAssignableFrom(f.FieldType) || t.GetGenericArguments().Contains(f.FieldType);
+                    if (!f.IsLiteral && !f.IsInitOnly && singleton)
                     {
                         f.SetValue(null, null);
                     }

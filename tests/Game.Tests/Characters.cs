@@ -1,0 +1,73 @@
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.AI;
+
+/// <summary>
+/// Character prefabs as the game's SceneObject/&lt;id&gt; prefabs hold them: PlayerObject and APRController on the
+/// root, a 13-part ragdoll in APR order under "APR_Root" (PlayerAPRRoot and its trigger), a SideBackTrigger,
+/// a NavMeshAgent, and blank art.
+/// </summary>
+public static class Characters
+{
+    public static readonly string[] Parts =
+    {
+        "APR_Root", "APR_Body", "APR_Head", "APR_UpperRightArm", "APR_LowerRightArm", "APR_UpperLeftArm", "APR_LowerLeftArm",
+        "APR_UpperRightLeg", "APR_LowerRightLeg", "APR_UpperLeftLeg", "APR_LowerLeftLeg", "APR_RightFoot", "APR_LeftFoot"
+    };
+
+    /// <summary>Registers the prefab of role id under SceneObject/id and returns it.</summary>
+    public static PlayerObject Register(int id)
+    {
+        GameObject go = new GameObject(id.ToString());
+        go.SetActive(false);
+        PlayerObject player = go.AddComponent<PlayerObject>();
+        APRController apr = go.AddComponent<APRController>();
+        player.SetAgent(go.AddComponent<NavMeshAgent>());
+        Rigidbody[] bodies = new Rigidbody[Parts.Length];
+        for (int i = 0; i < Parts.Length; i++)
+        {
+            GameObject part = new GameObject(Parts[i]);
+            part.transform.SetParent(i == 0 ? go.transform : bodies[0].transform);
+            part.transform.localPosition = new Vector3(0f, i == 0 ? 1f : 0f, 0f);
+            bodies[i] = part.AddComponent<Rigidbody>();
+            part.AddComponent<ConfigurableJoint>();
+            part.AddComponent<BoxCollider>().enabled = i != 0;
+        }
+        GameObject root = bodies[0].gameObject;
+        root.AddComponent<SphereCollider>().isTrigger = true;
+        player.playerRoot = root.AddComponent<PlayerAPRRoot>();
+        player.playerRoot.playerObject = player;
+        player.playerRoot.head = bodies[2].transform;
+        GameObject back = new GameObject("SideBackTrigger");
+        back.transform.SetParent(root.transform);
+        back.AddComponent<BoxCollider>().isTrigger = true;
+        back.AddComponent<SideBackTrigger>().player = player.playerRoot;
+        apr.APR_Bodies = bodies;
+        player.APRController = apr;
+        player.meshRenderers = new System.Collections.Generic.List<Renderer> { bodies[1].gameObject.AddComponent<MeshRenderer>() };
+        GameObject run = new GameObject("RunEffect");
+        run.transform.SetParent(root.transform);
+        run.AddComponent<ParticleSystem>();
+        typeof(PlayerObject).GetField("runEffect", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(player, run.AddComponent<FXObject>());
+        AudioSource[] sfx = { bodies[1].gameObject.AddComponent<AudioSource>() };
+        typeof(PlayerObject).GetField("punchSfx", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(player, sfx);
+        player.hitSfx = sfx;
+        foreach (SceneObject so in player.GetComponentsInChildren<SceneObject>())
+        {
+            Engine.Fill(so);
+        }
+        Engine.Fill(player);
+        Engine.Register("SceneObject/" + id, go);
+        return player;
+    }
+
+    /// <summary>Registers the prefabs of every role CharacterManager defines.</summary>
+    public static void RegisterAll()
+    {
+        foreach (int id in new[] { 1001, 1002, 1003, 1004, 1006, 1007 })
+        {
+            Register(id);
+        }
+    }
+}
