@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -60,6 +61,11 @@ public class StartTests : GameTest
     [Fact]
     public void ProgressIsSavedAndReadBackAfterARestart()
     {
+        GameController controller = Engine.Placeholder<GameController>();
+        ChefHat hat = Engine.Placeholder<ChefHat>();
+        hat.id = 7;
+        controller.equipmentRepository.allEquipments = new List<Equipment> { hat };
+        Activate(controller);
         UserManager user = UserManager.Instance;
         Assert.Equal(60, user.GetGold());
         Assert.Equal(new[] { 1002 }, user.GetUnlockedRoles());
@@ -70,6 +76,7 @@ public class StartTests : GameTest
         user.AddEquipment(3);
         user.AddEquipment(7);
         user.RemoveEquipment(3);
+        Assert.True(user.AddRoleEquipment(1004, 7));
         user.SetRoleMapRound(1004, 9002, 2);
         user.SetTutorialIndex(3);
         Restart();
@@ -77,7 +84,8 @@ public class StartTests : GameTest
         user = UserManager.Instance;
         Assert.Equal(70, user.GetGold());
         Assert.Equal(new[] { 1002, 1004 }, user.GetUnlockedRoles());
-        Assert.Equal(new[] { 7 }, user.GetOwnedEquipments());
+        Assert.Empty(user.GetOwnedEquipments());
+        Assert.Equal(new[] { 7 }, user.GetEquipmentsById(1004));
         Assert.Equal(9002, user.GetRoleCurrentMapSeriesId(1004));
         Assert.Equal(2, user.GetRoleCurrentMapRound(1004, 9002));
         Assert.Equal(2, user.GetRoleHighestMapRound(1004, 9002));
