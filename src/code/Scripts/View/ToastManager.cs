@@ -85,6 +85,7 @@ namespace View
             toast.SetText(str);
             toast.SetDuring(duringTime);
             toast.SetPositionAndSize(Toast.Position.Bottom);
+            toast.Show();
             return toast;
         }
     }
