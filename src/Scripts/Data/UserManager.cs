@@ -65,7 +65,7 @@ public class UserManager : Singleton<UserManager>
             user.gold -= cost;
             Save();
             if (ManagementTools.Instance)
-                ManagementTools.Instance.GameEventVerification.OnTrophyChange(cost, user.gold, "购买装备");
+                ManagementTools.Instance.GameEventVerification.OnTrophyChange(-cost, user.gold, "购买装备");
             return true;
         }
         return false;
