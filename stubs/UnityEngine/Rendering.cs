@@ -135,6 +135,7 @@ namespace UnityEngine
 
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
+        public bool isPlaying => playing;
 
         public void Play() => playing = true;
         public void PlayDelayed(float delay) => playing = true;
