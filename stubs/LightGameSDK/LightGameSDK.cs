@@ -314,7 +314,7 @@ namespace ByteDance.Union
     }
 
     /// <summary>
-    /// Android-only: there is no Java side here, so both give null.
+    /// Android-only: there is no Java side here, so the SDK object's calls do nothing and there is no activity.
     /// </summary>
     public static class AndroidObjectFactory
     {
@@ -322,7 +322,7 @@ namespace ByteDance.Union
         {
             get
             {
-                return null;
+                return new AndroidJavaObject();
             }
         }
 

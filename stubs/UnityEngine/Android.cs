@@ -7,7 +7,7 @@ namespace UnityEngine
         {
         }
 
-        public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) => default;
+        public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) => typeof(ReturnType) == typeof(AndroidJavaObject) ? (ReturnType)(object)new AndroidJavaObject() : default;
     }
 
     public class AndroidJavaProxy
