@@ -129,31 +129,44 @@ namespace ByteDance.Union
     }
 
     /// <summary>
-    /// Frame by frame: loaded, cached; once cached and asked to show: shown, video complete,
-    /// reward verified, closed. Each callback is read when its step runs.
+    /// A blank ad, frame by frame: loaded, cached; once cached and asked to show, its play steps one a frame.
+    /// Each callback is read when its step runs.
     /// </summary>
-    internal sealed class BlankMediationRewardVideoAd : AbsMediationRewardVideoAd
+    internal sealed class BlankAd
     {
-        private readonly LGMediationRewardVideoAdDTO _dto;
+        private readonly string _kind;
+        private readonly Action _loaded;
+        private readonly Action _cachedCallback;
+        private readonly (string name, Action callback)[] _play;
         private bool _cached;
         private bool _showAsked;
 
-        internal BlankMediationRewardVideoAd(LGMediationRewardVideoAdDTO dto)
+        internal BlankAd(string kind, Action loaded, Action cached, params (string name, Action callback)[] play)
         {
-            _dto = dto;
+            _kind = kind;
+            _loaded = loaded;
+            _cachedCallback = cached;
+            _play = play;
         }
 
         internal void Load()
         {
-            LightGameSDK.Later(() =>
+            Step("loaded", () =>
             {
-                Debug.Log("[LightGameSDK] reward video ad loaded");
-                AbsMediationAdService.Mediation_RewardVideoAd_OnRewardVideoAdLoad?.Invoke(this);
-                LightGameSDK.Later(Cache);
+                _loaded();
+                Step("cached", () =>
+                {
+                    _cached = true;
+                    _cachedCallback();
+                    if (_showAsked)
+                    {
+                        Play(0);
+                    }
+                });
             });
         }
 
-        public override void showRewardVideoAd()
+        internal void Show()
         {
             if (_showAsked)
             {
@@ -162,109 +175,68 @@ namespace ByteDance.Union
             _showAsked = true;
             if (_cached)
             {
-                LightGameSDK.Later(Show);
+                Play(0);
             }
         }
 
-        private void Cache()
+        private void Play(int step)
         {
-            _cached = true;
-            Debug.Log("[LightGameSDK] reward video ad cached");
-            AbsMediationAdService.Mediation_RewardVideoAd_OnRewardVideoAdCached?.Invoke(this);
-            if (_showAsked)
+            if (step < _play.Length)
             {
-                LightGameSDK.Later(Show);
+                Step(_play[step].name, () =>
+                {
+                    _play[step].callback();
+                    Play(step + 1);
+                });
             }
         }
 
-        private void Show()
+        private void Step(string name, Action action)
         {
-            Debug.Log("[LightGameSDK] reward video ad shown");
-            MediationRewardAd_OnRewardedAdShow_Interaction?.Invoke();
-            LightGameSDK.Later(Complete);
-        }
-
-        private void Complete()
-        {
-            Debug.Log("[LightGameSDK] reward video ad complete");
-            Android_MediationRewardAd_OnVideoComplete_Interaction?.Invoke();
-            LightGameSDK.Later(Verify);
-        }
-
-        private void Verify()
-        {
-            Debug.Log("[LightGameSDK] reward video ad reward verified: " + _dto.rewardAmount + " " + _dto.rewardName);
-            MediationRewardAd_OnRewardVerify_Interaction?.Invoke(true, _dto.rewardAmount, _dto.rewardName);
-            LightGameSDK.Later(Close);
-        }
-
-        private void Close()
-        {
-            Debug.Log("[LightGameSDK] reward video ad closed");
-            MediationRewardAd_OnRewardedAdClosed_Interaction?.Invoke();
+            LightGameSDK.Later(() =>
+            {
+                Debug.Log("[LightGameSDK] " + _kind + " " + name);
+                action();
+            });
         }
     }
 
-    /// <summary>
-    /// Frame by frame: loaded, cached; once cached and asked to show: shown, video complete, closed.
-    /// </summary>
+    internal sealed class BlankMediationRewardVideoAd : AbsMediationRewardVideoAd
+    {
+        private readonly BlankAd _ad;
+
+        internal BlankMediationRewardVideoAd(LGMediationRewardVideoAdDTO dto)
+        {
+            _ad = new BlankAd("reward video ad",
+                () => AbsMediationAdService.Mediation_RewardVideoAd_OnRewardVideoAdLoad?.Invoke(this),
+                () => AbsMediationAdService.Mediation_RewardVideoAd_OnRewardVideoAdCached?.Invoke(this),
+                ("shown", () => MediationRewardAd_OnRewardedAdShow_Interaction?.Invoke()),
+                ("complete", () => Android_MediationRewardAd_OnVideoComplete_Interaction?.Invoke()),
+                ("reward verified: " + dto.rewardAmount + " " + dto.rewardName, () => MediationRewardAd_OnRewardVerify_Interaction?.Invoke(true, dto.rewardAmount, dto.rewardName)),
+                ("closed", () => MediationRewardAd_OnRewardedAdClosed_Interaction?.Invoke()));
+        }
+
+        internal void Load() => _ad.Load();
+
+        public override void showRewardVideoAd() => _ad.Show();
+    }
+
     internal sealed class BlankMediationFullScreenVideoAd : AbsMediationFullScreenVideoAd
     {
-        private bool _cached;
-        private bool _showAsked;
+        private readonly BlankAd _ad;
 
-        internal void Load()
+        internal BlankMediationFullScreenVideoAd()
         {
-            LightGameSDK.Later(() =>
-            {
-                Debug.Log("[LightGameSDK] full screen video ad loaded");
-                AbsMediationAdService.Mediation_FullScreenVideoAd_OnFullScreenVideoAdLoad?.Invoke(this);
-                LightGameSDK.Later(Cache);
-            });
+            _ad = new BlankAd("full screen video ad",
+                () => AbsMediationAdService.Mediation_FullScreenVideoAd_OnFullScreenVideoAdLoad?.Invoke(this),
+                () => AbsMediationAdService.Mediation_FullScreenVideoAd_OnFullScreenVideoAdCached?.Invoke(this),
+                ("shown", () => MediationFullScreenVideoAd_OnFullVideoAdShow_Interaction?.Invoke()),
+                ("complete", () => Android_MediationFullScreenVideoAd_OnVideoComplete_Interaction?.Invoke()),
+                ("closed", () => MediationFullScreenVideoAd_OnFullVideoAdClosed_Interaction?.Invoke()));
         }
 
-        public override void showFullScreenVideoAd()
-        {
-            if (_showAsked)
-            {
-                return;
-            }
-            _showAsked = true;
-            if (_cached)
-            {
-                LightGameSDK.Later(Show);
-            }
-        }
+        internal void Load() => _ad.Load();
 
-        private void Cache()
-        {
-            _cached = true;
-            Debug.Log("[LightGameSDK] full screen video ad cached");
-            AbsMediationAdService.Mediation_FullScreenVideoAd_OnFullScreenVideoAdCached?.Invoke(this);
-            if (_showAsked)
-            {
-                LightGameSDK.Later(Show);
-            }
-        }
-
-        private void Show()
-        {
-            Debug.Log("[LightGameSDK] full screen video ad shown");
-            MediationFullScreenVideoAd_OnFullVideoAdShow_Interaction?.Invoke();
-            LightGameSDK.Later(Complete);
-        }
-
-        private void Complete()
-        {
-            Debug.Log("[LightGameSDK] full screen video ad complete");
-            Android_MediationFullScreenVideoAd_OnVideoComplete_Interaction?.Invoke();
-            LightGameSDK.Later(Close);
-        }
-
-        private void Close()
-        {
-            Debug.Log("[LightGameSDK] full screen video ad closed");
-            MediationFullScreenVideoAd_OnFullVideoAdClosed_Interaction?.Invoke();
-        }
+        public override void showFullScreenVideoAd() => _ad.Show();
     }
 }
