@@ -17,12 +17,12 @@ public class EquipmentItemRenderer : ItemRenderer
     /// </summary>
     public bool IsEquiped { get; set; }
 
-    private Equipment data;
+    Equipment data;
 
     public void SetData(Equipment data)
     {
         this.data = data;
-        ShowIcon();
+        icon.sprite = mainView.GetEquipmentTexs().FirstOrDefault(x => x.name == "Equipment_" + data.id);
     }
 
     public Equipment GetData()
@@ -30,110 +30,39 @@ public class EquipmentItemRenderer : ItemRenderer
         return data;
     }
 
-    private void Awake()
+    private void Start()
     {
-        if (clickBg)
-        {
-            clickBg.gameObject.SetActive(false);
-        }
-        if (button == null)
-        {
-            button = GetComponent<Button>();
-        }
-        if (button)
-        {
-            button.onClick.AddListener(OnButtonClick);
-        }
+        button.onClick.AddListener(OnButtonClick);
     }
 
     private void OnDestroy()
     {
-        if (button)
-        {
-            button.onClick.RemoveListener(OnButtonClick);
-        }
+        button.onClick.RemoveListener(OnButtonClick);
     }
 
     public void OnButtonClick()
     {
-        MainView view = GetMainView();
-        if (view == null || data == null)
+        // Selected after OnEquipmentItemClick, which clears every item's selection (through the tab mask)
+        mainView.OnEquipmentItemClick(this);
+        mainView.SetEquipmentItemsClickBgActive();
+        clickBg.gameObject.SetActive(true);
+        mainView.CurrentSelectedEquipmentId = data.id;
+
+        // Its details and what can be done with it: OnEquipmentItemClick hides them, and nothing else shows them
+        mainView.HandleEquipmentDetails(data);
+        mainView.equipmentDes.text = data.description;
+        mainView.equipmentDetails.SetActive(true);
+        if (IsEquiped)
         {
-            return;
+            mainView.disboardBtn.gameObject.SetActive(true);
         }
-
-        // selected
-        view.SetEquipmentItemsClickBgActive();
-        if (clickBg)
+        else if (UserManager.Instance.IsExistSameEquimentType(GameController.instance.ChooseModeID, data.id))
         {
-            clickBg.gameObject.SetActive(true);
-        }
-        view.CurrentSelectedEquipmentId = data.id;
-
-        view.OnEquipmentItemClick(this);
-
-        ShowDetails(view);
-    }
-
-    /// <summary>
-    /// The selected item's details, and the button for what can be done with it:
-    /// remove it when worn, replace the worn one of its kind, or equip it
-    /// </summary>
-    private void ShowDetails(MainView view)
-    {
-        view.HandleEquipmentDetails(data);
-        if (view.equipmentDes)
-        {
-            view.equipmentDes.text = data.description;
-        }
-        view.equipmentDetails.SetActive(true);
-
-        int modelId = GameController.instance.ChooseModeID;
-        UserManager userManager = Utils.Singleton<UserManager>.Instance;
-
-        if (IsEquiped || userManager.GetEquipmentsById(modelId).Contains(data.id))
-        {
-            view.disboardBtn.gameObject.SetActive(true);
-        }
-        else if (userManager.IsExistSameEquimentType(modelId, data.id))
-        {
-            view.replaceBtn.gameObject.SetActive(true);
+            mainView.replaceBtn.gameObject.SetActive(true);
         }
         else
         {
-            view.equipBtn.gameObject.SetActive(true);
+            mainView.equipBtn.gameObject.SetActive(true);
         }
-    }
-
-    private void ShowIcon()
-    {
-        if (icon == null || data == null)
-        {
-            return;
-        }
-
-        string spriteName = "Equipment_" + data.id;
-        Sprite sprite = null;
-
-        MainView view = GetMainView();
-        if (view != null && view.GetEquipmentTexs() != null)
-        {
-            sprite = view.GetEquipmentTexs().FirstOrDefault(x => x != null && x.name == spriteName);
-        }
-        if (sprite == null)
-        {
-            sprite = Resources.Load<Sprite>("Sprites/Lobby/Equipment/" + spriteName);
-        }
-
-        icon.sprite = sprite;
-    }
-
-    private MainView GetMainView()
-    {
-        if (mainView == null)
-        {
-            mainView = MainView.instance;
-        }
-        return mainView;
     }
 }
