@@ -36,6 +36,9 @@ namespace UnityEngine
         /// <summary>Folder of PlayerPrefs and Application.persistentDataPath.</summary>
         public static string DataPath { get; private set; } = DefaultDataPath();
 
+        /// <summary>For tests: the address UnityWebRequest asks instead of a URL (e.g. a local one), so no outside host is reached.</summary>
+        public static Func<string, string> WebRoute { get; set; }
+
         /// <summary>Exceptions thrown by scripts' messages and coroutines, as Unity logs them.</summary>
         public static readonly List<Exception> Errors = new List<Exception>();
 
@@ -76,6 +79,7 @@ namespace UnityEngine
             DataPath = dataPath ?? DefaultDataPath();
             PlayerPrefs.Unload();
             Physics.Clear();
+            WebRoute = null;
             Resetting?.Invoke();
         }
 

@@ -21,7 +21,7 @@ namespace UnityEngine.Networking
         public bool isHttpError { get; private set; }
         public bool isNetworkError { get; private set; }
 
-        public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri);
+        public static UnityWebRequest Get(string uri) => new UnityWebRequest(Engine.WebRoute?.Invoke(uri) ?? uri);
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {

@@ -31,16 +31,18 @@ public static class MainSceneBuilder
         toasts.gameObject.SetActive(true);
     }
 
-    /// <summary>Loads the Main scene as LoginView or a match does, and runs its first frame.</summary>
-    public static MainView Open()
+    /// <summary>Loads the Main scene as LoginView or a match does, and runs its first frame; set fills in MainView's settings.</summary>
+    public static MainView Open(System.Action<MainView> set = null)
     {
-        Engine.RegisterScene("Main", Build);
+        Engine.RegisterScene("Main", () => Build(set));
         UnityEngine.SceneManagement.SceneManager.LoadScene("Main");
         Engine.Frame();
         return MainView.instance;
     }
 
-    public static void Build()
+    public static void Build() => Build(null);
+
+    static void Build(System.Action<MainView> set)
     {
         Art();
         GameObject cameraGo = new GameObject("Main Camera");
@@ -89,6 +91,7 @@ public static class MainSceneBuilder
         view.equipmentDetails.SetActive(false);
         view.getGoldGo.SetActive(false);
         view.onLoseTxt.gameObject.SetActive(false);
+        set?.Invoke(view);
         canvas.SetActive(true);
     }
 
