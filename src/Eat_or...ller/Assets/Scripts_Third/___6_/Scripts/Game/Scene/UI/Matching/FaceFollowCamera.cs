@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// A matching spawn point's portrait camera: keeps the character's head framed
+/// A matching spawn point's portrait camera: keeps the character's head framed from where it first saw it
 /// </summary>
 public class FaceFollowCamera : MonoBehaviour
 {
@@ -10,14 +10,8 @@ public class FaceFollowCamera : MonoBehaviour
     /// </summary>
     public Transform target;
 
-    /// <summary>
-    /// The camera's position from the head; when left zero it is taken from where the camera stands
-    /// when it first sees its target
-    /// </summary>
-    [SerializeField]
+    private Transform framed;
     private Vector3 offset;
-
-    private bool hasOffset;
 
     private void LateUpdate()
     {
@@ -26,13 +20,10 @@ public class FaceFollowCamera : MonoBehaviour
             return;
         }
 
-        if (!hasOffset)
+        if (target != framed)
         {
-            if (offset.sqrMagnitude <= 0f)
-            {
-                offset = transform.position - target.position;
-            }
-            hasOffset = true;
+            framed = target;
+            offset = transform.position - target.position;
         }
 
         transform.position = target.position + offset;
