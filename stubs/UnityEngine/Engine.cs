@@ -13,6 +13,7 @@ namespace UnityEngine
         internal const float FixedStep = 0.02f;
         internal static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<Component> live = new List<Component>();
+        static readonly HashSet<Component> woken = new HashSet<Component>(ReferenceEqualityComparer.Instance);
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<(float time, MonoBehaviour owner, string method)> invokes = new List<(float, MonoBehaviour, string)>();
         static readonly List<(Object obj, float time)> doomed = new List<(Object, float)>();
@@ -61,6 +62,7 @@ namespace UnityEngine
             }
             objects.Clear();
             live.Clear();
+            woken.Clear();
             coroutines.Clear();
             invokes.Clear();
             doomed.Clear();
@@ -320,7 +322,7 @@ namespace UnityEngine
 
         internal static void Woke(Component c)
         {
-            if (!live.Contains(c))
+            if (woken.Add(c))
             {
                 live.Add(c);
             }
@@ -433,9 +435,10 @@ namespace UnityEngine
                     Send(mb, "OnDestroy");
                 }
             }
-            c.destroyed = true;
             c.gameObject?.components.Remove(c);
             live.Remove(c);
+            woken.Remove(c);
+            c.destroyed = true;
         }
 
         internal static void DestroyNow(GameObject go)
@@ -463,12 +466,13 @@ namespace UnityEngine
             go.transform.parentTransform = null;
             foreach (Transform t in all)
             {
-                t.gameObject.destroyed = true;
                 objects.Remove(t.gameObject);
+                t.gameObject.destroyed = true;
                 foreach (Component c in t.gameObject.components)
                 {
-                    c.destroyed = true;
                     live.Remove(c);
+                    woken.Remove(c);
+                    c.destroyed = true;
                     if (c is MonoBehaviour mb)
                     {
                         StopCoroutines(mb);
