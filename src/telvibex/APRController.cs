@@ -3,10 +3,9 @@ using UnityEngine;
 
 /// <summary>
 /// Drives a character's active ragdoll (APR): its parts' joints take poses (punch, hit, pick up, throw, skill
-/// motions, panic, walking steps) and the whole ragdoll moves through its root body. The parts are children of
-/// the root, so moving the root moves the ragdoll. The root body's velocity is the push on the root; the
-/// ragdoll carries it at the root's share of the ragdoll's mass, falls where no ground holds it, slides to a
-/// stop on the ground and stands still when its own walking ends.
+/// motions, panic) and the whole ragdoll moves through its root body. The parts are children of the root, so
+/// moving the root moves the ragdoll. A push on the root body (its velocity) carries the ragdoll at the root's
+/// share of the ragdoll's mass; the ragdoll falls where no ground holds it and slides to a stop on the ground.
 /// </summary>
 public class APRController : MonoBehaviour
 {
@@ -18,22 +17,9 @@ public class APRController : MonoBehaviour
     private const int LowerRightArm = 4;
     private const int UpperLeftArm = 5;
     private const int LowerLeftArm = 6;
-    private const int UpperRightLeg = 7;
-    private const int LowerRightLeg = 8;
-    private const int UpperLeftLeg = 9;
-    private const int LowerLeftLeg = 10;
-
-    private static readonly string[] PartNames =
-    {
-        "APR_Root", "APR_Body", "APR_Head",
-        "APR_UpperRightArm", "APR_LowerRightArm", "APR_UpperLeftArm", "APR_LowerLeftArm",
-        "APR_UpperRightLeg", "APR_LowerRightLeg", "APR_UpperLeftLeg", "APR_LowerLeftLeg",
-        "APR_RightFoot", "APR_LeftFoot"
-    };
 
     // Ground and motion
-    private const float GroundedDistance = 1f;
-    private const float LandHeight = 0.75f;
+    private const float StandHeight = 0.75f;
     private const float GroundProbeLift = 0.5f;
     private const float FarGroundDistance = 500f;
     private const float Gravity = 9.81f;
@@ -52,64 +38,51 @@ public class APRController : MonoBehaviour
     private const float ThrowRelease = 0.15f;
     private const float PanicDuration = 3f;
     private const float PanicSwing = 0.15f;
-    private const float StepDuration = 0.2f;
-    private const float StepLift = 0.3f;
 
-    private static readonly Quaternion PunchRightWindUpBody = new Quaternion(-0.15f, -0.15f, 0f, 1f);
-    private static readonly Quaternion PunchRightWindUpUpper = new Quaternion(-0.62f, -0.51f, 0.02f, 1f);
-    private static readonly Quaternion PunchRightWindUpLower = new Quaternion(1.31f, 0.5f, -0.5f, 1f);
-    private static readonly Quaternion PunchRightStrikeBody = new Quaternion(-0.15f, 0.15f, 0f, 1f);
-    private static readonly Quaternion PunchRightStrikeUpper = new Quaternion(0.74f, 0.04f, 0f, 1f);
-    private static readonly Quaternion PunchRightStrikeLower = new Quaternion(0.2f, 0f, 0f, 1f);
-    private static readonly Quaternion PunchLeftWindUpBody = new Quaternion(-0.15f, 0.15f, 0f, 1f);
-    private static readonly Quaternion PunchLeftWindUpUpper = new Quaternion(0.62f, -0.51f, 0.02f, 1f);
-    private static readonly Quaternion PunchLeftWindUpLower = new Quaternion(-1.31f, 0.5f, 0.5f, 1f);
-    private static readonly Quaternion PunchLeftStrikeBody = new Quaternion(-0.15f, -0.15f, 0f, 1f);
-    private static readonly Quaternion PunchLeftStrikeUpper = new Quaternion(-0.74f, 0.04f, 0f, 1f);
-    private static readonly Quaternion PunchLeftStrikeLower = new Quaternion(-0.2f, 0f, 0f, 1f);
+    private static readonly Pose[] PunchRight =
+    {
+        new Pose(PunchWindUp, (Body, Q(-0.15f, -0.15f, 0f)), (UpperRightArm, Q(-0.62f, -0.51f, 0.02f)), (LowerRightArm, Q(1.31f, 0.5f, -0.5f))),
+        new Pose(PunchStrike, (Body, Q(-0.15f, 0.15f, 0f)), (UpperRightArm, Q(0.74f, 0.04f, 0f)), (LowerRightArm, Q(0.2f, 0f, 0f)))
+    };
 
-    private static readonly Quaternion HitBody = new Quaternion(-0.3f, 0f, 0f, 1f);
-    private static readonly Quaternion HitHead = new Quaternion(-0.2f, 0f, 0f, 1f);
-    private static readonly Quaternion HitRightUpper = new Quaternion(0.4f, 0.3f, -0.5f, 1f);
-    private static readonly Quaternion HitLeftUpper = new Quaternion(-0.4f, 0.3f, 0.5f, 1f);
+    private static readonly Pose[] PunchLeft =
+    {
+        new Pose(PunchWindUp, (Body, Q(-0.15f, 0.15f, 0f)), (UpperLeftArm, Q(0.62f, -0.51f, 0.02f)), (LowerLeftArm, Q(-1.31f, 0.5f, 0.5f))),
+        new Pose(PunchStrike, (Body, Q(-0.15f, -0.15f, 0f)), (UpperLeftArm, Q(-0.74f, 0.04f, 0f)), (LowerLeftArm, Q(-0.2f, 0f, 0f)))
+    };
 
-    private static readonly Quaternion PickBody = new Quaternion(0.35f, 0f, 0f, 1f);
-    private static readonly Quaternion PickRightUpper = new Quaternion(0.3f, -0.3f, 0.3f, 1f);
-    private static readonly Quaternion PickLeftUpper = new Quaternion(-0.3f, -0.3f, -0.3f, 1f);
-    private static readonly Quaternion HoldRightUpper = new Quaternion(-0.6f, -0.3f, 0.3f, 1f);
-    private static readonly Quaternion HoldRightLower = new Quaternion(0.3f, 0f, 0f, 1f);
-    private static readonly Quaternion HoldLeftUpper = new Quaternion(0.6f, -0.3f, -0.3f, 1f);
-    private static readonly Quaternion HoldLeftLower = new Quaternion(-0.3f, 0f, 0f, 1f);
+    private static readonly Pose HitPose = new Pose(HitRecoverDuration,
+        (Body, Q(-0.3f, 0f, 0f)), (Head, Q(-0.2f, 0f, 0f)), (UpperRightArm, Q(0.4f, 0.3f, -0.5f)), (UpperLeftArm, Q(-0.4f, 0.3f, 0.5f)));
 
-    private static readonly Quaternion ThrowWindUpBody = new Quaternion(-0.2f, 0f, 0f, 1f);
-    private static readonly Quaternion ThrowWindUpRightUpper = new Quaternion(-0.9f, -0.3f, 0.3f, 1f);
-    private static readonly Quaternion ThrowWindUpLeftUpper = new Quaternion(0.9f, -0.3f, -0.3f, 1f);
-    private static readonly Quaternion ThrowReleaseBody = new Quaternion(0.2f, 0f, 0f, 1f);
-    private static readonly Quaternion ThrowReleaseRightUpper = new Quaternion(0.2f, -0.3f, 0.3f, 1f);
-    private static readonly Quaternion ThrowReleaseLeftUpper = new Quaternion(-0.2f, -0.3f, -0.3f, 1f);
+    private static readonly Pose PickPose = new Pose(PickReach,
+        (Body, Q(0.35f, 0f, 0f)), (UpperRightArm, Q(0.3f, -0.3f, 0.3f)), (UpperLeftArm, Q(-0.3f, -0.3f, -0.3f)));
 
-    private static readonly Quaternion PanicRightUpperA = new Quaternion(-1f, 0.4f, 0.6f, 1f);
-    private static readonly Quaternion PanicRightLowerA = new Quaternion(0.6f, 0f, 0f, 1f);
-    private static readonly Quaternion PanicLeftUpperA = new Quaternion(1f, 0.4f, -0.6f, 1f);
-    private static readonly Quaternion PanicLeftLowerA = new Quaternion(-0.6f, 0f, 0f, 1f);
-    private static readonly Quaternion PanicHeadA = new Quaternion(0f, 0.3f, 0f, 1f);
-    private static readonly Quaternion PanicRightUpperB = new Quaternion(-0.7f, -0.4f, 0.9f, 1f);
-    private static readonly Quaternion PanicRightLowerB = new Quaternion(1.2f, 0f, 0f, 1f);
-    private static readonly Quaternion PanicLeftUpperB = new Quaternion(0.7f, -0.4f, -0.9f, 1f);
-    private static readonly Quaternion PanicLeftLowerB = new Quaternion(-1.2f, 0f, 0f, 1f);
-    private static readonly Quaternion PanicHeadB = new Quaternion(0f, -0.3f, 0f, 1f);
+    private static readonly Pose HoldPose = new Pose(0f,
+        (UpperRightArm, Q(-0.6f, -0.3f, 0.3f)), (LowerRightArm, Q(0.3f, 0f, 0f)), (UpperLeftArm, Q(0.6f, -0.3f, -0.3f)), (LowerLeftArm, Q(-0.3f, 0f, 0f)));
+
+    private static readonly Pose[] Throw =
+    {
+        new Pose(ThrowWindUp, (Body, Q(-0.2f, 0f, 0f)), (UpperRightArm, Q(-0.9f, -0.3f, 0.3f)), (UpperLeftArm, Q(0.9f, -0.3f, -0.3f))),
+        new Pose(ThrowRelease, (Body, Q(0.2f, 0f, 0f)), (UpperRightArm, Q(0.2f, -0.3f, 0.3f)), (UpperLeftArm, Q(-0.2f, -0.3f, -0.3f)))
+    };
+
+    private static readonly Pose[] PanicSwings =
+    {
+        new Pose(PanicSwing, (UpperRightArm, Q(-1f, 0.4f, 0.6f)), (LowerRightArm, Q(0.6f, 0f, 0f)), (UpperLeftArm, Q(1f, 0.4f, -0.6f)), (LowerLeftArm, Q(-0.6f, 0f, 0f)), (Head, Q(0f, 0.3f, 0f))),
+        new Pose(PanicSwing, (UpperRightArm, Q(-0.7f, -0.4f, 0.9f)), (LowerRightArm, Q(1.2f, 0f, 0f)), (UpperLeftArm, Q(0.7f, -0.4f, -0.9f)), (LowerLeftArm, Q(-1.2f, 0f, 0f)), (Head, Q(0f, -0.3f, 0f)))
+    };
 
     /// <summary>
     /// The parts' bodies in APR order: 0 Root, 1 Body, 2 Head, 3 UpperRightArm, 4 LowerRightArm,
     /// 5 UpperLeftArm, 6 LowerLeftArm, 7 UpperRightLeg, 8 LowerRightLeg, 9 UpperLeftLeg, 10 LowerLeftLeg,
-    /// 11 RightFoot, 12 LeftFoot. Left empty, the parts are found by their "APR_" names.
+    /// 11 RightFoot, 12 LeftFoot.
     /// </summary>
     public Rigidbody[] APR_Bodies;
 
     /// <summary>No own movement, turning or punching while set.</summary>
     public bool stopped;
 
-    /// <summary>Legs take balancing steps while the ragdoll is pushed along the ground.</summary>
+    /// <summary>Balancing steps of the legs (set off for the AIs); the stand-in ragdoll takes none.</summary>
     public bool useStepPrediction = true;
 
     /// <summary>Walking speed added to the velocity the movement calls are given.</summary>
@@ -121,32 +94,18 @@ public class APRController : MonoBehaviour
     /// <summary>The arms hold a picked object.</summary>
     public bool IsHoldingObject;
 
-    private Rigidbody[] resolvedBodies;
-    private ConfigurableJoint[] joints = new ConfigurableJoint[0];
-    private Quaternion[] standPose = new Quaternion[0];
-    private ConfigurableJointMotion[] xMotions = new ConfigurableJointMotion[0];
-    private ConfigurableJointMotion[] zMotions = new ConfigurableJointMotion[0];
+    private ConfigurableJoint[] joints;
+    private Quaternion[] standPose;
+    private ConfigurableJointMotion[] xMotions;
+    private ConfigurableJointMotion[] zMotions;
 
     private bool isRagdoll;
     private int poseVersion;
     private bool punchRight;
-    private float punchEndTime;
-    private float motionEndTime;
+    private float busyEndTime;
     private float hitRecoverEndTime = -1f;
-    private float scriptedMoveEndTime = -1f;
-
-    private float lastDriveTime = -1f;
-    private Vector3 lastDriveVelocity;
+    private bool isMovingTo;
     private bool hasStood;
-
-    private float stepTimer;
-    private bool stepRight;
-    private bool legsStepping;
-
-    private void Awake()
-    {
-        Resolve();
-    }
 
     #region Parts
 
@@ -158,50 +117,21 @@ public class APRController : MonoBehaviour
 
     public GameObject GetARPHead()
     {
-        return GetPart(Head);
+        return APR_Bodies[Head].gameObject;
     }
 
     public GameObject GetAPRBody()
     {
-        return GetPart(Body);
+        return APR_Bodies[Body].gameObject;
     }
 
-    private GameObject GetPart(int index)
-    {
-        Resolve();
-        if (APR_Bodies == null || index >= APR_Bodies.Length || APR_Bodies[index] == null)
-        {
-            return null;
-        }
-        return APR_Bodies[index].gameObject;
-    }
-
-    private Rigidbody GetRoot()
-    {
-        Resolve();
-        if (APR_Bodies == null || APR_Bodies.Length == 0)
-        {
-            return null;
-        }
-        return APR_Bodies[Root];
-    }
-
+    /// <summary>Finds the parts' joints and takes their pose and motions as the standing ones.</summary>
     private void Resolve()
     {
-        if (APR_Bodies == null || APR_Bodies.Length == 0)
-        {
-            Rigidbody[] found = FindParts();
-            if (found.Length > 0)
-            {
-                APR_Bodies = found;
-            }
-        }
-        if (APR_Bodies == null || resolvedBodies == APR_Bodies)
+        if (joints != null)
         {
             return;
         }
-
-        resolvedBodies = APR_Bodies;
         int count = APR_Bodies.Length;
         joints = new ConfigurableJoint[count];
         standPose = new Quaternion[count];
@@ -209,13 +139,6 @@ public class APRController : MonoBehaviour
         zMotions = new ConfigurableJointMotion[count];
         for (int i = 0; i < count; i++)
         {
-            standPose[i] = new Quaternion(0f, 0f, 0f, 1f);
-            xMotions[i] = ConfigurableJointMotion.Limited;
-            zMotions[i] = ConfigurableJointMotion.Limited;
-            if (APR_Bodies[i] == null)
-            {
-                continue;
-            }
             joints[i] = APR_Bodies[i].GetComponent<ConfigurableJoint>();
             if (joints[i] != null)
             {
@@ -226,38 +149,13 @@ public class APRController : MonoBehaviour
         }
     }
 
-    private Rigidbody[] FindParts()
-    {
-        Rigidbody[] all = GetComponentsInChildren<Rigidbody>();
-        Rigidbody[] parts = new Rigidbody[PartNames.Length];
-        int named = 0;
-        foreach (Rigidbody body in all)
-        {
-            for (int i = 0; i < PartNames.Length; i++)
-            {
-                if (parts[i] == null && body.name == PartNames[i])
-                {
-                    parts[i] = body;
-                    named++;
-                    break;
-                }
-            }
-        }
-        return named == PartNames.Length ? parts : all;
-    }
-
     #endregion
 
     #region Ground
 
     public bool IsGround(float distance)
     {
-        Rigidbody root = GetRoot();
-        if (root == null)
-        {
-            return false;
-        }
-        return Physics.Raycast(root.transform.position, Vector3.down, distance, GroundMask());
+        return Physics.Raycast(APR_Bodies[Root].transform.position, Vector3.down, distance, GroundMask());
     }
 
     private static int GroundMask()
@@ -265,18 +163,13 @@ public class APRController : MonoBehaviour
         return 1 << GameLayer.GetLayer(LayerType.Ground);
     }
 
-    /// <summary>Ground within the distance below the root, probing from a little above it.</summary>
+    /// <summary>The top of the ground within the distance below the position, probing from a little above it.</summary>
     private static bool FindGround(Vector3 position, float below, out float groundY)
     {
-        Ray ray = new Ray(position + Vector3.up * GroundProbeLift, Vector3.down);
         RaycastHit hit;
-        if (Physics.Raycast(ray, out hit, GroundProbeLift + below, GroundMask()))
-        {
-            groundY = hit.point.y;
-            return true;
-        }
-        groundY = 0f;
-        return false;
+        bool found = Physics.Raycast(new Ray(position + Vector3.up * GroundProbeLift, Vector3.down), out hit, GroundProbeLift + below, GroundMask());
+        groundY = hit.point.y;
+        return found;
     }
 
     #endregion
@@ -285,176 +178,118 @@ public class APRController : MonoBehaviour
 
     public void PlayerMovement(Vector2 direction, float velocity)
     {
-        Drive(new Vector3(direction.x, 0f, direction.y), velocity);
+        Walk(new Vector3(direction.x, 0f, direction.y), velocity);
     }
 
     public void PlayerRotation(Vector2 direction)
     {
-        if (stopped || isRagdoll || InHitRecover() || direction.sqrMagnitude < DeadZone * DeadZone)
+        if (CanAct())
         {
-            return;
+            Face(new Vector3(direction.x, 0f, direction.y));
         }
-        Face(new Vector3(direction.x, 0f, direction.y));
     }
 
     public void PlayerAIMovement(Vector3 velocity, float speed)
     {
-        Drive(new Vector3(velocity.x, 0f, velocity.z), speed);
+        Walk(new Vector3(velocity.x, 0f, velocity.z), speed);
     }
 
-    /// <summary>Walks the root along the direction at the speed (plus moveSpeed), facing the way it walks.</summary>
-    private void Drive(Vector3 direction, float speed)
+    private bool CanAct()
     {
-        Rigidbody root = GetRoot();
-        if (root == null || stopped || !IsWalk || isRagdoll || InHitRecover())
+        return !stopped && !isRagdoll && !InHitRecover();
+    }
+
+    /// <summary>Walks the root this frame along the direction at the speed (plus moveSpeed), facing the way it walks.</summary>
+    private void Walk(Vector3 direction, float speed)
+    {
+        if (!IsWalk || !CanAct() || direction.sqrMagnitude < DeadZone * DeadZone)
         {
             return;
         }
-
-        Vector3 velocity = root.velocity;
-        lastDriveTime = Time.time;
-        if (direction.sqrMagnitude < DeadZone * DeadZone)
-        {
-            root.velocity = new Vector3(0f, velocity.y, 0f);
-            lastDriveVelocity = Vector3.zero;
-            return;
-        }
-
         float actualSpeed = speed + moveSpeed;
-        if (actualSpeed < 0f)
-        {
-            actualSpeed = 0f;
-        }
-        direction.Normalize();
-        Vector3 walk = direction * actualSpeed;
-        root.velocity = new Vector3(walk.x, velocity.y, walk.z);
-        root.transform.position = root.transform.position + walk * Time.deltaTime;
-        lastDriveVelocity = walk;
+        Transform root = APR_Bodies[Root].transform;
+        root.position = root.position + direction.normalized * (actualSpeed > 0f ? actualSpeed * Time.deltaTime : 0f);
         Face(direction);
     }
 
     private void Face(Vector3 direction)
     {
-        Rigidbody root = GetRoot();
-        direction.y = 0f;
-        if (root == null || direction.sqrMagnitude < DeadZone * DeadZone)
+        if (direction.sqrMagnitude < DeadZone * DeadZone)
         {
             return;
         }
         float yaw = (float)(System.Math.Atan2(direction.x, direction.z) * 180.0 / System.Math.PI);
-        root.transform.rotation = Quaternion.Euler(0f, yaw, 0f);
+        APR_Bodies[Root].transform.rotation = Quaternion.Euler(0f, yaw, 0f);
     }
 
     public IEnumerator MoveTo(Vector3 position, float duration)
     {
-        Rigidbody root = GetRoot();
-        if (root == null)
-        {
-            yield break;
-        }
-
-        Transform rootTransform = root.transform;
-        Vector3 start = rootTransform.position;
+        Rigidbody root = APR_Bodies[Root];
+        Vector3 start = root.transform.position;
         Face(position - start);
-        scriptedMoveEndTime = Time.time + duration;
-        float elapsed = 0f;
-        while (elapsed < duration)
+        isMovingTo = true;
+        for (float elapsed = 0f; elapsed < duration; elapsed += Time.deltaTime)
         {
-            elapsed += Time.deltaTime;
-            rootTransform.position = start + (position - start) * Mathf.Clamp01(elapsed / duration);
+            root.transform.position = start + (position - start) * Mathf.Clamp01(elapsed / duration);
             yield return null;
         }
-        rootTransform.position = position;
+        root.transform.position = position;
         root.velocity = Vector3.zero;
-        lastDriveVelocity = Vector3.zero;
+        isMovingTo = false;
     }
 
     /// <summary>
-    /// Carries the root by what pushed it, lets it fall where no ground holds it and stops it on the ground.
-    /// Runs after every Update, so a movement call of this frame has already moved the root.
+    /// Carries the ragdoll by what pushed its root, lets it fall where no ground holds it (once it has stood,
+    /// or with ground somewhere below) and lands it on the ground, where it slides to a stop.
     /// </summary>
     private void LateUpdate()
     {
-        Rigidbody root = GetRoot();
+        Rigidbody root = APR_Bodies[Root];
         float dt = Time.deltaTime;
-        if (root == null || root.isKinematic || dt <= 0f || Time.time <= scriptedMoveEndTime)
+        if (root.isKinematic || isMovingTo || dt <= 0f)
         {
             return;
         }
 
-        Transform rootTransform = root.transform;
-        Vector3 position = rootTransform.position;
-        Vector3 velocity = root.velocity;
         float share = RootShare();
+        Vector3 velocity = root.velocity * share;
+        Vector3 position = root.transform.position;
         float groundY;
-        bool supported = FindGround(position, GroundedDistance, out groundY);
-        if (supported)
+        bool grounded = FindGround(position, 1f, out groundY);
+        hasStood = hasStood || grounded;
+
+        Vector3 flat = new Vector3(velocity.x, 0f, velocity.z);
+        position = position + flat * dt;
+        flat = flat * System.Math.Max(0f, 1f - (grounded ? GroundFriction : AirDrag) * dt);
+        if (flat.sqrMagnitude < MinSpeed * MinSpeed)
         {
-            hasStood = true;
+            flat = Vector3.zero;
         }
 
-        bool driven = lastDriveTime == Time.time;
-        Vector3 flat = new Vector3(velocity.x, 0f, velocity.z);
-        if (!driven)
+        float fall = velocity.y;
+        bool frozenY = (root.constraints & RigidbodyConstraints.FreezePositionY) != 0;
+        if (frozenY)
         {
-            if ((flat - lastDriveVelocity).sqrMagnitude < MinSpeed * MinSpeed)
+            fall = 0f;
+        }
+        else if (hasStood || fall > 0f || FindGround(position, FarGroundDistance, out groundY))
+        {
+            fall -= root.useGravity ? Gravity * dt : 0f;
+            float dy = fall * dt;
+            if (dy < 0f && FindGround(position, StandHeight - dy, out groundY) && position.y + dy <= groundY + StandHeight)
             {
-                // Its own walk is over: the legs stop the body.
-                flat = Vector3.zero;
+                position.y = System.Math.Min(position.y, groundY + StandHeight);
+                fall = 0f;
+                hasStood = true;
             }
             else
             {
-                position = position + flat * (share * dt);
-                float keep = 1f - (supported ? GroundFriction : AirDrag) * dt;
-                if (keep < 0f)
-                {
-                    keep = 0f;
-                }
-                flat = flat * keep;
-                if (flat.sqrMagnitude < MinSpeed * MinSpeed)
-                {
-                    flat = Vector3.zero;
-                }
-            }
-            lastDriveVelocity = Vector3.zero;
-        }
-
-        float verticalSpeed = velocity.y;
-        bool frozenY = (root.constraints & RigidbodyConstraints.FreezePositionY) != 0;
-        if (!frozenY)
-        {
-            if (supported && verticalSpeed <= 0f)
-            {
-                verticalSpeed = 0f;
-            }
-            else if (hasStood || verticalSpeed > 0f || FindGround(position, FarGroundDistance, out groundY))
-            {
-                if (root.useGravity)
-                {
-                    verticalSpeed -= Gravity / share * dt;
-                }
-                float dy = verticalSpeed * share * dt;
-                float landY;
-                if (dy < 0f && FindGround(position, LandHeight - dy, out landY) && position.y + dy <= landY + LandHeight)
-                {
-                    float standY = landY + LandHeight;
-                    if (standY < position.y)
-                    {
-                        position.y = standY;
-                    }
-                    verticalSpeed = 0f;
-                    hasStood = true;
-                }
-                else
-                {
-                    position.y += dy;
-                }
+                position.y += dy;
             }
         }
 
-        root.velocity = new Vector3(flat.x, verticalSpeed, flat.z);
-        rootTransform.position = position;
-        UpdateLegs(driven, flat, supported, dt);
+        root.velocity = new Vector3(flat.x, fall, flat.z) / share;
+        root.transform.position = position;
     }
 
     /// <summary>The root's share of the ragdoll's mass: a push on the root moves the whole ragdoll that much.</summary>
@@ -463,55 +298,9 @@ public class APRController : MonoBehaviour
         float total = 0f;
         foreach (Rigidbody body in APR_Bodies)
         {
-            if (body != null)
-            {
-                total += body.mass;
-            }
+            total += body.mass;
         }
-        float rootMass = APR_Bodies[Root].mass;
-        if (total <= 0f || rootMass <= 0f)
-        {
-            return 1f;
-        }
-        float share = rootMass / total;
-        return share > 1f ? 1f : share;
-    }
-
-    private void UpdateLegs(bool driven, Vector3 flat, bool supported, float dt)
-    {
-        bool walking = !isRagdoll && supported && flat.sqrMagnitude > 0.01f && (driven || useStepPrediction);
-        if (walking)
-        {
-            stepTimer -= dt;
-            if (stepTimer <= 0f)
-            {
-                stepTimer = StepDuration;
-                stepRight = !stepRight;
-                StepPose(stepRight);
-                legsStepping = true;
-            }
-        }
-        else if (legsStepping)
-        {
-            legsStepping = false;
-            stepTimer = 0f;
-            for (int i = UpperRightLeg; i <= LowerLeftLeg; i++)
-            {
-                SetTarget(i, StandOf(i));
-            }
-        }
-    }
-
-    private void StepPose(bool right)
-    {
-        int upper = right ? UpperRightLeg : UpperLeftLeg;
-        int lower = right ? LowerRightLeg : LowerLeftLeg;
-        int otherUpper = right ? UpperLeftLeg : UpperRightLeg;
-        int otherLower = right ? LowerLeftLeg : LowerRightLeg;
-        SetTarget(upper, OffsetOf(upper, StepLift));
-        SetTarget(lower, OffsetOf(lower, -2f * StepLift));
-        SetTarget(otherUpper, OffsetOf(otherUpper, -0.4f * StepLift));
-        SetTarget(otherLower, StandOf(otherLower));
+        return System.Math.Min(1f, APR_Bodies[Root].mass / total);
     }
 
     #endregion
@@ -524,7 +313,6 @@ public class APRController : MonoBehaviour
         Resolve();
         isRagdoll = true;
         BeginPose();
-        legsStepping = false;
         foreach (ConfigurableJoint joint in joints)
         {
             if (joint != null)
@@ -555,7 +343,7 @@ public class APRController : MonoBehaviour
     public void KeepStanding()
     {
         BeginPose();
-        motionEndTime = 0f;
+        busyEndTime = 0f;
         StandPose();
     }
 
@@ -563,87 +351,31 @@ public class APRController : MonoBehaviour
 
     #region Combat
 
+    /// <summary>Swings the left and the right arm in turn, one punch at a time.</summary>
     public void Punch()
     {
-        if (stopped || isRagdoll || InHitRecover() || Time.time < punchEndTime || Time.time < motionEndTime)
+        if (!CanAct() || Time.time < busyEndTime)
         {
             return;
         }
         punchRight = !punchRight;
-        punchEndTime = Time.time + PunchWindUp + PunchStrike + PunchRest;
-        StartCoroutine(PunchRoutine(punchRight, BeginPose()));
-    }
-
-    private IEnumerator PunchRoutine(bool right, int version)
-    {
-        if (right)
-        {
-            SetTarget(Body, PunchRightWindUpBody);
-            SetTarget(UpperRightArm, PunchRightWindUpUpper);
-            SetTarget(LowerRightArm, PunchRightWindUpLower);
-        }
-        else
-        {
-            SetTarget(Body, PunchLeftWindUpBody);
-            SetTarget(UpperLeftArm, PunchLeftWindUpUpper);
-            SetTarget(LowerLeftArm, PunchLeftWindUpLower);
-        }
-        yield return new WaitForSeconds(PunchWindUp);
-        if (version != poseVersion)
-        {
-            yield break;
-        }
-
-        if (right)
-        {
-            SetTarget(Body, PunchRightStrikeBody);
-            SetTarget(UpperRightArm, PunchRightStrikeUpper);
-            SetTarget(LowerRightArm, PunchRightStrikeLower);
-        }
-        else
-        {
-            SetTarget(Body, PunchLeftStrikeBody);
-            SetTarget(UpperLeftArm, PunchLeftStrikeUpper);
-            SetTarget(LowerLeftArm, PunchLeftStrikeLower);
-        }
-        yield return new WaitForSeconds(PunchStrike);
-        if (version == poseVersion)
-        {
-            StandPose();
-        }
+        busyEndTime = Time.time + PunchWindUp + PunchStrike + PunchRest;
+        StartCoroutine(PlayPoses(BeginPose(), punchRight ? PunchRight : PunchLeft));
     }
 
     /// <summary>Took a hit: a short recovery, during which the character neither walks nor punches.</summary>
     public void Hit()
     {
         hitRecoverEndTime = Time.time + HitRecoverDuration;
-        if (isRagdoll)
+        if (!isRagdoll)
         {
-            return;
+            StartCoroutine(PlayPoses(BeginPose(), HitPose));
         }
-        StartCoroutine(HitRoutine(BeginPose()));
     }
 
     public bool InHitRecover()
     {
         return Time.time < hitRecoverEndTime;
-    }
-
-    private IEnumerator HitRoutine(int version)
-    {
-        SetTarget(Body, HitBody);
-        SetTarget(Head, HitHead);
-        SetTarget(UpperRightArm, HitRightUpper);
-        SetTarget(UpperLeftArm, HitLeftUpper);
-        while (InHitRecover())
-        {
-            yield return null;
-            if (version != poseVersion)
-            {
-                yield break;
-            }
-        }
-        StandPose();
     }
 
     #endregion
@@ -662,49 +394,16 @@ public class APRController : MonoBehaviour
             return false;
         }
         IsHoldingObject = true;
-        StartCoroutine(PickUpRoutine(BeginPose()));
+        StartCoroutine(PlayPoses(BeginPose(), PickPose));
         return true;
-    }
-
-    private IEnumerator PickUpRoutine(int version)
-    {
-        SetTarget(Body, PickBody);
-        SetTarget(UpperRightArm, PickRightUpper);
-        SetTarget(UpperLeftArm, PickLeftUpper);
-        yield return new WaitForSeconds(PickReach);
-        if (version == poseVersion)
-        {
-            StandPose();
-        }
     }
 
     public void ThrowObject()
     {
         IsHoldingObject = false;
-        if (isRagdoll)
+        if (!isRagdoll)
         {
-            return;
-        }
-        StartCoroutine(ThrowRoutine(BeginPose()));
-    }
-
-    private IEnumerator ThrowRoutine(int version)
-    {
-        SetTarget(Body, ThrowWindUpBody);
-        SetTarget(UpperRightArm, ThrowWindUpRightUpper);
-        SetTarget(UpperLeftArm, ThrowWindUpLeftUpper);
-        yield return new WaitForSeconds(ThrowWindUp);
-        if (version != poseVersion)
-        {
-            yield break;
-        }
-        SetTarget(Body, ThrowReleaseBody);
-        SetTarget(UpperRightArm, ThrowReleaseRightUpper);
-        SetTarget(UpperLeftArm, ThrowReleaseLeftUpper);
-        yield return new WaitForSeconds(ThrowRelease);
-        if (version == poseVersion)
-        {
-            StandPose();
+            StartCoroutine(PlayPoses(BeginPose(), Throw));
         }
     }
 
@@ -720,37 +419,15 @@ public class APRController : MonoBehaviour
         {
             return;
         }
-        motionEndTime = Time.time + sequence.PlayTime;
-        StartCoroutine(MotionRoutine(sequence, BeginPose()));
-    }
-
-    private IEnumerator MotionRoutine(Player.AprMotionSequence sequence, int version)
-    {
-        float start = Time.time;
-        foreach (Player.AprMotionGroup group in sequence.Groups)
+        busyEndTime = Time.time + sequence.PlayTime;
+        Pose[] poses = new Pose[sequence.Groups.Count];
+        for (int i = 0; i < poses.Length; i++)
         {
-            while (Time.time - start < group.StartTime)
-            {
-                yield return null;
-                if (version != poseVersion)
-                {
-                    yield break;
-                }
-            }
-            foreach (Player.JointMotion motion in group.Motions)
-            {
-                SetTarget(JointIndex(motion.AprJointType), motion.GetTargetRotation());
-            }
+            Player.AprMotionGroup group = sequence.Groups[i];
+            float end = i + 1 < poses.Length ? sequence.Groups[i + 1].StartTime : sequence.PlayTime;
+            poses[i] = new Pose(end - group.StartTime, group.Motions.ConvertAll(m => (JointIndex(m.AprJointType), m.GetTargetRotation())).ToArray());
         }
-        while (Time.time - start < sequence.PlayTime)
-        {
-            yield return null;
-            if (version != poseVersion)
-            {
-                yield break;
-            }
-        }
-        StandPose();
+        StartCoroutine(PlayPoses(BeginPose(), poses));
     }
 
     private static int JointIndex(Player.AprJointType type)
@@ -775,38 +452,59 @@ public class APRController : MonoBehaviour
     /// <summary>Flails the arms and head for a while, then stands again.</summary>
     public IEnumerator PlayPanic()
     {
-        int version = BeginPose();
-        float end = Time.time + PanicDuration;
-        bool swing = false;
-        while (Time.time < end)
+        Pose[] poses = new Pose[(int)(PanicDuration / PanicSwing)];
+        for (int i = 0; i < poses.Length; i++)
         {
-            if (version != poseVersion || isRagdoll)
-            {
-                yield break;
-            }
-            swing = !swing;
-            SetTarget(UpperRightArm, swing ? PanicRightUpperA : PanicRightUpperB);
-            SetTarget(LowerRightArm, swing ? PanicRightLowerA : PanicRightLowerB);
-            SetTarget(UpperLeftArm, swing ? PanicLeftUpperA : PanicLeftUpperB);
-            SetTarget(LowerLeftArm, swing ? PanicLeftLowerA : PanicLeftLowerB);
-            SetTarget(Head, swing ? PanicHeadA : PanicHeadB);
-            yield return new WaitForSeconds(PanicSwing);
+            poses[i] = PanicSwings[i % 2];
         }
-        if (version == poseVersion)
-        {
-            StandPose();
-        }
+        return PlayPoses(BeginPose(), poses);
     }
 
     #endregion
 
     #region Poses
 
+    /// <summary>Target rotations for some parts, held for a while.</summary>
+    private class Pose
+    {
+        public readonly float Hold;
+        public readonly (int part, Quaternion rotation)[] Targets;
+
+        public Pose(float hold, params (int part, Quaternion rotation)[] targets)
+        {
+            Hold = hold;
+            Targets = targets;
+        }
+    }
+
+    private static Quaternion Q(float x, float y, float z)
+    {
+        return new Quaternion(x, y, z, 1f);
+    }
+
     /// <summary>Starts a new pose: a pose still being played stops at its next step.</summary>
     private int BeginPose()
     {
         poseVersion++;
         return poseVersion;
+    }
+
+    /// <summary>Takes the poses in turn, then stands again, unless another pose has begun meanwhile.</summary>
+    private IEnumerator PlayPoses(int version, params Pose[] poses)
+    {
+        foreach (Pose pose in poses)
+        {
+            if (version != poseVersion || isRagdoll)
+            {
+                yield break;
+            }
+            SetTargets(pose);
+            yield return new WaitForSeconds(pose.Hold);
+        }
+        if (version == poseVersion)
+        {
+            StandPose();
+        }
     }
 
     private void StandPose()
@@ -818,10 +516,15 @@ public class APRController : MonoBehaviour
         }
         if (IsHoldingObject)
         {
-            SetTarget(UpperRightArm, HoldRightUpper);
-            SetTarget(LowerRightArm, HoldRightLower);
-            SetTarget(UpperLeftArm, HoldLeftUpper);
-            SetTarget(LowerLeftArm, HoldLeftLower);
+            SetTargets(HoldPose);
+        }
+    }
+
+    private void SetTargets(Pose pose)
+    {
+        foreach ((int part, Quaternion rotation) in pose.Targets)
+        {
+            SetTarget(part, rotation);
         }
     }
 
@@ -832,17 +535,6 @@ public class APRController : MonoBehaviour
         {
             joints[index].targetRotation = rotation;
         }
-    }
-
-    private Quaternion StandOf(int index)
-    {
-        return index < standPose.Length ? standPose[index] : new Quaternion(0f, 0f, 0f, 1f);
-    }
-
-    private Quaternion OffsetOf(int index, float x)
-    {
-        Quaternion stand = StandOf(index);
-        return new Quaternion(stand.x + x, stand.y, stand.z, stand.w);
     }
 
     #endregion
