@@ -18,7 +18,22 @@ namespace UnityEngine.AI
         Vector3? destination;
 
         public float radius { get; set; } = 0.5f;
-        public bool updatePosition { get; set; } = true;
+        bool synced = true;
+
+        /// <summary>While set, the agent's position follows its transform; when turned off it keeps the last one.</summary>
+        public bool updatePosition
+        {
+            get => synced;
+            set
+            {
+                if (synced && !value && isActiveAndEnabled)
+                {
+                    next = transform.position;
+                }
+                synced = value;
+            }
+        }
+
         public bool updateRotation { get; set; } = true;
         public bool autoTraverseOffMeshLink { get; set; } = true;
         public bool isOnNavMesh => isActiveAndEnabled;

@@ -136,6 +136,9 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
 
+        /// <summary>Whether the clip is playing (read by tests).</summary>
+        public bool isPlaying => playing;
+
         public void Play() => playing = true;
         public void PlayDelayed(float delay) => playing = true;
         public void Pause() => playing = false;
