@@ -5,8 +5,9 @@ using UnityEngine.AI;
 
 /// <summary>
 /// Character prefabs as the game's SceneObject/&lt;id&gt; prefabs hold them: PlayerObject and APRController on the
-/// root, a 13-part ragdoll in APR order under "APR_Root" (PlayerAPRRoot and its trigger), a SideBackTrigger,
-/// a NavMeshAgent, and blank art.
+/// root, a 13-part ragdoll in APR order under "APR_Root" (limited joints; PlayerAPRRoot with its reach trigger and
+/// the NavMeshAgent that steers it), a SideBackTrigger (a kinematic trigger body of its own), blank art, everything
+/// on the SceneObject layer.
 /// </summary>
 public static class Characters
 {
@@ -23,7 +24,6 @@ public static class Characters
         go.SetActive(false);
         PlayerObject player = go.AddComponent<PlayerObject>();
         APRController apr = go.AddComponent<APRController>();
-        player.SetAgent(go.AddComponent<NavMeshAgent>());
         Rigidbody[] bodies = new Rigidbody[Parts.Length];
         for (int i = 0; i < Parts.Length; i++)
         {
@@ -31,16 +31,27 @@ public static class Characters
             part.transform.SetParent(i == 0 ? go.transform : bodies[0].transform);
             part.transform.localPosition = new Vector3(0f, i == 0 ? 1f : 0f, 0f);
             bodies[i] = part.AddComponent<Rigidbody>();
-            part.AddComponent<ConfigurableJoint>();
+            ConfigurableJoint joint = part.AddComponent<ConfigurableJoint>();
+            joint.angularXMotion = ConfigurableJointMotion.Limited;
+            joint.angularZMotion = ConfigurableJointMotion.Limited;
             part.AddComponent<BoxCollider>().enabled = i != 0;
         }
         GameObject root = bodies[0].gameObject;
-        root.AddComponent<SphereCollider>().isTrigger = true;
+        SphereCollider reach = root.AddComponent<SphereCollider>();
+        reach.isTrigger = true;
+        reach.radius = 1f;
+        player.SetAgent(root.AddComponent<NavMeshAgent>());
         player.playerRoot = root.AddComponent<PlayerAPRRoot>();
         player.playerRoot.playerObject = player;
         player.playerRoot.head = bodies[2].transform;
+        GameObject buffFx = new GameObject("BuffFX");
+        buffFx.transform.SetParent(root.transform);
+        GameObject eatBuff = new GameObject("EatBuffFX");
+        eatBuff.transform.SetParent(buffFx.transform);
+        player.playerRoot.eatBuffFX = eatBuff.AddComponent<ParticleSystem>();
         GameObject back = new GameObject("SideBackTrigger");
         back.transform.SetParent(root.transform);
+        back.AddComponent<Rigidbody>().isKinematic = true;
         back.AddComponent<BoxCollider>().isTrigger = true;
         back.AddComponent<SideBackTrigger>().player = player.playerRoot;
         apr.APR_Bodies = bodies;
@@ -58,6 +69,10 @@ public static class Characters
             Engine.Fill(so);
         }
         Engine.Fill(player);
+        foreach (Transform node in player.GetComponentsInChildren<Transform>())
+        {
+            node.gameObject.layer = GameLayer.GetLayer(LayerType.SceneObject);
+        }
         Engine.Register("SceneObject/" + id, go);
         return player;
     }
