@@ -507,7 +507,7 @@ public class PlayerObject : SceneObject
             return;
         }
 
-        if (randomWalk) return;
+        if (ally != 1 && OnObstacle() || randomWalk) return;
 
         if (ally == 1)
         {

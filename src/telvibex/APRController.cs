@@ -199,10 +199,13 @@ public class APRController : MonoBehaviour
         return !stopped && !isRagdoll && !InHitRecover();
     }
 
-    /// <summary>Walks the root this frame along the direction at the speed (plus moveSpeed), facing the way it walks.</summary>
+    /// <summary>
+    /// Walks the root this frame along the direction at the speed (plus moveSpeed), facing the way it walks;
+    /// only with ground under its feet.
+    /// </summary>
     private void Walk(Vector3 direction, float speed)
     {
-        if (!IsWalk || !CanAct() || direction.sqrMagnitude < DeadZone * DeadZone)
+        if (!IsWalk || !CanAct() || direction.sqrMagnitude < DeadZone * DeadZone || !IsGround(1f))
         {
             return;
         }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Utils;
@@ -63,7 +64,7 @@ public static class CombatArena
         data.InitBasic(id);
         PlayerManager.Instance.AddPlayer(data);
 
-        PlayerObject player = (PlayerObject)Object.Instantiate(Resources.Load<SceneObject>("SceneObject/" + id));
+        PlayerObject player = (PlayerObject)UnityEngine.Object.Instantiate(Resources.Load<SceneObject>("SceneObject/" + id));
         player.ally = ally;
         player.SetPlayerData(data);
         data.Character.SetEquipmentBonus(player.equipmentBonus);
@@ -81,5 +82,28 @@ public static class CombatArena
     public static Vector3 RootOf(PlayerObject player)
     {
         return player.playerRoot.transform.position;
+    }
+
+    /// <summary>Presses the pointer at from, then drags it to to.</summary>
+    public static void Drag(Vector2 from, Vector2 to)
+    {
+        Input.SetMousePosition(from);
+        Input.SetMouseButton(0, true);
+        Engine.Frame();
+        Input.SetMousePosition(to);
+    }
+
+    /// <summary>Runs frames until the condition holds, for the seconds at most; whether it held.</summary>
+    public static bool Until(float seconds, Func<bool> condition)
+    {
+        for (float t = 0f; t < seconds; t += Engine.FrameTime)
+        {
+            Engine.Frame();
+            if (condition())
+            {
+                return true;
+            }
+        }
+        return false;
     }
 }

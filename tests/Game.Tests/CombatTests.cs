@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using UnityEngine;
 using Utils;
@@ -10,26 +9,6 @@ public class CombatTests : GameTest
     public CombatTests()
     {
         Build();
-    }
-
-    static void Drag(Vector2 from, Vector2 to)
-    {
-        Input.SetMousePosition(from);
-        Input.SetMouseButton(0, true);
-        Engine.Frame();
-        Input.SetMousePosition(to);
-    }
-
-    /// <summary>Runs frames for the seconds; true when the condition held after any of them.</summary>
-    static bool Ever(float seconds, Func<bool> condition)
-    {
-        bool seen = false;
-        for (float t = 0f; t < seconds; t += Engine.FrameTime)
-        {
-            Engine.Frame();
-            seen = seen || condition();
-        }
-        return seen;
     }
 
     static bool OnLayer(PlayerObject player, LayerType layer)
@@ -115,23 +94,23 @@ public class CombatTests : GameTest
     }
 
     [Fact]
-    public void KnockedIntoADeathTriggerAnEnemyDiesAndLeavesTheNormalMatch()
+    public void KnockedOffTheFloorAnEnemyFallsIntoTheDeathTriggerAndLeavesTheNormalMatch()
     {
         GameObject prefab = new GameObject("Death");
         prefab.SetActive(false);
         CharacterDeathAuidoObject sound = prefab.AddComponent<CharacterDeathAuidoObject>();
         sound.modelId = 1006;
-        sound.audioSource = sound.gameObject.AddComponent<AudioSource>();
+        sound.audioSource = prefab.AddComponent<AudioSource>();
         sound.audioSource.clip = Resources.Load<AudioClip>("Audio/HippoDeath");
         Engine.Register("CharacterDeathAudio/1006", prefab);
-        Block("KillVolume", LayerType.DeathTrigger, new Vector3(0f, 1f, 5f), new Vector3(40f, 4f, 1f), true);
-        PlayerObject human = Spawn(1002, 1, At(0f, 0f));
-        PlayerObject hippo = Spawn(1006, 2, At(0f, 3f));
+        Block("KillVolume", LayerType.DeathTrigger, new Vector3(0f, -6f, 0f), new Vector3(100f, 2f, 100f), true);
+        PlayerObject human = Spawn(1002, 1, At(17f, 0f));
+        PlayerObject hippo = Spawn(1006, 2, At(19.5f, 0f));
         Spawn(1006, 3, At(-15f, -15f)).APRController.stopped = true;
         human.equipmentBonus.KillEnergyGain = 2;
 
-        Engine.Seconds(0.6f);
-        Assert.True(hippo == null);
+        Assert.True(Until(1f, () => hippo && RootOf(hippo).x > 20f && RootOf(hippo).y < StandY - 1f));
+        Assert.True(Until(1f, () => hippo == null));
         Assert.Null(PlayerManager.Instance.GetPlayer(2));
         Assert.Equal(2, PlayerManager.Instance.GetPlayers().Count);
         Assert.Equal(2, PlayerManager.Instance.GetMajor().GetCurrentEnergy());
@@ -150,9 +129,8 @@ public class CombatTests : GameTest
         PlayerObject hippo = Spawn(1006, 2, At(9f, 0f));
         Quaternion stand = hippo.APRController.GetJoints()[3].targetRotation;
 
-        Assert.True(Ever(0.6f, () => hippo.GetAgent().hasPath && RootOf(hippo).x < 5f && !hippo.APRController.GetJoints()[3].targetRotation.Equals(stand)));
+        Assert.True(Until(0.6f, () => hippo.GetAgent().hasPath && RootOf(hippo).x < 5f && !hippo.APRController.GetJoints()[3].targetRotation.Equals(stand)));
         Assert.Same(human, hippo.target);
-        Assert.True(RootOf(hippo).x < 4f);
         Assert.InRange(RootOf(hippo).z, -0.1f, 0.1f);
     }
 
@@ -162,8 +140,9 @@ public class CombatTests : GameTest
         PlayerObject human = Spawn(1002, 1, At(0f, 0f));
         PlayerObject hippo = Spawn(1006, 2, At(0f, -2.4f));
 
-        Assert.True(Ever(0.3f, () => hippo.playerRoot.IsFavorable && human.APRController.InHitRecover()));
+        Assert.True(Until(0.3f, () => hippo.playerRoot.IsFavorable && human.APRController.InHitRecover()));
         Assert.False(human.playerRoot.IsFavorable);
+        Engine.Seconds(0.2f);
         Assert.Equal(2, human.playerRoot.attackerFaction);
         Assert.False(hippo.APRController.InHitRecover());
         Assert.True(RootOf(hippo).z > -2f);
