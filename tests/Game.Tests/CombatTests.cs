@@ -175,32 +175,23 @@ public class CombatTests : GameTest
         CommonPunchSequence sequence = new GameObject("PunchSequence").AddComponent<CommonPunchSequence>();
         sequence.CreateActions();
         Quaternion first = new Quaternion(0.7f, -0.5f, 0.3f, 1f);
-        Quaternion second = new Quaternion(-0.7f, 0.4f, -0.3f, 1f);
+        void PlayFor(int frames)
+        {
+            for (int i = 0; i < frames; i++)
+            {
+                Engine.Frame();
+                sequence.Play(joints);
+            }
+        }
 
-        Engine.Frame();
-        sequence.Play(joints);
+        PlayFor(1);
         Assert.Equal(first, joints[3].targetRotation);
         Assert.Equal(new Quaternion(-0.15f, 0f, -0.27f, 1f), joints[6].targetRotation);
-
-        for (int i = 0; i < 9; i++)
-        {
-            Engine.Frame();
-            sequence.Play(joints);
-        }
+        PlayFor(9);
         Assert.Equal(first, joints[3].targetRotation);
-
-        for (int i = 0; i < 3; i++)
-        {
-            Engine.Frame();
-            sequence.Play(joints);
-        }
-        Assert.Equal(second, joints[3].targetRotation);
-
-        for (int i = 0; i < 11; i++)
-        {
-            Engine.Frame();
-            sequence.Play(joints);
-        }
+        PlayFor(3);
+        Assert.Equal(new Quaternion(-0.7f, 0.4f, -0.3f, 1f), joints[3].targetRotation);
+        PlayFor(11);
         Assert.Equal(first, joints[3].targetRotation);
     }
 
