@@ -137,9 +137,6 @@ namespace UnityEngine
         public bool loop { get; set; }
         public bool isPlaying => playing;
 
-        /// <summary>Whether the clip is playing (read by tests).</summary>
-        public bool isPlaying => playing;
-
         public void Play() => playing = true;
         public void PlayDelayed(float delay) => playing = true;
         public void Pause() => playing = false;
