@@ -34,7 +34,7 @@ namespace UnityEngine
 
         public Color GetColor(string name) => colors.TryGetValue(name, out Color c) ? c : Color.white;
         public void SetColor(string name, Color value) => colors[name] = value;
-        public void SetColor(int nameID, Color value) => colors["#" + nameID] = value;
+        public void SetColor(int nameID, Color value) => colors[Shader.NameOf(nameID)] = value;
     }
 
     public class Renderer : Component
@@ -135,6 +135,8 @@ namespace UnityEngine
 
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
+
+        public bool isPlaying => playing;
 
         public void Play() => playing = true;
         public void PlayDelayed(float delay) => playing = true;

@@ -184,6 +184,8 @@ namespace UnityEngine
             }
             return properties.IndexOf(name);
         }
+
+        internal static string NameOf(int id) => id >= 0 && id < properties.Count ? properties[id] : "#" + id;
     }
 }
 

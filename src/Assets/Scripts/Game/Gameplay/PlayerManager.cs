@@ -123,8 +123,8 @@ public class PlayerManager : Singleton<PlayerManager>, IPlayerManager
     }
 
     /// <summary>
-    /// Called every frame while a match runs: every second each player recovers his role's energy, and an AI
-    /// whose energy reaches his skill's AI cost spends it on his skill.
+    /// Called every frame while a match runs: every second each player recovers his role's energy, and a live AI
+    /// whose energy reaches his skill's AI cost spends it on his skill (the human spends his with the skill button).
     /// </summary>
     public void Update()
     {
@@ -142,39 +142,14 @@ public class PlayerManager : Singleton<PlayerManager>, IPlayerManager
 
         foreach (PlayerData player in players.ToList())
         {
-            if (player.Character == null)
-            {
-                continue;
-            }
             player.AddEnergy(player.Character.EnergyRecover);
-            if (CanCastSkill(player))
+            if (player.ally != MajorAlly && player.PlayerSkill != null && player.playerObject && !player.playerObject.playerRoot.isDied
+                && player.GetCurrentEnergy() >= player.GetSkillEnergyCostAI())
             {
                 player.ResetCurrentEnergy();
                 player.playerObject.PlaySkill(player.PlayerSkill.ID);
             }
         }
-    }
-
-    private static bool CanCastSkill(PlayerData player)
-    {
-        if (player.ally == MajorAlly || player.PlayerSkill == null)
-        {
-            return false;
-        }
-        if (GameController.instance && GameController.instance.IsTraining)
-        {
-            return false;
-        }
-        PlayerObject playerObject = player.playerObject;
-        if (playerObject == null || !playerObject.isActiveAndEnabled || playerObject.playerRoot == null
-            || playerObject.playerRoot.isDied || !playerObject.AiEnabled
-            || playerObject.playerState != Player.PlayerState.Normal
-            || playerObject.APRController == null || playerObject.APRController.stopped
-            || !playerObject.IsGrounded())
-        {
-            return false;
-        }
-        return player.GetCurrentEnergy() >= player.GetSkillEnergyCostAI();
     }
 
     private PlayerData CreateAI()
