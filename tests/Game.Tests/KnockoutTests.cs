@@ -147,4 +147,169 @@ public class KnockoutTests : GameTest
         Engine.Seconds(1f);
         Assert.Equal(major.playerObject.playerRoot.transform.position - major.playerObject.CameraOffset, match.camera.transform.position);
     }
+
+    [Theory]
+    [InlineData(2, false, 1, true)]
+    [InlineData(8, true, 8, false)]
+    public void TheRoundEndsWhenOneIsLeftOrTheHumanIsOutAndIsJudgedAgainstTheVictoryLeague(int count, bool humanOut, int rank, bool promoted)
+    {
+        MatchScene match = Open(count);
+        PlayerData human = PlayerManager.Instance.GetMajor();
+        PlayerData victim = humanOut ? human : PlayerManager.Instance.GetPlayer(2);
+        victim.HelthPoint = 1;
+        Fall(victim, humanOut ? null : human);
+
+        Assert.Equal(humanOut ? GameState.Spectators : GameState.End, match.scene.CurrentGameState);
+        Assert.Equal(rank, GameController.instance.Rank);
+        Assert.Equal(humanOut ? 0 : 1, GameController.Data.EachGameGetGold);
+        Assert.Equal(rank == 1, match.knockoutView.championImg.gameObject.activeSelf);
+        Assert.Equal(promoted, match.knockoutView.promotedImg.gameObject.activeSelf);
+        Assert.Equal(!promoted, match.knockoutView.promoteFailImg.gameObject.activeSelf);
+        Engine.Seconds(3f);
+        Assert.Equal(promoted, match.knockoutGameOver.PromotedSucceedImg.gameObject.activeSelf);
+        Assert.Equal(!promoted, match.knockoutGameOver.promotedFailedImg2.gameObject.activeSelf);
+        Assert.True(match.knockoutGameOver.exitBtn.gameObject.activeSelf);
+        Assert.True(GameController.instance.IsReturnMain);
+    }
+
+    [Fact]
+    public void EveryThreeExperienceIsALevelThatRaisesStatsAndCutsTheSkillCost()
+    {
+        MatchScene match = Open(3);
+        PlayerData human = PlayerManager.Instance.GetMajor();
+        PlayerData ai = PlayerManager.Instance.GetPlayer(2);
+        int power = human.Character.GetPower(0) + human.Character.GetVelocity() + human.Character.GetWeight();
+        Assert.Equal(20, human.GetSkillEnergyCost());
+
+        human.onGetGold(human, 2);
+        Assert.Equal(0, Bonus(human).Level);
+        human.onGetGold(human, 1);
+        Assert.Equal(1, Bonus(human).Level);
+        Assert.Equal(0, Bonus(human).Exp);
+        Assert.True(Bonus(human).PowerLevel >= 1);
+        Assert.Equal(power + 2, human.Character.GetPower(0) + human.Character.GetVelocity() + human.Character.GetWeight());
+        Assert.Equal(16, human.GetSkillEnergyCost());
+        Assert.Equal("1", match.knockoutLevel.leftDownLevelTxt.text);
+        Assert.Equal("-20%", match.knockoutLevel.leftDownSkillCDTxt.text);
+        Assert.Equal(human.Character.GetPower(0).ToString(), match.knockoutLevel.powerValueTxt.text);
+
+        ai.onGetGold(ai, 7);
+        Assert.Equal(2, Bonus(ai).Level);
+        Assert.Equal(1, Bonus(ai).Exp);
+        Assert.Equal(7, Bonus(ai).ExpTotal);
+        Assert.Equal((int)(ai.PlayerSkill.EnergyCostAI * (float)System.Math.Pow(ai.PlayerSkill.EnergyCostReduceAI, 2) * (1f - ai.Character.GetEnergyCostReduction())), ai.GetSkillEnergyCostAI());
+    }
+
+    [Fact]
+    public void TheLiveRankingFollowsHeartsThenLevel()
+    {
+        MatchScene match = Open(4);
+        List<PlayerData> players = PlayerManager.Instance.GetPlayers();
+        PlayerData human = PlayerManager.Instance.GetMajor();
+        Bonus(human).AddExp(3);
+        Bonus(PlayerManager.Instance.GetPlayer(3)).AddExp(6);
+        Fall(PlayerManager.Instance.GetPlayer(4));
+        Engine.Frame();
+
+        Assert.Equal(new[] { 3, 1, 2, 4 }, players.Select(p => p.ally));
+        RectTransform items = match.knockoutView.rankItemParent;
+        Assert.Equal(new[] { 3, 1, 2, 4 }, Enumerable.Range(0, items.childCount).Select(i => items.GetChild(i).GetComponent<RankItem>().ally));
+        Assert.Equal(2, items.GetChild(3).GetComponent<RankItem>().HelthPointItemRenderers.Count(h => h.icon.gameObject.activeSelf));
+        Assert.Equal("2", items.GetChild(0).GetComponent<RankItem>().lvTxt.text);
+    }
+
+    [Fact]
+    public void TheHumanWithHeartsLeftWatchesHisCountdownThenPlaysOnFollowedByTheCamera()
+    {
+        MatchScene match = Open(3);
+        PlayerData human = PlayerManager.Instance.GetMajor();
+        PlayerObject body = human.playerObject;
+        Fall(human);
+        Vector3 held = match.camera.transform.position;
+
+        Assert.Equal(2, human.HelthPoint);
+        Assert.False(match.skillButton.gameObject.activeSelf);
+        Assert.True(match.reviveImage.list[3].gameObject.activeSelf);
+        Engine.Seconds(1f);
+        Assert.True(match.reviveImage.list[4].gameObject.activeSelf);
+        Assert.Equal(held, match.camera.transform.position);
+
+        Engine.Seconds(3.2f);
+        Assert.False(body);
+        Assert.NotSame(body, human.playerObject);
+        Assert.All(match.reviveImage.list, i => Assert.False(i.gameObject.activeSelf));
+        Assert.True(match.skillButton.gameObject.activeSelf);
+        Assert.Equal(GameState.Prepare, match.scene.CurrentGameState);
+        Engine.Seconds(3f);
+        Assert.Equal(human.playerObject.playerRoot.transform.position - human.playerObject.CameraOffset, match.camera.transform.position);
+    }
+
+    [Theory]
+    [InlineData(12, 10)]
+    [InlineData(7, 6)]
+    [InlineData(5, 3)]
+    public void AnAIsReviveTimeShrinksWithThePlayersLeftWhileTheHumansStays(int count, int seconds)
+    {
+        MatchScene.Controller(GameMode.Knockout, 1002);
+        PlayerManager.playerMaxCount = count;
+        PlayerManager.Instance.InitPlayers();
+
+        Assert.Equal(seconds, PlayerManager.Instance.GetPlayer(2).DeathReviveTimer);
+        Assert.Equal(4, PlayerManager.Instance.GetMajor().DeathReviveTimer);
+    }
+
+    [Fact]
+    public void InitPlayersMakesTheHumanWithTheChosenRoleThenAIsEachWithAKnockoutBonus()
+    {
+        MatchScene.Controller(GameMode.Knockout, 1004);
+        PlayerManager.playerMaxCount = 5;
+        int raised = 0;
+        PlayerManager.Instance.OnPlayerInit += () => raised++;
+        PlayerManager.Instance.InitPlayers();
+
+        List<PlayerData> players = PlayerManager.Instance.GetPlayers();
+        Assert.Equal(1, raised);
+        Assert.Equal(new[] { 1, 2, 3, 4, 5 }, players.Select(p => p.ally));
+        Assert.Equal(1004, players[0].Character.ID);
+        Assert.Equal(UserManager.Instance.GetUserNick(), players[0].nickName);
+        Assert.Equal(5, players.Select(p => p.nickName).Distinct().Count());
+        Assert.All(players, p =>
+        {
+            Assert.Equal(p.Character.ID, p.PlayerSkill.ID);
+            Assert.NotNull(Singleton<CharacterManager>.Instance.GetCharacterDataById(p.Character.ID));
+            Assert.Equal(p.ally, Bonus(p).Ally);
+            Assert.Equal(p.ally != 1, Bonus(p).AI);
+        });
+
+        players[3].totalScore = 9;
+        players[1].totalScore = 4;
+        PlayerManager.Instance.SortPlayers();
+        Assert.Equal(new[] { 4, 2, 1, 3, 5 }, players.Select(p => p.ally));
+        Assert.Equal(1, PlayerManager.Instance.GetPlayerRank(players[1]));
+    }
+
+    [Fact]
+    public void EveryoneRecoversEnergyEachSecondAndAnAICastsHisSkillAtHisAICost()
+    {
+        MatchScene match = Open(3);
+        GameObject dust = new GameObject("BodySlam");
+        dust.SetActive(false);
+        dust.AddComponent<ParticleSystem>();
+        dust.AddComponent<FXObject>().fXType = FXObject.FXType.PandaSkill;
+        Engine.Register("BodySlam", dust);
+        PlayerData human = PlayerManager.Instance.GetMajor();
+        PlayerData ai = PlayerManager.Instance.GetPlayers().First(p => p.ally != 1 && p.Character.ID == 1002);
+        ai.AddEnergy(ai.GetSkillEnergyCostAI() - ai.GetCurrentEnergy() - 1);
+        human.AddEnergy(100 - human.GetCurrentEnergy());
+        int aiEnergy = ai.GetCurrentEnergy();
+
+        Engine.Seconds(1f);
+        Assert.Equal(101, human.GetCurrentEnergy());
+        Assert.Equal(Player.PlayerState.Normal, human.playerObject.playerState);
+        Assert.Equal(0, ai.GetCurrentEnergy());
+        Assert.Equal(Player.PlayerState.SkillFocus, ai.playerObject.playerState);
+        Engine.Seconds(1f);
+        Assert.Equal(Player.PlayerState.Normal, ai.playerObject.playerState);
+        Assert.Equal(1, ai.GetCurrentEnergy());
+    }
 }

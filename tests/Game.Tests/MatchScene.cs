@@ -166,12 +166,20 @@ public class MatchScene
         {
             template.gameObject.SetActive(false);
         }
+        Hide(knockoutView.championImg, knockoutView.promotedImg, knockoutView.promoteFailImg, knockoutView.promotedSucceedImg, knockoutView.hpImgRect,
+            knockoutView.remainingNumGoldImg, knockoutView.promotedNumGoldImg, knockoutView.rankItemPrefab.bg, knockoutView.rankItemPrefab.majorBorderImg,
+            knockoutView.rankItemPrefab.badgeImg, knockoutView.rankItemPrefab.redLineImg, knockoutView.hpItemPrefab.leftHeartImg, knockoutView.hpItemPrefab.rightHeartImg);
+        knockoutView.rankTip.SetActive(false);
+        knockoutView.rightUpInfo.SetActive(false);
+        knockoutView.gameOverNotice.SetActive(false);
+        knockoutView.hpItemPrefab.heartBrokenGo.SetActive(false);
+        knockoutView.crazeTip1.color = new Color(1f, 1f, 1f, 0f);
 
         knockoutGameOver.badges = Badges(knockoutGameOver.transform);
         knockoutGameOver.activeGraphic = new List<MaskableGraphic>();
         Engine.Fill(knockoutGameOver);
         knockoutGameOver.gameoverGo.SetActive(false);
-        knockoutGameOver.exitBtn.gameObject.SetActive(false);
+        Hide(knockoutGameOver.exitBtn, knockoutGameOver.promotedFailedImg1, knockoutGameOver.promotedFailedImg2, knockoutGameOver.PromotedSucceedImg);
         Digits(knockoutGameOver.gameNumbersPrefab);
 
         knockoutLevel.knockoutView = knockoutView;
@@ -187,6 +195,8 @@ public class MatchScene
             fly.gameObject.SetActive(false);
         }
         knockoutLevel.child.SetActive(false);
+        knockoutLevel.leftDownInfo.SetActive(false);
+        Hide(knockoutLevel.expImg, knockoutLevel.powerDeltaTxt, knockoutLevel.velocityDeltaTxt, knockoutLevel.weightDeltaTxt, knockoutLevel.leftDonwSkillImg);
         Digits(knockoutLevel.expGameNumbers);
 
         order.AddRange(new Component[] { knockoutScene, knockoutView, knockoutGameOver, knockoutLevel });
@@ -300,6 +310,15 @@ public class MatchScene
         go.transform.localScale = new Vector3(500f, 2f, 500f);
         go.layer = GameLayer.GetLayer(layer);
         go.AddComponent<BoxCollider>().isTrigger = true;
+    }
+
+    /// <summary>Parts the views show only when something happens.</summary>
+    static void Hide(params Component[] parts)
+    {
+        foreach (Component part in parts)
+        {
+            part.gameObject.SetActive(false);
+        }
     }
 
     static void Digits(GameNumbers numbers)
