@@ -120,10 +120,10 @@ public class KnockoutTests : GameTest
         MatchScene match = MatchScene.Build().WithKnockout();
         match.scene.onInitCompleted += () => completed = true;
         match.Start();
+        Assert.Equal(match.scene.cameraOpeningPos, match.camera.transform.position);
         Engine.Frame();
         Assert.Same(match.maps[1], controller.CurrentMap);
-        Assert.False(match.maps[0].gameObject.activeSelf);
-        Assert.NotEqual(match.scene.cameraOpeningPos, match.camera.transform.position);
+        Assert.Equal(new[] { false, true, false }, match.maps.Select(m => m.gameObject.activeSelf));
         Assert.False(match.skillButton.gameObject.activeSelf);
 
         Engine.Seconds(2f);

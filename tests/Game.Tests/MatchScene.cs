@@ -8,7 +8,7 @@ using View;
 /// <summary>
 /// A match scene's objects, as the Knockout (or another mode's) Unity scene holds them, with blank art: the
 /// GameSceneController with one game map per round of the chosen series (square blocks on the Ground layer around
-/// a main block, a spawn point above each block, a death volume below), the main camera with GameCamera and
+/// a main block, a spawn point above each block, death volumes below), the main camera with GameCamera and
 /// ZoomCamera, the AudioController, the skill button, GetPropsView, PlayerReviveImage and CharacterControlView;
 /// WithKnockout adds the Knockout views. Build it, add a mode's own objects, then Start.
 /// </summary>
@@ -38,7 +38,10 @@ public class MatchScene
     /// <summary>The map the match plays on (once started).</summary>
     public GameMap Map => GameController.instance.CurrentMap;
 
-    /// <summary>The GameController, as the Login scene makes it (kept across scenes), for a mode and a role.</summary>
+    /// <summary>
+    /// The GameController, as the Login scene makes it (kept across scenes), for a mode and a role; with the
+    /// character prefabs (SceneObject/id) and their death sounds (CharacterDeathAudio/id) registered.
+    /// </summary>
     public static GameController Controller(GameMode mode = GameMode.Knockout, int role = 1002)
     {
         GameController controller = Engine.Placeholder<GameController>("GameController");
