@@ -137,8 +137,6 @@ namespace UnityEngine
         public bool loop { get; set; }
         public bool isPlaying => playing;
 
-        public bool isPlaying => playing;
-
         public void Play() => playing = true;
         public void PlayDelayed(float delay) => playing = true;
         public void Pause() => playing = false;

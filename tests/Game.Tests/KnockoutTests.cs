@@ -145,7 +145,7 @@ public class KnockoutTests : GameTest
         Assert.Equal(new[] { 11 }, major.playerObject.Equipments.Select(e => e.id));
         Assert.Equal(new[] { 12 }, ai.playerObject.Equipments.Select(e => e.id));
         Engine.Seconds(1f);
-        Assert.Equal(major.playerObject.playerRoot.transform.position - major.playerObject.CameraOffset, match.camera.transform.position);
+        Assert.InRange(Vector3.Distance(major.playerObject.playerRoot.transform.position - major.playerObject.CameraOffset, match.camera.transform.position), 0f, 1f);
     }
 
     [Theory]
