@@ -39,6 +39,12 @@ public static class Characters
         player.playerRoot = root.AddComponent<PlayerAPRRoot>();
         player.playerRoot.playerObject = player;
         player.playerRoot.head = bodies[2].transform;
+        // the buff effect sits on a holder that PlayerAPRRoot keeps upright, not on the root itself
+        GameObject buffHolder = new GameObject("BuffFX");
+        buffHolder.transform.SetParent(root.transform);
+        GameObject buffFx = new GameObject("EatBuffFX");
+        buffFx.transform.SetParent(buffHolder.transform);
+        player.playerRoot.eatBuffFX = buffFx.AddComponent<ParticleSystem>();
         GameObject back = new GameObject("SideBackTrigger");
         back.transform.SetParent(root.transform);
         back.AddComponent<BoxCollider>().isTrigger = true;
@@ -50,6 +56,7 @@ public static class Characters
         run.transform.SetParent(root.transform);
         run.AddComponent<ParticleSystem>();
         typeof(PlayerObject).GetField("runEffect", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(player, run.AddComponent<FXObject>());
+        run.GetComponent<FXObject>().fXType = FXObject.FXType.DogSkill; // its own kind: no pool hands it out
         AudioSource[] sfx = { bodies[1].gameObject.AddComponent<AudioSource>() };
         typeof(PlayerObject).GetField("punchSfx", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(player, sfx);
         player.hitSfx = sfx;
@@ -57,6 +64,12 @@ public static class Characters
         {
             Engine.Fill(so);
         }
+        // he holds no weapon until he picks one up: Fill's blank weapon goes
+        GameObject blank = player.playerRoot.weapon.gameObject;
+        player.playerRoot.weapon = null;
+        blank.SetActive(false);
+        blank.transform.SetParent(null);
+        Object.Destroy(blank);
         Engine.Fill(player);
         Engine.Register("SceneObject/" + id, go);
         return player;
