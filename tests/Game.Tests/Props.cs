@@ -57,8 +57,9 @@ public static class Props
         bomb.bombTrigger = blast.gameObject.AddComponent<BombTrigger>();
         Arena.Set(bomb.bombTrigger, "theBomb", bomb);
         Engine.Fill(bomb.bombTrigger);
+        bomb.detectionTrigger = blast;
+        Done(bomb, path);
         bomb.detectionTrigger = path == "EggBomb" ? null : blast;
-        Engine.Register(path, go);
         return bomb;
     }
 
