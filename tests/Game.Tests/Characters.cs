@@ -61,6 +61,7 @@ public static class Characters
         run.transform.SetParent(root.transform);
         run.AddComponent<ParticleSystem>();
         typeof(PlayerObject).GetField("runEffect", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(player, run.AddComponent<FXObject>());
+        run.GetComponent<FXObject>().fXType = FXObject.FXType.DogSkill; // its own kind: no pool hands it out
         AudioSource[] sfx = { bodies[1].gameObject.AddComponent<AudioSource>() };
         typeof(PlayerObject).GetField("punchSfx", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(player, sfx);
         player.hitSfx = sfx;
@@ -68,6 +69,12 @@ public static class Characters
         {
             Engine.Fill(so);
         }
+        // he holds no weapon until he picks one up: Fill's blank weapon goes
+        GameObject blank = player.playerRoot.weapon.gameObject;
+        player.playerRoot.weapon = null;
+        blank.SetActive(false);
+        blank.transform.SetParent(null);
+        Object.Destroy(blank);
         Engine.Fill(player);
         foreach (Transform node in player.GetComponentsInChildren<Transform>())
         {
