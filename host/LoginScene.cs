@@ -28,7 +28,7 @@ public static class LoginScene
         login.gameObject.SetActive(true);
     }
 
-    static GameObject ToastPrefab()
+    public static GameObject ToastPrefab()
     {
         GameObject go = new GameObject("Toast");
         Toast toast = go.AddComponent<Toast>();

@@ -25,7 +25,7 @@ public static class MainSceneBuilder
         controller.equipmentRepository.allEquipments = Equipments();
         ManagementTools tools = Engine.Placeholder<ManagementTools>("ManagementTools");
         ToastManager toasts = Engine.Placeholder<ToastManager>("ToastManager");
-        toasts.preToast = ToastPrefab();
+        toasts.preToast = LoginScene.ToastPrefab();
         controller.gameObject.SetActive(true);
         tools.gameObject.SetActive(true);
         toasts.gameObject.SetActive(true);
@@ -254,18 +254,6 @@ public static class MainSceneBuilder
         {
             Resources.Load<Sprite>("Sprites/Lobby/Role/" + id);
         }
-    }
-
-    static GameObject ToastPrefab()
-    {
-        GameObject go = new GameObject("Toast");
-        Toast toast = go.AddComponent<Toast>();
-        toast.background = go.AddComponent<Image>();
-        GameObject text = new GameObject("Text");
-        text.transform.SetParent(go.transform);
-        toast.toastStr = text.AddComponent<Text>();
-        Engine.Register("Toast", go);
-        return go;
     }
 
     /// <summary>T on a new child of parent (not awake while the parent is inactive): set, then blank art filled in.</summary>
