@@ -18,7 +18,7 @@ public class MatchScene
     public const float KillY = -6f;
 
     public GameSceneController scene;
-    public List<KnockoutMap> maps = new List<KnockoutMap>();
+    public List<GameMap> maps = new List<GameMap>();
     public Camera camera;
     public GameCamera gameCamera;
     public ZoomCamera zoomCamera;
@@ -56,7 +56,10 @@ public class MatchScene
     }
 
     /// <summary>The scene's common objects for the chosen series (map id 0 in Tutorial mode), not yet started.</summary>
-    public static MatchScene Build(int blocksPerSide = 3)
+    public static MatchScene Build(int blocksPerSide = 3) => Build<KnockoutMap>(blocksPerSide);
+
+    /// <summary>The scene's common objects, its game maps of type TMap.</summary>
+    public static MatchScene Build<TMap>(int blocksPerSide = 3) where TMap : GameMap
     {
         MatchScene s = new MatchScene();
         GameController controller = GameController.instance;
@@ -76,7 +79,7 @@ public class MatchScene
         };
         for (int i = 0; i < mapCount; i++)
         {
-            KnockoutMap map = BuildMap(i, blocksPerSide);
+            GameMap map = BuildMap<TMap>(i, blocksPerSide);
             s.maps.Add(map);
             data.gameMaps.Add(map);
         }
@@ -229,20 +232,23 @@ public class MatchScene
     }
 
     /// <summary>
-    /// A Knockout map: side × side blocks on the Ground layer, the main one in the middle, every other one in the
-    /// map's fall list and in one block group; a spawn point above each block; a death volume for players and one
-    /// for scene objects below.
+    /// A game map: side × side blocks on the Ground layer, the main one in the middle, every other one in the map's
+    /// fall list (and, on a KnockoutMap, in one block group that waits); a spawn point above each block; a death
+    /// volume for players and one for scene objects below.
     /// </summary>
-    static KnockoutMap BuildMap(int index, int side)
+    static TMap BuildMap<TMap>(int index, int side) where TMap : GameMap
     {
-        KnockoutMap map = Make<KnockoutMap>("Map" + index);
+        TMap map = Make<TMap>("Map" + index);
         map.fallHexagonBlocks = new List<HexagonBlock>();
         map.openingPropsShowPoints = new List<HexagonBlock>();
         map.obstacles = new List<Obstacle>();
         map.spawnPositionsTransform = new GameObject("SpawnPositions").transform;
         map.spawnPositionsTransform.SetParent(map.transform);
         Map.MapBlockGroup group = new Map.MapBlockGroup { blocks = new List<HexagonBlock>(), fallTimer = 1000f, fallTimeInterval = 0f };
-        map.mapBlockGroups = new List<Map.MapBlockGroup> { group };
+        if (map is KnockoutMap knockoutMap)
+        {
+            knockoutMap.mapBlockGroups = new List<Map.MapBlockGroup> { group };
+        }
         int middle = side / 2;
         for (int x = 0; x < side; x++)
         {
