@@ -8,7 +8,7 @@ public class VideoRecordingView : MonoBehaviour
 {
     public Text timerTxt;
     float timer;
-    List<int> ids = new List<int> { 1002, 1003, 1004, 1005 };
+    List<int> ids = new List<int> { 1002, 1003, 1004 };
     bool isLoadScene;
 
     private void Start()
