@@ -37,15 +37,7 @@ public class ModeScene
         }
 
         s.wordView = Make<WordView>();
-        s.pointRaceView = Make<PointRaceView>();
-        PointRaceView view = s.pointRaceView;
-        view.playerReviveImgs = Images(view.transform, "Revive", 7);
-        view.scoreStarPrefabs = Enumerable.Range(0, 3).Select(i => Hidden(Child<RectTransform>(view.transform, "Star" + i))).ToList();
-        view.killTheFirstThreeScorePrefabs = Enumerable.Range(0, 3).Select(i => Child<Image>(view.transform, "Multiple" + i).rectTransform).ToList();
-        RectTransform path = Child<RectTransform>(view.transform, "Path");
-        Point("Waypoint0", path, new Vector3(10f, 10f, 0f));
-        Point("Waypoint1", path, new Vector3(20f, 0f, 0f));
-        view.movePaths = new List<RectTransform> { path };
+        PointRaceView view = s.pointRaceView = HUD();
 
         s.pointRace = Make<PointRaceScene>(false);
         s.pointRace.pointRaceView = view;
@@ -77,19 +69,41 @@ public class ModeScene
         return s;
     }
 
-    /// <summary>The scene of a GameMap mode (Normal, Marathon, ArenaCompetition): TipView, WordView, RankingView, MarathonView and RealTimeRankingView.</summary>
+    /// <summary>
+    /// The scene of a GameMap mode (Normal, Marathon, ArenaCompetition): plain game maps, WordView, the HUD
+    /// (PointRaceView, which takes the marathon into account), TipView, RankingView and RealTimeRankingView.
+    /// </summary>
     public static ModeScene Brawl()
     {
         ModeScene s = new ModeScene { match = MatchScene.Build<GameMap>(4) };
         s.wordView = Make<WordView>();
+        s.pointRaceView = HUD();
         s.tipView = Make<TipView>();
         s.ranking = Make<RankingView>();
         Hidden(s.ranking.rankItemPrefab);
         s.ranking.panel.SetActive(false);
         s.realTimeRanking = Make<RealTimeRankingView>();
         Hidden(s.realTimeRanking.rankItemPrefab);
+        s.match.With(s.wordView).With(s.pointRaceView).With(s.tipView).With(s.ranking).With(s.realTimeRanking);
+        return s;
+    }
+
+    /// <summary>The marathon scene: the brawl's views, MarathonView, and a target area over the far corner block of each map.</summary>
+    public static ModeScene Marathon(int reachingMaxCount)
+    {
+        ModeScene s = Brawl();
         s.marathonView = Make<MarathonView>();
-        s.match.With(s.wordView).With(s.tipView).With(s.ranking).With(s.realTimeRanking).With(s.marathonView);
+        foreach (GameMap map in s.match.maps)
+        {
+            GameObject area = new GameObject("MarathonTargetArea");
+            area.transform.SetParent(map.transform);
+            area.transform.localPosition = new Vector3(MatchScene.BlockSize, 2f, MatchScene.BlockSize);
+            area.transform.localScale = new Vector3(MatchScene.BlockSize, 4f, MatchScene.BlockSize);
+            area.AddComponent<BoxCollider>().isTrigger = true;
+            map.marathonTargetArea = area.AddComponent<MarathonTargetArea>();
+            map.reachingMaxCount = reachingMaxCount;
+        }
+        s.match.With(s.marathonView);
         return s;
     }
 
@@ -123,6 +137,35 @@ public class ModeScene
         }
         root.transform.position = new Vector3(root.transform.position.x, MatchScene.KillY, root.transform.position.z);
         Engine.Frame();
+    }
+
+    /// <summary>A buff the map drops (PowerBuffObject, SpeedBuffObject, SkillBuffObject, Gold_Big, …), registered at its path.</summary>
+    public static T BuffPrefab<T>(string path, BuffObject.BuffType type) where T : BuffObject
+    {
+        GameObject go = new GameObject(path);
+        go.SetActive(false);
+        go.AddComponent<MeshRenderer>();
+        go.AddComponent<Rigidbody>();
+        go.AddComponent<SphereCollider>().isTrigger = true;
+        T buff = go.AddComponent<T>();
+        buff.buffType = type;
+        Engine.Register(path, go);
+        return buff;
+    }
+
+    /// <summary>PointRaceView, the matches' common HUD (time left, players left, score, revive count).</summary>
+    static PointRaceView HUD()
+    {
+        PointRaceView view = Make<PointRaceView>();
+        view.playerReviveImgs = Images(view.transform, "Revive", 7);
+        view.scoreStarPrefabs = Enumerable.Range(0, 3).Select(i => Hidden(Child<RectTransform>(view.transform, "Star" + i))).ToList();
+        view.killTheFirstThreeScorePrefabs = Enumerable.Range(0, 3).Select(i => Child<Image>(view.transform, "Multiple" + i).rectTransform).ToList();
+        RectTransform path = Child<RectTransform>(view.transform, "Path");
+        Point("Waypoint0", path, new Vector3(10f, 10f, 0f));
+        Point("Waypoint1", path, new Vector3(20f, 0f, 0f));
+        view.movePaths = new List<RectTransform> { path };
+
+        return view;
     }
 
     static Crown CrownPrefab(int place)

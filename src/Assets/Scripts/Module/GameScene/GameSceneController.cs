@@ -307,6 +307,7 @@ public class GameSceneController : MonoBehaviour
         }
 
         playerObject.SetPlayerData(playerData);
+        playerData.Character.SetEquipmentBonus(playerObject.equipmentBonus);
         playerObject.SetSceneObjectData(playerData.Character);
         //设置地图生成位置
         playerObject.playerRoot.transform.position = RandomSpawnPosition();

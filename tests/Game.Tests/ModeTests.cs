@@ -1,0 +1,62 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Utils;
+using Xunit;
+
+public class ModeTests : GameTest
+{
+    static ModeScene Open(GameMode mode, ModeScene scene = null)
+    {
+        MatchScene.Controller(mode, 1002);
+        PlayerManager.playerMaxCount = 3;
+        return scene ?? ModeScene.Brawl();
+    }
+
+    [Fact]
+    public void NormalBrawlDropsBlocksPropsAndAIsTakesTheDeadOutAndEndsWithTheTip()
+    {
+        ModeScene s = Open(GameMode.Normal);
+        ModeScene.BuffPrefab<BuffObject>("PowerBuffObject", BuffObject.BuffType.PowerBuff);
+        GameMap map = s.match.maps[0];
+        map.fallHexagonBlocks.ForEach(b => b.fallType = HexagonBlock.FallType.Auto);
+        map.fallTimer = 2f;
+        map.twinkleTipTimer = 1f;
+        map.fallCount = 2;
+        map.showPowerBuffCount = 1;
+        map.showPowerBuffTimer = 1f;
+        map.showAICount = 1;
+        map.showAITimer = 0.5f;
+        map.showAIDelay = 0.5f;
+        s.Start().RunOpening();
+        List<HexagonBlock> blocks = map.fallHexagonBlocks.ToList();
+
+        Engine.Seconds(1.2f);
+        Assert.Equal(4, PlayerManager.Instance.GetPlayers().Count);
+        Assert.Single(map.BuffObjects);
+        List<HexagonBlock> twinkling = blocks.Where(b => b.IsTwinkleing).ToList();
+        Assert.Equal(2, twinkling.Count);
+        Vector3 buff = map.BuffObjects[0].transform.position;
+        HexagonBlock under = blocks.Single(b => Mathf.Abs(b.transform.position.x - buff.x) < 0.01f && Mathf.Abs(b.transform.position.z - buff.z) < 0.01f);
+        Assert.DoesNotContain(under, twinkling);
+        Engine.Seconds(4f);
+        Assert.All(twinkling, b => Assert.True(b == null));
+
+        foreach (PlayerData ai in PlayerManager.Instance.GetPlayers().Where(p => p.ally != 1).ToList())
+        {
+            Assert.Equal(GameState.Prepare, s.match.scene.CurrentGameState);
+            PlayerObject body = ai.playerObject;
+            ModeScene.Kill(ai);
+            Assert.Null(PlayerManager.Instance.GetPlayer(ai.ally));
+            Assert.True(body == null);
+        }
+        Assert.Equal(GameState.End, s.match.scene.CurrentGameState);
+        Assert.True(s.tipView.panel.activeSelf);
+        Assert.True(s.tipView.crownIcon.gameObject.activeSelf);
+        Assert.False(CharacterControlView.instance.punchBtn.gameObject.activeSelf);
+        Assert.False(s.wordView.gameObject.activeSelf);
+        Click(s.tipView.confirmBtn);
+        Engine.Frame();
+        Assert.Equal("Main", Engine.SceneName);
+    }
+}
