@@ -6,17 +6,17 @@ using Xunit;
 
 public class ModeTests : GameTest
 {
-    static ModeScene Open(GameMode mode, ModeScene scene = null)
+    static void Controller(GameMode mode)
     {
         MatchScene.Controller(mode, 1002);
         PlayerManager.playerMaxCount = 3;
-        return scene ?? ModeScene.Brawl();
     }
 
     [Fact]
     public void NormalBrawlDropsBlocksPropsAndAIsTakesTheDeadOutAndEndsWithTheTip()
     {
-        ModeScene s = Open(GameMode.Normal);
+        Controller(GameMode.Normal);
+        ModeScene s = ModeScene.Brawl();
         ModeScene.BuffPrefab<BuffObject>("PowerBuffObject", BuffObject.BuffType.PowerBuff);
         GameMap map = s.match.maps[0];
         map.fallHexagonBlocks.ForEach(b => b.fallType = HexagonBlock.FallType.Auto);
@@ -56,6 +56,47 @@ public class ModeTests : GameTest
         Assert.False(CharacterControlView.instance.punchBtn.gameObject.activeSelf);
         Assert.False(s.wordView.gameObject.activeSelf);
         Click(s.tipView.confirmBtn);
+        Engine.Frame();
+        Assert.Equal("Main", Engine.SceneName);
+    }
+
+    [Fact]
+    public void MarathonCountsArrivalsPutsTheFallenBackAndRanksByTimeWhenTheHumanArrives()
+    {
+        Controller(GameMode.Marathon);
+        ModeScene s = ModeScene.Marathon(3).Start().RunOpening();
+        PlayerData major = PlayerManager.Instance.GetMajor();
+        Assert.Equal("0/3", s.marathonView.standardTxt.text);
+
+        for (int i = 0; i < 250 && s.Map.ReachingCount < 2; i++)
+        {
+            Engine.Frame();
+        }
+        Engine.Frame();
+        Assert.Equal("2/3", s.marathonView.standardTxt.text);
+        Assert.False(s.tipView.panel.activeSelf);
+
+        Vector3 stood = major.playerObject.playerRoot.transform.position;
+        ModeScene.Kill(major);
+        Vector3 back = major.playerObject.playerRoot.transform.position;
+        Assert.False(major.playerObject.playerRoot.isDied);
+        Assert.Equal(stood.x + (stood.x > 0 ? -5f : 5f), back.x, 2);
+        Assert.Equal(stood.z + (stood.z > 0 ? -5f : 5f), back.z, 2);
+        Assert.True(back.y > stood.y + 5f);
+
+        Engine.Seconds(1f);
+        major.playerObject.playerRoot.transform.position = s.Map.marathonTargetArea.transform.position;
+        Engine.Frame();
+        Assert.Equal("3/3", s.marathonView.standardTxt.text);
+        Assert.True(s.tipView.panel.activeSelf);
+        Assert.True(s.tipView.standardIcon.gameObject.activeSelf);
+        Engine.Seconds(2f);
+        Assert.Equal(GameState.End, s.match.scene.CurrentGameState);
+        Assert.True(s.ranking.panel.activeSelf);
+        List<RankItem> items = s.ranking.content.GetComponentsInChildren<RankItem>().ToList();
+        Assert.Equal(major.nickName, items[2].nickNameTxt.text);
+        Assert.Equal(((int)major.marathonCostTimer).ToString(), items[2].scoreTxt.text);
+        Click(s.ranking.confirmBtn);
         Engine.Frame();
         Assert.Equal("Main", Engine.SceneName);
     }
