@@ -19,27 +19,28 @@ public class ModeTests : GameTest
         ModeScene s = ModeScene.Brawl();
         ModeScene.BuffPrefab<BuffObject>("PowerBuffObject", BuffObject.BuffType.PowerBuff);
         GameMap map = s.match.maps[0];
-        map.fallHexagonBlocks.ForEach(b => b.fallType = HexagonBlock.FallType.Auto);
-        map.fallTimer = 2f;
-        map.twinkleTipTimer = 1f;
+        List<HexagonBlock> blocks = map.fallHexagonBlocks.Where(b => b.name != "Block00").ToList();
+        blocks.ForEach(b => b.fallType = HexagonBlock.FallType.Auto);
+        blocks.ForEach(b => b.fallSppd = 10f);
+        map.fallTimer = 1f;
+        map.twinkleTipTimer = 0.5f;
         map.fallCount = 2;
         map.showPowerBuffCount = 1;
-        map.showPowerBuffTimer = 1f;
+        map.showPowerBuffTimer = 0.5f;
         map.showAICount = 1;
-        map.showAITimer = 0.5f;
-        map.showAIDelay = 0.5f;
+        map.showAITimer = 0.2f;
+        map.showAIDelay = 0.2f;
         s.Start().RunOpening();
-        List<HexagonBlock> blocks = map.fallHexagonBlocks.ToList();
 
-        Engine.Seconds(1.2f);
+        Engine.Seconds(0.6f);
         Assert.Equal(4, PlayerManager.Instance.GetPlayers().Count);
         Assert.Single(map.BuffObjects);
         List<HexagonBlock> twinkling = blocks.Where(b => b.IsTwinkleing).ToList();
         Assert.Equal(2, twinkling.Count);
         Vector3 buff = map.BuffObjects[0].transform.position;
-        HexagonBlock under = blocks.Single(b => Mathf.Abs(b.transform.position.x - buff.x) < 0.01f && Mathf.Abs(b.transform.position.z - buff.z) < 0.01f);
+        HexagonBlock under = map.fallHexagonBlocks.Single(b => Mathf.Abs(b.transform.position.x - buff.x) < 0.01f && Mathf.Abs(b.transform.position.z - buff.z) < 0.01f);
         Assert.DoesNotContain(under, twinkling);
-        Engine.Seconds(4f);
+        Engine.Seconds(1f);
         Assert.All(twinkling, b => Assert.True(b == null));
 
         foreach (PlayerData ai in PlayerManager.Instance.GetPlayers().Where(p => p.ally != 1).ToList())
@@ -99,5 +100,24 @@ public class ModeTests : GameTest
         Click(s.ranking.confirmBtn);
         Engine.Frame();
         Assert.Equal("Main", Engine.SceneName);
+    }
+
+    [Fact]
+    public void ArenaKillGivesTheKillerAPointAndTheVictimRevivesAtOnce()
+    {
+        Controller(GameMode.ArenaCompetition);
+        ModeScene s = ModeScene.Brawl().Start().RunOpening();
+        PlayerData major = PlayerManager.Instance.GetMajor();
+        PlayerData victim = PlayerManager.Instance.GetPlayers().First(p => p.ally != 1);
+        PlayerObject body = victim.playerObject;
+
+        ModeScene.Kill(victim, major);
+        Assert.Equal(1, major.totalScore);
+        Assert.Equal((major.nickName, "1"), ModeScene.Items(s.realTimeRanking.content)[0]);
+        Assert.True(body == null);
+        Assert.NotNull(victim.playerObject);
+        Assert.False(victim.playerObject.playerRoot.isDied);
+        Assert.Equal(3, PlayerManager.Instance.GetPlayers().Count);
+        Assert.Equal(GameState.Prepare, s.match.scene.CurrentGameState);
     }
 }
