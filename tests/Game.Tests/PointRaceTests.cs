@@ -61,4 +61,66 @@ public class PointRaceTests : GameTest
         Engine.Frame();
         Assert.Equal("Main", Engine.SceneName);
     }
+
+    [Fact]
+    public void FightPhaseKillsOfTheTopThreeScoreNineFiveAndThreeTimesWithCrownsAndRainbows()
+    {
+        ModeScene s = Race(0.1f, 0.1f, 20f);
+        Engine.Seconds(0.3f);
+        Assert.Equal(PointRaceScenePhase.Fight, s.pointRace.pointRaceScenePhase);
+        PlayerData major = PlayerManager.Instance.GetMajor();
+        List<PlayerData> ais = PlayerManager.Instance.GetPlayers().Where(p => p.ally != 1).ToList();
+        for (int i = 0; i < 3; i++)
+        {
+            ais[i].totalScore = 300 - 100 * i;
+        }
+        s.realTimeRanking.UpdateRanking();
+        Engine.Frame();
+        for (int i = 0; i < 3; i++)
+        {
+            Assert.Equal(s.crowns[i].name + "(Clone)", ais[i].playerObject.GetComponentsInChildren<Crown>().Single().name);
+        }
+        Assert.Empty(major.playerObject.GetComponentsInChildren<Crown>());
+        Assert.True(s.wordView.championImg.gameObject.activeSelf);
+        Vector3 above = Camera.main.WorldToScreenPoint(ais[0].playerObject.playerRoot.transform.position) + new Vector3(0f, 200f, 0f);
+        Assert.Equal(above, s.wordView.championImg.transform.position);
+
+        int[] gained = new int[3];
+        for (int i = 0; i < 3; i++)
+        {
+            int before = major.totalScore;
+            ModeScene.Kill(ais[i], major);
+            gained[i] = major.totalScore - before;
+            Assert.Equal(new[] { "x9", "x5", "x3" }[i], s.killFeedback.killFeedbackMultipleImages[i].sprite.name);
+        }
+        Assert.Equal(new[] { 1 * 9, 1 * 5, 2 * 3 }, gained);
+        Assert.Equal(9, SceneObjectPool<FXObjectPool, FXObject>.Instance.all.Count(fx => fx.fXType == FXObject.FXType.Rainbow));
+        Assert.Equal(2, ais[0].DeathReviveTimer);
+
+        Engine.Seconds(2.1f);
+        Assert.False(ais[0].playerObject.playerRoot.isDied);
+        Assert.Equal(s.crowns[0].name + "(Clone)", ais[0].playerObject.GetComponentsInChildren<Crown>().Single().name);
+    }
+
+    [Fact]
+    public void GoldBuffAddsItsScoreToTheRankingAndTheHumansScore()
+    {
+        ModeScene s = Race(10f);
+        GoldBuff prefab = ModeScene.BuffPrefab<GoldBuff>("Gold_Big", BuffObject.BuffType.Gold);
+        prefab.goldType = GoldBuff.GoldType.Big;
+        prefab.score = 5;
+        PlayerData major = PlayerManager.Instance.GetMajor();
+        s.match.propsView.getGoldBigImg.gameObject.SetActive(false);
+
+        BuffObject gold = SceneObjectPool<BuffObjectPool, BuffObject>.Instance.Get("Gold_Big", BuffObject.BuffType.Gold, GoldBuff.GoldType.Big);
+        gold.transform.position = major.playerObject.playerRoot.transform.position;
+        Engine.Frame();
+        Assert.Equal(5, major.totalScore);
+        Assert.False(gold.gameObject.activeSelf);
+        Assert.Empty(s.Map.BuffObjects);
+        Assert.Equal((major.nickName, "5"), ModeScene.Items(s.realTimeRanking.content)[0]);
+        Assert.True(s.match.propsView.getGoldBigImg.gameObject.activeSelf);
+        Engine.Seconds(0.6f);
+        Assert.Equal("5", s.pointRaceView.scoreTxt.text);
+    }
 }
