@@ -63,6 +63,8 @@ public class ModeScene
         feedback.extraKiilFeedbackCounts = new List<int> { 1, 3, 5, 9 };
         s.koView = Make<KOView>();
         Hidden(s.koView.getCoinTimerImg);
+        Hidden(s.koView.koImg);
+        Hidden(s.koView.stunImg);
 
         FXPrefab("RainbowSmall", FXObject.FXType.Rainbow);
         s.match.With(s.wordView).With(view).With(s.pointRace).With(s.realTimeRanking).With(s.ranking).With(feedback).With(s.koView);

@@ -62,6 +62,27 @@ public class ModeTests : GameTest
     }
 
     [Fact]
+    public void HumanKnockedOutByAnAIWhoJoinedLaterLosesWithHisPlace()
+    {
+        Controller(GameMode.Normal);
+        ModeScene s = ModeScene.Brawl();
+        GameMap map = s.match.maps[0];
+        map.showAICount = 1;
+        map.showAIDelay = 0.1f;
+        s.Start().RunOpening();
+        Engine.Seconds(0.3f);
+        PlayerData joined = PlayerManager.Instance.GetPlayers().Last();
+        Assert.Equal(4, joined.ally);
+
+        ModeScene.Kill(PlayerManager.Instance.GetMajor(), joined);
+        Assert.Equal(GameState.End, s.match.scene.CurrentGameState);
+        Assert.Null(PlayerManager.Instance.GetMajor());
+        Assert.True(s.tipView.panel.activeSelf);
+        Assert.False(s.tipView.crownIcon.gameObject.activeSelf);
+        Assert.Equal("4", s.tipView.rankingTxt.text);
+    }
+
+    [Fact]
     public void MarathonCountsArrivalsPutsTheFallenBackAndRanksByTimeWhenTheHumanArrives()
     {
         Controller(GameMode.Marathon);
