@@ -6,10 +6,10 @@ using Xunit;
 
 public class PointRaceTests : GameTest
 {
-    static ModeScene Race(float begin = 2f, float crazy = 2f, float fight = 4f)
+    static ModeScene Race(float begin = 2f, float crazy = 2f, float fight = 4f, int players = 4)
     {
         MatchScene.Controller(GameMode.PointRace, 1002);
-        PlayerManager.playerMaxCount = 4;
+        PlayerManager.playerMaxCount = players;
         ModeScene s = ModeScene.PointRace();
         s.pointRace.GAME_PHASE_BEGIN = begin;
         s.pointRace.GAME_PHASE_CRAZY = crazy;
@@ -122,5 +122,44 @@ public class PointRaceTests : GameTest
         Assert.True(s.match.propsView.getGoldBigImg.gameObject.activeSelf);
         Engine.Seconds(0.6f);
         Assert.Equal("5", s.pointRaceView.scoreTxt.text);
+    }
+
+    [Fact]
+    public void EachReviveTakesASecondLongerUpToFive()
+    {
+        Race(60f);
+        PlayerData ai = PlayerManager.Instance.GetPlayers().First(p => p.ally != 1);
+        List<float> waits = new List<float>();
+        for (int death = 0; death < 4; death++)
+        {
+            ModeScene.Kill(ai);
+            float waited = Engine.FrameTime;
+            while (ai.playerObject.playerRoot.isDied && waited < 10f)
+            {
+                Engine.Frame();
+                waited += Engine.FrameTime;
+            }
+            waits.Add((float)System.Math.Round(waited));
+            Engine.Frame();
+        }
+        Assert.Equal(new[] { 3f, 4f, 5f, 5f }, waits);
+    }
+
+    [Fact]
+    public void RankingShowsTheTopTenOfTwelve()
+    {
+        ModeScene s = Race(0.1f, 0.1f, 0.2f, 12);
+        List<PlayerData> all = PlayerManager.Instance.GetPlayers();
+        for (int i = 0; i < all.Count; i++)
+        {
+            all[i].totalScore = all[i].ally == 1 ? 7 : 20 - all[i].ally;
+        }
+        Engine.Seconds(0.5f);
+        Assert.True(s.ranking.panel.activeSelf);
+        List<(string name, string score)> shown = ModeScene.Items(s.ranking.content);
+        Assert.Equal(10, shown.Count);
+        Assert.Equal(new[] { "18", "17", "16", "15", "14", "13", "12", "11", "10", "9" }, shown.Select(i => i.score));
+        Assert.Equal(12, GameController.instance.Rank);
+        Assert.Equal(7, GameController.Data.EachGameGetGold);
     }
 }
