@@ -7,15 +7,6 @@ using Xunit;
 
 public class FeedbackViewTests : GameTest
 {
-    static ModeScene Race(int players = 4)
-    {
-        MatchScene.Controller(GameMode.PointRace, 1002);
-        PlayerManager.playerMaxCount = players;
-        ModeScene s = ModeScene.PointRace();
-        s.pointRace.GAME_PHASE_BEGIN = 20f;
-        return s.Start().RunOpening();
-    }
-
     static IEnumerable<int> Shown(List<Image> images)
     {
         return Enumerable.Range(0, images.Count).Where(i => images[i].gameObject.activeSelf);
@@ -24,7 +15,7 @@ public class FeedbackViewTests : GameTest
     [Fact]
     public void KillFeedbackQueuesTheKillsAndScoresThemAndTheReviveImageCountsDown()
     {
-        ModeScene s = Race();
+        ModeScene s = ModeScene.Race(4, 20f);
         PlayerData major = PlayerManager.Instance.GetMajor();
         List<PlayerData> ais = PlayerManager.Instance.GetPlayers().Where(p => p.ally != 1).ToList();
 
@@ -57,7 +48,7 @@ public class FeedbackViewTests : GameTest
     [Fact]
     public void KOViewShowsTheCoinTimerOverItsHolderEachSecond()
     {
-        ModeScene s = Race(1);
+        ModeScene s = ModeScene.Race(1, 20f);
         PlayerObject holder = PlayerManager.Instance.GetMajor().playerObject;
         GoldCoin coin = Engine.Placeholder<GoldCoin>();
         Sprite[] numbers = { new Sprite { name = "3" }, new Sprite { name = "2" }, new Sprite { name = "1" } };

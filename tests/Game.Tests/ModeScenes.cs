@@ -1,13 +1,13 @@
 using System.Collections.Generic;
 using System.Linq;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
 /// The other modes' scenes on top of MatchScene, with blank art: the point race (PointRaceMap with its revive
-/// points, PointRaceScene with its crowns, PointRaceView, RealTimeRankingView, RankingView, KillFeedbackView,
-/// WordView, KOView) and the views of the marathon and normal scenes (TipView, MarathonView, RankingView, WordView).
+/// points, PointRaceScene with its crowns, the PointRaceView HUD, RealTimeRankingView, RankingView,
+/// KillFeedbackView, WordView, KOView) and the scenes of the plain GameMap modes (Normal, ArenaCompetition and
+/// Marathon: the HUD, TipView, WordView, the rankings, and for the marathon MarathonView and a target area).
 /// </summary>
 public class ModeScene
 {
@@ -109,6 +109,18 @@ public class ModeScene
         return s;
     }
 
+    /// <summary>A point race of that many players (the human plays 1002), its phases that long, started and opened.</summary>
+    public static ModeScene Race(int players, float begin, float crazy = 30f, float fight = 60f)
+    {
+        MatchScene.Controller(GameMode.PointRace, 1002);
+        PlayerManager.playerMaxCount = players;
+        ModeScene s = PointRace();
+        s.pointRace.GAME_PHASE_BEGIN = begin;
+        s.pointRace.GAME_PHASE_CRAZY = crazy;
+        s.pointRace.GAME_PHASE_FIGHT = fight;
+        return s.Start().RunOpening();
+    }
+
     public ModeScene Start()
     {
         match.Start();
@@ -166,7 +178,6 @@ public class ModeScene
         Point("Waypoint0", path, new Vector3(10f, 10f, 0f));
         Point("Waypoint1", path, new Vector3(20f, 0f, 0f));
         view.movePaths = new List<RectTransform> { path };
-
         return view;
     }
 

@@ -1,26 +1,14 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Utils;
 using Xunit;
 
 public class PointRaceTests : GameTest
 {
-    static ModeScene Race(float begin = 2f, float crazy = 2f, float fight = 4f, int players = 4)
-    {
-        MatchScene.Controller(GameMode.PointRace, 1002);
-        PlayerManager.playerMaxCount = players;
-        ModeScene s = ModeScene.PointRace();
-        s.pointRace.GAME_PHASE_BEGIN = begin;
-        s.pointRace.GAME_PHASE_CRAZY = crazy;
-        s.pointRace.GAME_PHASE_FIGHT = fight;
-        return s.Start().RunOpening();
-    }
-
     [Fact]
     public void RaceRunsItsPhasesScoresKillsAndEndsWithTheRanking()
     {
-        ModeScene s = Race();
+        ModeScene s = ModeScene.Race(4, 2f, 2f, 4f);
         PlayerManager players = PlayerManager.Instance;
         PlayerData major = players.GetMajor();
         PlayerData victim = players.GetPlayers().First(p => p.ally != 1);
@@ -65,7 +53,7 @@ public class PointRaceTests : GameTest
     [Fact]
     public void FightPhaseKillsOfTheTopThreeScoreNineFiveAndThreeTimesWithCrownsAndRainbows()
     {
-        ModeScene s = Race(0.1f, 0.1f, 20f);
+        ModeScene s = ModeScene.Race(4, 0.1f, 0.1f, 20f);
         Engine.Seconds(0.3f);
         Assert.Equal(PointRaceScenePhase.Fight, s.pointRace.pointRaceScenePhase);
         PlayerData major = PlayerManager.Instance.GetMajor();
@@ -105,7 +93,7 @@ public class PointRaceTests : GameTest
     [Fact]
     public void GoldBuffAddsItsScoreToTheRankingAndTheHumansScore()
     {
-        ModeScene s = Race(10f);
+        ModeScene s = ModeScene.Race(4, 10f);
         GoldBuff prefab = ModeScene.BuffPrefab<GoldBuff>("Gold_Big", BuffObject.BuffType.Gold);
         prefab.goldType = GoldBuff.GoldType.Big;
         prefab.score = 5;
@@ -127,7 +115,7 @@ public class PointRaceTests : GameTest
     [Fact]
     public void EachReviveTakesASecondLongerUpToFive()
     {
-        Race(60f);
+        ModeScene.Race(4, 60f);
         PlayerData ai = PlayerManager.Instance.GetPlayers().First(p => p.ally != 1);
         List<float> waits = new List<float>();
         for (int death = 0; death < 4; death++)
@@ -148,7 +136,7 @@ public class PointRaceTests : GameTest
     [Fact]
     public void RankingShowsTheTopTenOfTwelve()
     {
-        ModeScene s = Race(0.1f, 0.1f, 0.2f, 12);
+        ModeScene s = ModeScene.Race(12, 0.1f, 0.1f, 0.2f);
         List<PlayerData> all = PlayerManager.Instance.GetPlayers();
         for (int i = 0; i < all.Count; i++)
         {
