@@ -35,8 +35,15 @@ public class CombatRuleTests : GameTest
 
         Engine.Frames(2);
         Assert.True(hippo.randomWalk);
-        Assert.True(Until(1f, () => !hippo.randomWalk));
         Vector3 at = RootOf(hippo);
+        Assert.True(Until(1f, () =>
+        {
+            if (hippo.randomWalk)
+            {
+                at = RootOf(hippo); // where the frame that ends the random walk finds him
+            }
+            return !hippo.randomWalk;
+        }));
         Assert.True(System.Math.Abs(at.x - 5f) > 2f || System.Math.Abs(at.z - 5f) > 2f);
     }
 

@@ -116,13 +116,16 @@ public class ThrowableTests : GameTest
         Props.Bomb();
         Props.Fx("FX_CloudExplosionYellow", FXObject.FXType.Bomb);
         float[] forces = new float[4];
+        // around the bomb, out of each other's reach
+        Vector3[] spots = { new Vector3(1.2f, 0f, 0f), new Vector3(-2.5f, 0f, 0f), new Vector3(0f, 0f, 3.5f), new Vector3(0f, 0f, -6f) };
         for (int i = 0; i < 4; i++)
         {
             int n = i;
-            PlayerObject player = Arena.Spawn(1001, i + 2, new Vector3(new[] { 1.2f, 2.5f, 3.5f, 6f }[i], 0f, 0f), true);
+            PlayerObject player = Arena.Spawn(1001, i + 2, spots[i], true);
             player.playerRoot.HitForceCalculated += f => forces[n] = f;
         }
         Bomb bomb = (Bomb)Drop("Bomb", MapObject.MapObjectType.Bomb, new Vector3(0f, Arena.Stand, 0f));
+        bomb.launched = true; // thrown: the nearest one cannot pick it up
         Engine.Frames(2);
 
         bomb.bombTrigger.Detonate();
@@ -149,7 +152,7 @@ public class ThrowableTests : GameTest
         Assert.Same(missile, human.playerRoot.throwable);
         Assert.True(laser.activeSelf);
         Assert.True(hitPoint.gameObject.activeSelf);
-        Assert.Equal(5.5f, hitPoint.position.z, 1);
+        Assert.Equal(6f - enemy.playerRoot.GetComponent<SphereCollider>().radius, hitPoint.position.z, 1); // the near side of his reach
 
         LetGo();
         Engine.Frame();
