@@ -219,6 +219,21 @@ public class KnockoutTests : GameTest
     }
 
     [Fact]
+    public void AFullSkillBarTappedInTheMatchCastsTheHumansSkillThroughTheController()
+    {
+        MatchScene match = Open(2);
+        PlayerData human = PlayerManager.Instance.GetMajor();
+        human.AddEnergy(human.GetSkillEnergyCost());
+        Engine.Frame();
+
+        Click(match.skillButton.self);
+        Engine.Seconds(0.2f);
+
+        Assert.Equal(0, human.GetCurrentEnergy());
+        Assert.Equal(Player.PlayerState.SkillFocus, human.playerObject.playerState);
+    }
+
+    [Fact]
     public void TheHumanWithHeartsLeftWatchesHisCountdownThenPlaysOnFollowedByTheCamera()
     {
         MatchScene match = Open(3);
