@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// The tutorials' kill volume (its object is named "FallDetector"): tells who fell into it
+/// The tutorials' kill volume (its object is named "FallDetector"): tells which object fell into it
 /// </summary>
 public class TutorialFallDetector : MonoBehaviour
 {
@@ -10,8 +10,6 @@ public class TutorialFallDetector : MonoBehaviour
 
     private void OnTriggerEnter(Collider other)
     {
-        // the tutorials look at the entering collider's own object: "APR_Root" (with its PlayerAPRRoot),
-        // a mannequin (with its Tutorial01Mannequin) or a missile
         TriggerEntered?.Invoke(other.gameObject);
     }
 }

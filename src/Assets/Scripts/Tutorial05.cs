@@ -125,7 +125,7 @@ public class Tutorial05 : MonoBehaviour
                     yield return null;
                 }
 
-                ManagementTools.Instance.GameEventVerification.OnTutorialFinish(0, 5, 3, 0, (int)(Time.time - gameStartTime), 0, "tutorial05 failed");
+                ManagementTools.Instance.GameEventVerification.OnTutorialFinish(4, 5, 3, 0, (int)(Time.time - gameStartTime), 0, "tutorial05 failed");
                 SceneManager.LoadScene("Tutorial05");
                 yield break;
             }
@@ -147,7 +147,7 @@ public class Tutorial05 : MonoBehaviour
             yield return null;
         }
 
-        ManagementTools.Instance.GameEventVerification.OnTutorialFinish(0, 3, 0, 0, (int)(Time.time - gameStartTime), 0, "tutorial05 passed");
+        ManagementTools.Instance.GameEventVerification.OnTutorialFinish(4, 3, 0, 0, (int)(Time.time - gameStartTime), 0, "tutorial05 passed");
         PlayerPrefs.SetInt("TutorialCompleted", 1984);
         Singleton<UserManager>.Instance.SetTutorialIndex(5);
         SceneManager.LoadScene("Main");

@@ -8,8 +8,6 @@ public class ZoomCamera : MonoBehaviour
 {
     private TutorialCam tutorialCam;
 
-    private GameCamera gameCamera;
-
     private PlayerObject holder;
 
     private bool isZoomedOut;
@@ -99,28 +97,13 @@ public class ZoomCamera : MonoBehaviour
     private void SetZoom(float zoom)
     {
         currentZoom = zoom;
-
-        if (tutorialCam == null)
-        {
-            tutorialCam = GetComponent<TutorialCam>();
-        }
         if (tutorialCam != null)
         {
             tutorialCam.ZoomFactor = currentZoom;
-            return;
         }
-
-        if (gameCamera == null)
+        else if (GameCamera.instance != null)
         {
-            gameCamera = GetComponent<GameCamera>();
-        }
-        if (gameCamera == null)
-        {
-            gameCamera = GameCamera.instance;
-        }
-        if (gameCamera != null)
-        {
-            gameCamera.ZoomFactor = currentZoom;
+            GameCamera.instance.ZoomFactor = currentZoom;
         }
     }
 }

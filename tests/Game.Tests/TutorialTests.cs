@@ -1,0 +1,96 @@
+using System.Linq;
+using ByteDance.Union;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Utils;
+using Xunit;
+
+public class TutorialTests : GameTest
+{
+    /// <summary>The tutorial reports (mapid, battleresult) the game sent, in order.</summary>
+    static (int, int)[] Reports()
+    {
+        return LGLogManager.Events.Where(e => e.Name == "ohayoo_game_battlemap")
+            .Select(e => JObject.Parse(e.Json)).Select(j => ((int)j["mapid"], (int)j["battleresult"])).ToArray();
+    }
+
+    [Fact]
+    public void Tutorial01CoinThenMannequinsThenTheNextStage()
+    {
+        Tutorial01Scene s = TutorialScenes.Tutorial01();
+
+        Assert.Equal("Hello", s.Next());
+        Assert.Equal("Look around", s.Next());
+        TutorialScenes.Until(() => s.Popup.isRunning);
+        Assert.Equal("Drag to move", s.Popup.Get<UnityEngine.UI.Text>("content").text);
+        Assert.Equal("Get the coin", s.Next());
+        Assert.True(s.Coin.gameObject.activeSelf);
+        Assert.True(s.Guide.gameObject.activeSelf);
+        TutorialScenes.Until(() => s.GoalList.Length == 1);
+        Assert.Equal(new[] { "Get the coin" }, s.GoalList);
+
+        TutorialScenes.Drag(new Vector2(1f, 0f), 1.5f);
+        Assert.False(s.Coin.gameObject.activeSelf);
+        Assert.Equal(new[] { "Get the coin x" }, s.GoalList);
+
+        Assert.Equal("Push them off", s.Next());
+        Assert.All(s.Mannequins, m => Assert.True(m.gameObject.activeSelf));
+        Assert.Equal("Push off  0/3", s.GoalList[1]);
+        TutorialScenes.Drag(new Vector2(0f, 1f), 0.6f);
+        Assert.True(s.Mannequins[2].roosterBody.velocity.z > 0f);
+        foreach (Tutorial01Mannequin m in s.Mannequins)
+        {
+            s.Fall(m.transform);
+        }
+        Assert.Equal("Push off  3/3 x", s.GoalList[1]);
+
+        Assert.Equal("Well done", s.Next());
+        Assert.True(s.StageClear.activeSelf);
+        Assert.Equal((0, 3), Reports().Last());
+        TutorialScenes.Click(s.NextStage);
+        Engine.Frame();
+        Assert.Equal("Tutorial02", Engine.SceneName);
+        Assert.Equal(1, Singleton<UserManager>.Instance.GetTutorialIndex());
+    }
+
+    [Fact]
+    public void Tutorial02SkillKnocksTheCircleAwayThenTheSecondWaveOff()
+    {
+        Tutorial02Scene s = TutorialScenes.Tutorial02();
+
+        Assert.Equal("Meet the skill", s.Next());
+        TutorialScenes.Until(() => s.Popup.isRunning);
+        Assert.Equal("Tap it", s.Next());
+        Assert.Equal(5, s.Mannequins.Count);
+        Assert.True(s.Skill.interactable);
+
+        TutorialScenes.Click(s.Skill);
+        Engine.Seconds(0.6f);
+        Vector3 centre = s.Player.playerRoot.transform.position;
+        Assert.All(s.Mannequins, m => Assert.True(Vector3.Dot(m.roosterBody.velocity, m.transform.position - centre) > 0f));
+        foreach (Tutorial01Mannequin m in s.Mannequins.ToList())
+        {
+            s.Fall(m.transform);
+        }
+
+        Assert.Equal("Again", s.Next());
+        Assert.Equal(new[] { "Knock off  0/4" }, s.GoalList);
+        Assert.Equal(10, s.Mannequins.Count);
+        TutorialScenes.Click(s.Skill);
+        Engine.Seconds(0.6f);
+        Assert.Contains(s.Mannequins, m => m.roosterBody.velocity.magnitude > 0f);
+        foreach (Tutorial01Mannequin m in s.Mannequins.Take(4).ToList())
+        {
+            s.Fall(m.transform);
+        }
+        Assert.Equal(new[] { "Knock off  4/4 x" }, s.GoalList);
+
+        Assert.Equal("Great", s.Next());
+        Assert.True(s.StageClear.activeSelf);
+        Assert.Equal((1, 3), Reports().Last());
+        TutorialScenes.Click(s.NextStage);
+        Engine.Frame();
+        Assert.Equal("Tutorial03", Engine.SceneName);
+        Assert.Equal(2, Singleton<UserManager>.Instance.GetTutorialIndex());
+    }
+}
