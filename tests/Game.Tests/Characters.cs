@@ -57,6 +57,9 @@ public static class Characters
         {
             Engine.Fill(so);
         }
+        // a character holds no weapon until he picks one up: the blank one the fill made stays hidden
+        player.playerRoot.weapon.gameObject.SetActive(false);
+        player.playerRoot.weapon = null;
         Engine.Fill(player);
         Engine.Register("SceneObject/" + id, go);
         return player;

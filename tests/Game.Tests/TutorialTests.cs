@@ -93,4 +93,55 @@ public class TutorialTests : GameTest
         Assert.Equal("Tutorial03", Engine.SceneName);
         Assert.Equal(2, Singleton<UserManager>.Instance.GetTutorialIndex());
     }
+
+    [Fact]
+    public void Tutorial03BombThenMissileThenTheCredits()
+    {
+        Tutorial03Scene s = TutorialScenes.Tutorial03();
+
+        Assert.Equal("Bombs!", s.Next());
+        Assert.Equal("Pick it up", s.Next());
+        Assert.Equal("Throw it at them", s.Next());
+        Assert.Equal(new[] { "Bomb them  0/3" }, s.GoalList);
+        Tutorial03Bomb bomb = s.Bomb;
+        Tutorial03Mannequin[] mannequins = TutorialScenes.All<Tutorial03Mannequin>();
+        Assert.Equal(5, mannequins.Length);
+
+        TutorialScenes.Drag(new Vector2(1f, 0f), 0.3f);
+        TutorialScenes.Until(() => bomb.transform.parent == null);
+        Engine.Seconds(0.2f);
+        bomb.transform.position = mannequins[0].transform.position + new Vector3(1f, 0f, 0f);
+        TutorialScenes.Until(() => bomb == null);
+        Assert.True(mannequins[0].body.velocity.x < 0f);
+        Assert.Equal(Vector3.zero, mannequins[1].body.velocity);
+        TutorialScenes.Until(() => s.Bomb != null);
+        foreach (Tutorial03Mannequin m in mannequins.Take(3))
+        {
+            s.Fall(m.transform);
+        }
+        Assert.Equal(new[] { "Bomb them  3/3 x" }, s.GoalList);
+
+        Assert.Equal("Now a missile", s.Next());
+        Assert.Equal("Fire it", s.Next());
+        Tutorial03Missile missile = s.Missile;
+        Tutorial03Mannequin target = TutorialScenes.All<Tutorial03Mannequin>().First();
+        target.transform.position = missile.transform.position + new Vector3(3f, 0f, 0f);
+        s.Player.playerRoot.transform.position = missile.transform.position - new Vector3(1.5f, 0f, 0f);
+        TutorialScenes.Drag(new Vector2(1f, 0f), 0.15f);
+        TutorialScenes.Until(() => missile.exploded);
+        Assert.True(target.body.velocity.x > 0f);
+        foreach (Tutorial03Mannequin m in TutorialScenes.All<Tutorial03Mannequin>().Take(3))
+        {
+            s.Fall(m.transform);
+        }
+        Assert.Equal("Missile them  3/3 x", s.GoalList[1]);
+
+        Assert.Equal("Wonderful", s.Next());
+        Assert.True(s.CreditWindow.activeSelf);
+        Assert.Equal((2, 3), Reports().Last());
+        TutorialScenes.Click(s.Return);
+        Engine.Frame();
+        Assert.Equal("Tutorial04", Engine.SceneName);
+        Assert.Equal(3, Singleton<UserManager>.Instance.GetTutorialIndex());
+    }
 }
