@@ -144,4 +144,55 @@ public class TutorialTests : GameTest
         Assert.Equal("Tutorial04", Engine.SceneName);
         Assert.Equal(3, Singleton<UserManager>.Instance.GetTutorialIndex());
     }
+
+    [Fact]
+    public void Tutorial04EveryAIOutWinsTheStage()
+    {
+        Tutorial04Scene s = TutorialScenes.Tutorial04();
+
+        Assert.Equal("Welcome to the ring", s.Next());
+        Assert.Equal("Woof, come on", s.Next());
+        TutorialScenes.Until(() => s.GoalList.Length == 1);
+        Assert.Equal("Knock them out  0/3", s.GoalList[0]);
+        Assert.False(s.Dog.APRController.stopped);
+
+        s.Fall(s.Dog.playerRoot.transform);
+        Assert.True(s.Dog.APRController.stopped);
+        Assert.Equal("Knock them out  1/3", s.GoalList[0]);
+        Assert.Equal(new[] { 1002, 1007, 1006 }, s.Tutorial.GetPlayers().Select(p => p.Character.ID));
+        s.Fall(s.Horse.playerRoot.transform);
+        s.Fall(s.Hippo.playerRoot.transform);
+        Assert.Equal("Knock them out  3/3 x", s.GoalList[0]);
+
+        Assert.Equal("You beat us all", s.Next());
+        Assert.Equal("You won", s.Next());
+        Assert.True(s.StageClear.activeSelf);
+        Assert.Equal((3, 3), Reports().Last());
+        TutorialScenes.Click(s.NextStage);
+        Engine.Frame();
+        Assert.Equal("Tutorial05", Engine.SceneName);
+        Assert.Equal(4, Singleton<UserManager>.Instance.GetTutorialIndex());
+    }
+
+    [Fact]
+    public void Tutorial04PandaFallingWithAnAILeftStartsItAgain()
+    {
+        Tutorial04Scene s = null;
+        Engine.RegisterScene("Tutorial04", () => s = TutorialScenes.Tutorial04());
+        Engine.OpenScene("Tutorial04");
+        Tutorial04Scene first = s;
+        s.Next();
+        s.Next();
+        TutorialScenes.Until(() => s.GoalList.Length == 1);
+        s.Fall(s.Dog.playerRoot.transform);
+
+        s.Fall(s.Player.playerRoot.transform);
+        Assert.Equal("Ha, you fell", s.Next());
+        Assert.Equal((3, 5), Reports().Last());
+        Assert.Equal("Try again", s.Next());
+        TutorialScenes.Until(() => s != first);
+        Assert.False(first.Tutorial);
+        Assert.Equal("Tutorial04", Engine.SceneName);
+        Assert.Equal("Welcome to the ring", s.Next());
+    }
 }
