@@ -195,4 +195,35 @@ public class TutorialTests : GameTest
         Assert.Equal("Tutorial04", Engine.SceneName);
         Assert.Equal("Welcome to the ring", s.Next());
     }
+
+    [Fact]
+    public void Tutorial05LastOneStandingPassesToTheLobby()
+    {
+        Singleton<UserManager>.Instance.SetTutorialIndex(4);
+        Tutorial05Scene s = TutorialScenes.Tutorial05();
+
+        Assert.Equal("The real match", s.Next());
+        Assert.Equal("Thirteen of you", s.Next());
+        Assert.Equal("Stay on the floor", s.Next());
+        TutorialScenes.Until(() => s.Match.InitCompleted);
+        Assert.Equal(GameMode.Tutorial, GameController.instance.GameMode);
+        Assert.Equal(13, s.Players.GetPlayers().Count);
+        Assert.Equal(1002, s.Players.GetMajor().Character.ID);
+
+        foreach (PlayerData ai in s.Players.GetPlayers().Where(p => p.ally != 1).ToList())
+        {
+            s.KnockOut(ai);
+        }
+        Assert.Equal(new[] { 1 }, s.Players.GetPlayers().Select(p => p.ally));
+        Assert.Equal(1, GameController.instance.Rank);
+
+        Assert.Equal("You made it", s.Next());
+        Assert.True(s.Passed.activeSelf);
+        Assert.Equal("Off to the lobby", s.Next());
+        Assert.Equal("Have fun", s.Next());
+        Assert.Equal("Main", Engine.SceneName);
+        Assert.Equal(1984, PlayerPrefs.GetInt("TutorialCompleted"));
+        Assert.Equal(5, Singleton<UserManager>.Instance.GetTutorialIndex());
+        Assert.Equal((4, 3), Reports().Last());
+    }
 }
