@@ -18,6 +18,8 @@ public class TutorialTests : GameTest
     public void Tutorial01CoinThenMannequinsThenTheNextStage()
     {
         Tutorial01Scene s = TutorialScenes.Tutorial01();
+        Engine.Frame();
+        Vector3 cameraOffset = Camera.main.transform.position - s.Player.playerRoot.transform.position;
 
         Assert.Equal("Hello", s.Next());
         Assert.Equal("Look around", s.Next());
@@ -31,6 +33,8 @@ public class TutorialTests : GameTest
 
         TutorialScenes.Drag(new Vector2(1f, 0f), 1.5f);
         Assert.False(s.Coin.gameObject.activeSelf);
+        Assert.True(s.Player.playerRoot.transform.position.x > 3f);
+        Assert.Equal(cameraOffset, Camera.main.transform.position - s.Player.playerRoot.transform.position);
         Assert.Equal(new[] { "Get the coin x" }, s.GoalList);
 
         Assert.Equal("Push them off", s.Next());
@@ -98,6 +102,8 @@ public class TutorialTests : GameTest
     public void Tutorial03BombThenMissileThenTheCredits()
     {
         Tutorial03Scene s = TutorialScenes.Tutorial03();
+        Engine.Frame();
+        float cameraDistance = Vector3.Distance(Camera.main.transform.position, s.Player.playerRoot.transform.position);
 
         Assert.Equal("Bombs!", s.Next());
         Assert.Equal("Pick it up", s.Next());
@@ -107,7 +113,15 @@ public class TutorialTests : GameTest
         Tutorial03Mannequin[] mannequins = TutorialScenes.All<Tutorial03Mannequin>();
         Assert.Equal(5, mannequins.Length);
 
-        TutorialScenes.Drag(new Vector2(1f, 0f), 0.3f);
+        Assert.NotNull(bomb.transform.Find("WeaponArrow"));
+        TutorialScenes.Press(new Vector2(1f, 0f));
+        Engine.Seconds(0.3f);
+        Assert.True(bomb.HasOwner());
+        Assert.Null(bomb.transform.Find("WeaponArrow"));
+        TutorialScenes.Hold();
+        Engine.Seconds(1f);
+        Assert.Equal(2f * cameraDistance, Vector3.Distance(Camera.main.transform.position, s.Player.playerRoot.transform.position), 3);
+        TutorialScenes.Release();
         TutorialScenes.Until(() => bomb.transform.parent == null);
         Engine.Seconds(0.2f);
         bomb.transform.position = mannequins[0].transform.position + new Vector3(1f, 0f, 0f);
@@ -225,5 +239,93 @@ public class TutorialTests : GameTest
         Assert.Equal(1984, PlayerPrefs.GetInt("TutorialCompleted"));
         Assert.Equal(5, Singleton<UserManager>.Instance.GetTutorialIndex());
         Assert.Equal((4, 3), Reports().Last());
+    }
+
+    /// <summary>Plays Tutorial05 to the match and knocks out AIs until the given number is left, then the human.</summary>
+    static Tutorial05Scene HumanOutWith(int aisLeft)
+    {
+        Singleton<UserManager>.Instance.SetTutorialIndex(4);
+        Tutorial05Scene s = null;
+        Engine.RegisterScene("Tutorial05", () => s = TutorialScenes.Tutorial05());
+        Engine.OpenScene("Tutorial05");
+        s.Next();
+        s.Next();
+        s.Next();
+        TutorialScenes.Until(() => s.Match.InitCompleted);
+        foreach (PlayerData ai in s.Players.GetPlayers().Where(p => p.ally != 1).Skip(aisLeft).ToList())
+        {
+            s.KnockOut(ai);
+        }
+        s.KnockOut(s.Players.GetMajor());
+        return s;
+    }
+
+    [Fact]
+    public void Tutorial05HumanOutWithThreeLeftStillPasses()
+    {
+        Tutorial05Scene s = HumanOutWith(3);
+
+        Assert.Equal(3, s.Players.GetPlayers().Count);
+        Assert.Equal("You made it", s.Next());
+        Assert.True(s.Passed.activeSelf);
+        s.Next();
+        s.Next();
+        Assert.Equal("Main", Engine.SceneName);
+        Assert.Equal(1984, PlayerPrefs.GetInt("TutorialCompleted"));
+        Assert.Equal(5, Singleton<UserManager>.Instance.GetTutorialIndex());
+    }
+
+    [Fact]
+    public void Tutorial05HumanOutWithFourLeftFailsAndStartsAgain()
+    {
+        Tutorial05Scene s = HumanOutWith(4);
+
+        Assert.Equal("Out too early", s.Next());
+        Assert.True(s.Failed.activeSelf);
+        Assert.False(s.Passed.activeSelf);
+        Assert.Equal((4, 5), Reports().Last());
+        TutorialScenes.Until(() => !s.Tutorial);
+        Assert.Equal("Tutorial05", Engine.SceneName);
+        Assert.NotNull(GameObject.Find("Tutorial05"));
+        Assert.Equal(4, Singleton<UserManager>.Instance.GetTutorialIndex());
+        Assert.Equal(0, PlayerPrefs.GetInt("TutorialCompleted"));
+    }
+
+    [Fact]
+    public void Tutorial06ShowsTheLobbyDialogsOnceAfterTutorial05()
+    {
+        PlayerPrefs.SetInt("TutorialCompleted", 1984);
+        Tutorial06Scene s = TutorialScenes.Tutorial06();
+
+        Assert.True(s.HighContrastBg.activeSelf);
+        Assert.Equal(0, PlayerPrefs.GetInt("TutorialCompleted"));
+        Assert.Equal("This is the lobby", s.Next());
+        Assert.Equal("Pick a role", s.Next());
+        Assert.Equal("Start a match", s.Next());
+        Assert.False(s.HighContrastBg.activeSelf);
+
+        s = TutorialScenes.Tutorial06();
+        Engine.Seconds(1f);
+        Assert.False(s.HighContrastBg.activeSelf);
+        Assert.False(s.Dialog.isRunning);
+    }
+
+    [Fact]
+    public void Tutorial01PlayerFallingIsPutBackWithTheFallenText()
+    {
+        Tutorial01Scene s = TutorialScenes.Tutorial01();
+        s.Next();
+        s.Next();
+        s.Next();
+        TutorialScenes.Until(() => s.GoalList.Length == 1);
+
+        s.Fall(s.Player.playerRoot.transform);
+        Assert.False(s.JoyStick.activeSelf);
+        Assert.Equal(Player.PlayerState.SkillFocus, s.Player.playerState);
+        Assert.Equal("Careful!", s.Next());
+        Assert.Equal(new Vector3(0f, 1f, 0f), s.Player.playerRoot.transform.position);
+        Assert.Equal((0, 5), Reports().Last());
+        Assert.True(s.JoyStick.activeSelf);
+        Assert.Equal(Player.PlayerState.Normal, s.Player.playerState);
     }
 }
