@@ -328,4 +328,130 @@ public class TutorialTests : GameTest
         Assert.True(s.JoyStick.activeSelf);
         Assert.Equal(Player.PlayerState.Normal, s.Player.playerState);
     }
+
+    static Lesson Pieces()
+    {
+        Lesson s = new Lesson();
+        TutorialScenes.Camera(new Vector3(0f, 10f, -8f));
+        Transform player = new GameObject("PlayerRoot").transform;
+        player.position = new Vector3(0f, 1f, 4f);
+        TutorialScenes.Pieces(s, player);
+        return s;
+    }
+
+    [Fact]
+    public void DialogPrinterShowsALineUntilTheDialogIsClicked()
+    {
+        Lesson s = Pieces();
+
+        s.Dialog.Print("Hi there", null);
+        Assert.True(s.Dialog.gameObject.activeSelf);
+        Assert.Equal("Hi there", s.Line);
+        Engine.Seconds(2f);
+        Assert.True(s.Dialog.isRunning);
+        TutorialScenes.Click(s.DialogButton);
+        Engine.Frame();
+        Assert.False(s.Dialog.isRunning);
+        Assert.False(s.Dialog.gameObject.activeSelf);
+
+        s.Dialog.Print("One", null);
+        Assert.Throws<System.InvalidOperationException>(() => s.Dialog.Print("Two", null));
+        Assert.Equal("One", s.Line);
+    }
+
+    [Fact]
+    public void PopupPrinterSlidesInThenFadesOut()
+    {
+        Lesson s = Pieces();
+        PopupPrinter popup = s.Popup;
+        popup.Get<Transform>("hidePosition").position = new Vector3(-500f, 0f, 0f);
+        popup.Get<Transform>("leftHiddenPosition").position = new Vector3(-800f, 0f, 0f);
+        Transform background = popup.Get<UnityEngine.UI.Image>("background").transform;
+        UnityEngine.UI.Image content = popup.Get<UnityEngine.UI.Image>("contentImage");
+        Engine.Frames(2);
+        Assert.False(popup.gameObject.activeSelf);
+        Assert.Equal(-500f, background.position.x);
+
+        popup.Print("Drag to move");
+        Assert.True(popup.gameObject.activeSelf);
+        Engine.Seconds(1f);
+        Assert.InRange(background.position.x, -400f, -100f);
+        Assert.InRange(content.transform.position.x, -700f, -100f);
+        Engine.Seconds(1.2f);
+        Assert.Equal(Vector3.zero, background.position);
+        Assert.Equal(Vector3.zero, content.transform.position);
+        Engine.Seconds(1.5f);
+        Assert.InRange(content.color.a, 0.1f, 0.9f);
+        TutorialScenes.Until(() => !popup.isRunning);
+        Assert.False(popup.gameObject.activeSelf);
+        Assert.Equal(1f, popup.Get<UnityEngine.UI.Image>("background").color.a);
+    }
+
+    [Fact]
+    public void GoalPrinterCrossesOffOrCountsUpAGoal()
+    {
+        Lesson s = Pieces();
+        TutorialGoal coin = new TutorialGoal { baseText = "Get the coin", goalType = TutorialGoalType.Single, stepCount = 1 };
+        TutorialGoal push = new TutorialGoal { baseText = "Push off", goalType = TutorialGoalType.MultiSteps, stepCount = 2 };
+        s.Goals.Init();
+        s.Goals.AppendGoal(coin);
+        s.Goals.AppendGoal(push);
+        Assert.Equal(new[] { "Get the coin", "Push off  0/2" }, s.GoalList);
+
+        s.Goals.CompleteGoal(push);
+        Assert.Equal("Push off  1/2", s.GoalList[1]);
+        Assert.False(s.Goals.IsCompleted(push));
+        s.Goals.CompleteGoal(push);
+        s.Goals.CompleteGoal(push);
+        s.Goals.CompleteGoal(coin);
+        s.Goals.CompleteGoal(new TutorialGoal { baseText = "Not listed", goalType = TutorialGoalType.Single });
+        Assert.Equal(new[] { "Get the coin x", "Push off  2/2 x" }, s.GoalList);
+        Assert.True(s.Goals.IsCompleted(push));
+    }
+
+    [Fact]
+    public void OverPlayerPopupShowsItsNoticeOverThePlayer()
+    {
+        Lesson s = Pieces();
+        UnityEngine.UI.Image notice = s.Notice.Get<UnityEngine.UI.Image>("noticeImage");
+        UnityEngine.UI.Image cross = s.Notice.Get<UnityEngine.UI.Image>("crossSprite");
+        notice.gameObject.SetActive(false);
+        cross.gameObject.SetActive(false);
+
+        s.Notice.ShowNotice();
+        Assert.True(s.Notice.gameObject.activeSelf && notice.gameObject.activeSelf);
+        Assert.Equal(Camera.main.WorldToScreenPoint(new Vector3(0f, 6f, 4f)), notice.transform.position);
+        Assert.False(cross.gameObject.activeSelf);
+        Engine.Seconds(0.6f);
+        Assert.True(cross.gameObject.activeSelf);
+        TutorialScenes.Until(() => !s.Notice.isRunning);
+        Assert.False(s.Notice.gameObject.activeSelf);
+        Assert.False(notice.gameObject.activeSelf);
+        Assert.Equal(1f, notice.color.a);
+    }
+
+    [Fact]
+    public void GravityBootsKeepTheWearerMovingWhileTouchingACollider()
+    {
+        TutorialScenes.Game();
+        TutorialScenes.Camera(new Vector3(0f, 10f, -8f));
+        new GameObject("AudioController").AddComponent<AudioController>();
+        PlayerObject player = TutorialScenes.Character(1002, Vector3.zero);
+        player.ally = 1;
+        player.SetPlayerData(new PlayerData { Character = new ObjectProperty { VelocityLevel = 7 } });
+        GameObject foot = player.APRController.APR_Bodies[11].gameObject;
+        foot.AddComponent<GravityBoots>().Set("mortalAnimal", player);
+        new GameObject("JoyStick").AddComponent<VariableJoystick>();
+        GameObject wall = TutorialScenes.Box("WallCollider", foot.transform.position + new Vector3(9f, 0f, 0f), new Vector3(20f, 4f, 1f));
+
+        TutorialScenes.Drag(new Vector2(1f, 0f), 0.2f);
+        Assert.True(player.bruteForceMoveMode);
+        float x = player.playerRoot.transform.position.x;
+        Assert.True(x > 0.5f);
+
+        wall.transform.position = new Vector3(0f, 50f, 0f);
+        TutorialScenes.Drag(new Vector2(1f, 0f), 0.2f);
+        Assert.False(player.bruteForceMoveMode);
+        Assert.Equal(x, player.playerRoot.transform.position.x);
+    }
 }
