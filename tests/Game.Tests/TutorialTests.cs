@@ -189,6 +189,27 @@ public class TutorialTests : GameTest
     }
 
     [Fact]
+    public void Tutorial04DropsABombThenAMissileWhileTheFightGoesOn()
+    {
+        Tutorial04Scene s = TutorialScenes.Tutorial04();
+        s.Next();
+        s.Next();
+        TutorialScenes.Until(() => s.GoalList.Length == 1);
+        s.Fall(s.Dog.playerRoot.transform);
+        s.Fall(s.Horse.playerRoot.transform);
+        s.Hippo.APRController.stopped = true;
+
+        Engine.Seconds(9.5f);
+        Assert.Empty(TutorialScenes.All<Tutorial04Bomb>());
+        Engine.Seconds(0.5f);
+        Tutorial04Bomb bomb = Assert.Single(TutorialScenes.All<Tutorial04Bomb>());
+        Assert.Equal(s.ItemSpawnPoint.position, bomb.transform.position);
+        Assert.Empty(TutorialScenes.All<Tutorial04Missile>());
+        Engine.Seconds(5f);
+        Assert.Single(TutorialScenes.All<Tutorial04Missile>());
+    }
+
+    [Fact]
     public void Tutorial04PandaFallingWithAnAILeftStartsItAgain()
     {
         Tutorial04Scene s = null;

@@ -166,6 +166,7 @@ public class Tutorial04 : MonoBehaviour, IPlayerManager
         missileSpawnCountDown = 15f;
         skillButtonObj.SetActive(true);
         StartCoroutine(SkillWatcher());
+        StartCoroutine(DropItems());
         yield return new WaitForSeconds(1.0f);
         centerGoal.gameObject.SetActive(false);
 
