@@ -28,6 +28,8 @@ public class TutorialTests : GameTest
         Assert.Equal("Get the coin", s.Next());
         Assert.True(s.Coin.gameObject.activeSelf);
         Assert.True(s.Guide.gameObject.activeSelf);
+        Engine.Seconds(0.5f);
+        Assert.InRange(s.CoinArrow.position.y, 2.2f, 2.8f);
         TutorialScenes.Until(() => s.GoalList.Length == 1);
         Assert.Equal(new[] { "Get the coin" }, s.GoalList);
 
@@ -40,8 +42,11 @@ public class TutorialTests : GameTest
         Assert.Equal("Push them off", s.Next());
         Assert.All(s.Mannequins, m => Assert.True(m.gameObject.activeSelf));
         Assert.Equal("Push off  0/3", s.GoalList[1]);
+        Engine.Seconds(2f);
+        Assert.All(s.Mannequins, m => Assert.True(m.Get<GameObject>("arrow").activeSelf));
         TutorialScenes.Drag(new Vector2(0f, 1f), 0.6f);
         Assert.True(s.Mannequins[2].roosterBody.velocity.z > 0f);
+        Assert.All(s.Mannequins, m => Assert.False(m.Get<GameObject>("arrow").activeSelf));
         foreach (Tutorial01Mannequin m in s.Mannequins)
         {
             s.Fall(m.transform);
@@ -50,6 +55,8 @@ public class TutorialTests : GameTest
 
         Assert.Equal("Well done", s.Next());
         Assert.True(s.StageClear.activeSelf);
+        Engine.Seconds(1f);
+        Assert.InRange(s.StarBurst.transform.localScale.x, 0.1f, 0.55f);
         Assert.Equal((0, 3), Reports().Last());
         TutorialScenes.Click(s.NextStage);
         Engine.Frame();
@@ -157,6 +164,23 @@ public class TutorialTests : GameTest
         Engine.Frame();
         Assert.Equal("Tutorial04", Engine.SceneName);
         Assert.Equal(3, Singleton<UserManager>.Instance.GetTutorialIndex());
+    }
+
+    [Fact]
+    public void Tutorial03BombFallenOffTheStageIsGivenAgain()
+    {
+        Tutorial03Scene s = TutorialScenes.Tutorial03();
+        s.Next();
+        s.Next();
+        s.Next();
+        Tutorial03Bomb bomb = s.Bomb;
+        Assert.Equal(s.WeaponSpawnPoints[0].position, bomb.transform.position);
+
+        s.Fall(bomb.transform);
+        Engine.Frame();
+        Assert.False(bomb);
+        TutorialScenes.Until(() => s.Bomb != null, 1.6f);
+        Assert.Equal(s.WeaponSpawnPoints[1].position, s.Bomb.transform.position);
     }
 
     [Fact]
