@@ -191,7 +191,10 @@ public class APRController : MonoBehaviour
 
     public void PlayerAIMovement(Vector3 velocity, float speed)
     {
-        Walk(new Vector3(velocity.x, 0f, velocity.z), speed);
+        if (IsGround(1f))
+        {
+            Walk(new Vector3(velocity.x, 0f, velocity.z), speed);
+        }
     }
 
     private bool CanAct()
@@ -201,11 +204,11 @@ public class APRController : MonoBehaviour
 
     /// <summary>
     /// Walks the root this frame along the direction at the speed (plus moveSpeed), facing the way it walks;
-    /// only with ground under its feet.
+    /// the human's Move checks the ground itself (gravity boots walk him along a wall), the AI walks only on it.
     /// </summary>
     private void Walk(Vector3 direction, float speed)
     {
-        if (!IsWalk || !CanAct() || direction.sqrMagnitude < DeadZone * DeadZone || !IsGround(1f))
+        if (!IsWalk || !CanAct() || direction.sqrMagnitude < DeadZone * DeadZone)
         {
             return;
         }

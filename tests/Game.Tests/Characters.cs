@@ -69,12 +69,9 @@ public static class Characters
         {
             Engine.Fill(so);
         }
-        // he holds no weapon until he picks one up: Fill's blank weapon goes
-        GameObject blank = player.playerRoot.weapon.gameObject;
+        // a character holds no weapon until he picks one up: the blank one the fill made stays hidden
+        player.playerRoot.weapon.gameObject.SetActive(false);
         player.playerRoot.weapon = null;
-        blank.SetActive(false);
-        blank.transform.SetParent(null);
-        Object.Destroy(blank);
         Engine.Fill(player);
         foreach (Transform node in player.GetComponentsInChildren<Transform>())
         {
