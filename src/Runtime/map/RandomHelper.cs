@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using Utils;
 
@@ -12,18 +11,6 @@ public static class RandomHelper
 
         public Weight(List<int> weights, List<T> values)
         {
-            if (weights == null)
-            {
-                throw new ArgumentNullException(nameof(weights));
-            }
-            if (values == null)
-            {
-                throw new ArgumentNullException(nameof(values));
-            }
-            if (weights.Count != values.Count)
-            {
-                throw new ArgumentException("weights and values must have the same count");
-            }
             this.weights = weights;
             this.values = values;
         }
