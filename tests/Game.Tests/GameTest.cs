@@ -29,6 +29,8 @@ public abstract class GameTest : IDisposable
         ClearStatics();
     }
 
+    static readonly Dictionary<FieldInfo, object> launchValues = new Dictionary<FieldInfo, object>();
+
     static void ClearStatics()
     {
         HashSet<Type> seen = new HashSet<Type>();
@@ -46,6 +48,15 @@ public abstract class GameTest : IDisposable
                     if (!f.IsLiteral && !f.IsInitOnly && singleton)
                     {
                         f.SetValue(null, null);
+                    }
+                    else if (!f.IsLiteral && !f.IsInitOnly && f.FieldType.IsValueType)
+                    {
+                        // settings such as PlayerManager.playerMaxCount go back to their launch values
+                        if (!launchValues.TryGetValue(f, out object value))
+                        {
+                            launchValues[f] = value = f.GetValue(null);
+                        }
+                        f.SetValue(null, value);
                     }
                 }
             }

@@ -105,21 +105,13 @@ public class MatchingTests : GameTest
     public void AnAIGetsTheRoundsTableOfDrawsAndWearsOnlyTheBestItemOfAKind()
     {
         Characters.RegisterAll();
-        int launchCount = PlayerManager.playerMaxCount;
         MatchingSceneBuilder.Lobby(1002, 9002, 3,
             MatchingSceneBuilder.Equipment(1, EquipmentType.Hat, 1),
             MatchingSceneBuilder.Equipment(7, EquipmentType.Hat, 1),
             MatchingSceneBuilder.Equipment(3, EquipmentType.Hat, 2),
             MatchingSceneBuilder.Equipment(5, EquipmentType.Hat, 3));
         PlayerManager.playerMaxCount = 2;
-        try
-        {
-            OpenMatching();
-        }
-        finally
-        {
-            PlayerManager.playerMaxCount = launchCount;
-        }
+        OpenMatching();
 
         PlayerData ai = PlayerManager.Instance.GetPlayers().Single(p => p.ally != 1);
         Assert.Equal(new[] { 5 }, ai.currentEquipmentIds);
