@@ -54,9 +54,12 @@ public static class Characters
         back.AddComponent<Rigidbody>().isKinematic = true;
         back.AddComponent<BoxCollider>().isTrigger = true;
         back.AddComponent<SideBackTrigger>().player = player.playerRoot;
+        player.holdPosition = Point(bodies[1], "HoldPosition", new Vector3(0f, 1.5f, 0.5f));
+        player.launchPosition = Point(bodies[1], "LaunchPosition", new Vector3(0f, 0f, 1f));
+        player.weaponPosition = Point(bodies[1], "WeaponPosition", new Vector3(0.5f, 0.2f, 0.5f));
         apr.APR_Bodies = bodies;
         player.APRController = apr;
-        player.meshRenderers = new System.Collections.Generic.List<Renderer> { bodies[1].gameObject.AddComponent<MeshRenderer>() };
+        player.meshRenderers = new System.Collections.Generic.List<Renderer> { bodies[1].gameObject.AddComponent<MeshRenderer>(), bodies[2].gameObject.AddComponent<MeshRenderer>() };
         GameObject run = new GameObject("RunEffect");
         run.transform.SetParent(root.transform);
         run.AddComponent<ParticleSystem>();
@@ -79,6 +82,15 @@ public static class Characters
         }
         Engine.Register("SceneObject/" + id, go);
         return player;
+    }
+
+    /// <summary>A point of the hands on the body, so that it goes where the ragdoll goes.</summary>
+    static Transform Point(Rigidbody body, string name, Vector3 local)
+    {
+        Transform point = new GameObject(name).transform;
+        point.SetParent(body.transform);
+        point.localPosition = local;
+        return point;
     }
 
     /// <summary>Registers the prefabs of every role CharacterManager defines.</summary>
