@@ -10,9 +10,7 @@ public static class LoginScene
 {
     public static void Build()
     {
-        GameController controller = Engine.Placeholder<GameController>("GameController");
-        controller.audioManager.audios = new List<GameAudio>();
-        controller.equipmentRepository.allEquipments = new List<Equipment>();
+        GameController controller = Controller(new List<Equipment>());
         ManagementTools tools = Engine.Placeholder<ManagementTools>("ManagementTools");
         ToastManager toasts = Engine.Placeholder<ToastManager>("ToastManager");
         toasts.preToast = ToastPrefab();
@@ -26,6 +24,15 @@ public static class LoginScene
         tools.gameObject.SetActive(true);
         toasts.gameObject.SetActive(true);
         login.gameObject.SetActive(true);
+    }
+
+    /// <summary>The GameController with its audio list and equipment repository, not yet awake.</summary>
+    public static GameController Controller(List<Equipment> equipments)
+    {
+        GameController controller = Engine.Placeholder<GameController>("GameController");
+        controller.audioManager.audios = new List<GameAudio>();
+        controller.equipmentRepository.allEquipments = equipments;
+        return controller;
     }
 
     public static GameObject ToastPrefab()

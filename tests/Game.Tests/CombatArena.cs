@@ -17,9 +17,7 @@ public static class CombatArena
 
     public static void Build(GameMode mode = GameMode.Normal)
     {
-        GameController controller = Engine.Placeholder<GameController>("GameController");
-        controller.audioManager.audios = new List<Audio.GameAudio>();
-        controller.equipmentRepository.allEquipments = new List<Equipment>();
+        GameController controller = LoginScene.Controller(new List<Equipment>());
         AudioController audio = Engine.Placeholder<AudioController>("AudioController");
         VariableJoystick joystick = Engine.Placeholder<VariableJoystick>("Joystick");
 

@@ -1,7 +1,6 @@
 // The Main scene's objects (the lobby), as the Unity scene would hold them, with blank art in place of the missing assets.
 using System.Collections.Generic;
 using System.Linq;
-using Audio;
 using Management;
 using UnityEngine;
 using UnityEngine.UI;
@@ -20,9 +19,7 @@ public static class MainSceneBuilder
     /// </summary>
     public static void Launch()
     {
-        GameController controller = Engine.Placeholder<GameController>("GameController");
-        controller.audioManager.audios = new List<GameAudio>();
-        controller.equipmentRepository.allEquipments = Equipments();
+        GameController controller = LoginScene.Controller(Equipments());
         ManagementTools tools = Engine.Placeholder<ManagementTools>("ManagementTools");
         ToastManager toasts = Engine.Placeholder<ToastManager>("ToastManager");
         toasts.preToast = LoginScene.ToastPrefab();

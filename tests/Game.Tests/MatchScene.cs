@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Audio;
 using UnityEngine;
 using UnityEngine.UI;
 using View;
@@ -44,9 +43,7 @@ public class MatchScene
     /// </summary>
     public static GameController Controller(GameMode mode = GameMode.Knockout, int role = 1002)
     {
-        GameController controller = Engine.Placeholder<GameController>("GameController");
-        controller.audioManager.audios = new List<GameAudio>();
-        controller.equipmentRepository.allEquipments = new List<Equipment>();
+        GameController controller = LoginScene.Controller(new List<Equipment>());
         controller.gameObject.SetActive(true);
         controller.GameMode = mode;
         controller.ChooseModeID = role;

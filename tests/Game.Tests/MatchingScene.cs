@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Audio;
 using UnityEngine;
 
 /// <summary>
@@ -84,9 +83,7 @@ public static class MatchingSceneBuilder
     /// </summary>
     public static GameController Lobby(int roleId, int seriesId, int round, params Equipment[] equipments)
     {
-        GameController controller = Engine.Placeholder<GameController>("GameController");
-        controller.audioManager.audios = new List<GameAudio>();
-        controller.equipmentRepository.allEquipments = equipments.ToList();
+        GameController controller = LoginScene.Controller(equipments.ToList());
         controller.gameObject.SetActive(true);
 
         UserManager.Instance.AddRole(roleId);
