@@ -188,7 +188,9 @@ namespace UnityEngine
             }
             if (!typeof(Object).IsAssignableFrom(type))
             {
-                return null;
+                // as Unity's serializer does, a field of a [Serializable] class of the game's gets a default instance
+                bool serializable = type.IsClass && !type.IsArray && !type.IsGenericType && type.Assembly != typeof(object).Assembly && type.IsDefined(typeof(SerializableAttribute), false);
+                return serializable && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(type, true) : null;
             }
             Type concrete = type.IsAbstract ? type.Assembly.GetTypes().FirstOrDefault(t => type.IsAssignableFrom(t) && !t.IsAbstract && !t.IsGenericType) : type;
             if (concrete == null || concrete.IsGenericType || concrete == typeof(Transform) || concrete == typeof(RectTransform))

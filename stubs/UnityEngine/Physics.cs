@@ -94,7 +94,7 @@ namespace UnityEngine
             }
         }
 
-        internal Bounds WorldBounds()
+        internal virtual Bounds WorldBounds()
         {
             Vector3 half = LocalSize * 0.5f;
             Vector3 min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);
@@ -119,7 +119,15 @@ namespace UnityEngine
     public sealed class SphereCollider : Collider
     {
         public float radius { get; set; } = 0.5f;
-        internal override Vector3 LocalSize => Vector3.one * (radius * 2f);
+
+        // a sphere reaches as far in every direction, however it is turned
+        internal override Bounds WorldBounds()
+        {
+            Vector3 scale = transform.lossyScale;
+            Vector3 reach = Vector3.one * (radius * Math.Max(Math.Abs(scale.x), Math.Max(Math.Abs(scale.y), Math.Abs(scale.z))));
+            Vector3 middle = transform.TransformPoint(center);
+            return new Bounds(middle - reach, middle + reach);
+        }
     }
 
     public sealed class CapsuleCollider : Collider
@@ -219,9 +227,17 @@ namespace UnityEngine
                     }
                 }
             }
-            foreach ((Collider, Collider) pair in now)
+            foreach ((Collider, Collider) pair in now.ToArray())
             {
-                Notify(pair, touching.Contains(pair) ? "Stay" : "Enter");
+                // as in Unity, a collider turned off, deactivated or destroyed by an earlier message of this step gets no more
+                if (Live(pair.Item1) && Live(pair.Item2))
+                {
+                    Notify(pair, touching.Contains(pair) ? "Stay" : "Enter");
+                }
+                else if (!touching.Contains(pair))
+                {
+                    now.Remove(pair);
+                }
             }
             foreach ((Collider, Collider) pair in touching)
             {
@@ -232,6 +248,8 @@ namespace UnityEngine
             }
             touching = now;
         }
+
+        static bool Live(Collider c) => Object.Alive(c) && c.enabled && c.gameObject.activeInHierarchy;
 
         static void Notify((Collider a, Collider b) pair, string phase)
         {

@@ -561,6 +561,7 @@ public class MainView : MonoBehaviour
     void OnGetGold()
     {
         popupView.Open(false);
+        popupView.yesBtn.onClick.RemoveAllListeners();
         popupView.yesBtn.onClick.AddListener(() =>
         {
             Singeton<LightGameRewardVideoAd>.Instance.Load("load_reward_ad_v");

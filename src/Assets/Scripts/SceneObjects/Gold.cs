@@ -95,6 +95,9 @@ public class GoldCoin: MeleeWeapon
 			user.hasEquipment = false;
 			user.APRController.IsHoldingObject = false;
 			user.pickingTime = 0f;
+			user.weapon = null;
+			user.playerRoot.weapon = null;
+			equipped = false;
 			user.playerRoot.OnAttacked -= OnAttacked;
 			SceneObjectPool<MeleeWeaponPool, MeleeWeapon>.Instance.Recycle(this);
 		}

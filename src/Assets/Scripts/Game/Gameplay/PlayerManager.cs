@@ -155,8 +155,22 @@ public class PlayerManager : Singleton<PlayerManager>, IPlayerManager
     private PlayerData CreateAI()
     {
         List<ObjectProperty> characters = GetCharacters();
-        int roleId = characters.Count > 0 ? characters[UnityEngine.Random.Range(0, characters.Count)].ID : 0;
+        RandomHelper.Weight<int> weight = RoundWeight();
+        int index = weight != null ? weight.GetRandomValue() : UnityEngine.Random.Range(0, characters.Count);
+        int roleId = index < characters.Count ? characters[index].ID : 0;
         return CreatePlayer(nextAlly++, roleId, NextNickName());
+    }
+
+    /// <summary>The odds of each character (by its place in CharacterManager's list) for the AIs of the round being played.</summary>
+    private static RandomHelper.Weight<int> RoundWeight()
+    {
+        MapSeriesData mapSeriesData = GameController.instance != null ? GameController.instance.ChooseMapData : null;
+        if (mapSeriesData == null)
+        {
+            return null;
+        }
+        int mapRound = Singleton<UserManager>.Instance.GetRoleCurrentMapRound(GameController.instance.ChooseModeID, mapSeriesData.id);
+        return mapSeriesData.maps[mapRound].RandomCreatePlayerWeight;
     }
 
     private static PlayerData CreatePlayer(int ally, int roleId, string nickName)

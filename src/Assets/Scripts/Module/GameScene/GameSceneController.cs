@@ -142,7 +142,7 @@ public class GameSceneController : MonoBehaviour
 
     private void Init()
     {
-        if(PlayerManager.Instance.GetPlayers() == null || PlayerManager.Instance.GetPlayers().Count <= 0) PlayerManager.Instance.InitPlayers();
+        if(GameController.instance.GameMode == GameMode.Tutorial || PlayerManager.Instance.GetPlayers() == null || PlayerManager.Instance.GetPlayers().Count <= 0) PlayerManager.Instance.InitPlayers();
         InitPlayerObject();
         onPlayerDied += OnPlayerDied;
     }
