@@ -47,11 +47,7 @@ public class TutorialTests : GameTest
         TutorialScenes.Drag(new Vector2(0f, 1f), 0.6f);
         Assert.True(s.Mannequins[2].roosterBody.velocity.z > 0f);
         Assert.All(s.Mannequins, m => Assert.False(m.Get<GameObject>("arrow").activeSelf));
-        foreach (Tutorial01Mannequin m in s.Mannequins)
-        {
-            s.Fall(m.transform);
-        }
-        Assert.Equal("Push off  3/3 x", s.GoalList[1]);
+        s.FallCounted(s.Mannequins, "Push off", 3);
 
         Assert.Equal("Well done", s.Next());
         Assert.True(s.StageClear.activeSelf);
@@ -90,11 +86,10 @@ public class TutorialTests : GameTest
         TutorialScenes.Click(s.Skill);
         Engine.Seconds(0.6f);
         Assert.Contains(s.Mannequins, m => m.roosterBody.velocity.magnitude > 0f);
-        foreach (Tutorial01Mannequin m in s.Mannequins.Take(4).ToList())
-        {
-            s.Fall(m.transform);
-        }
-        Assert.Equal(new[] { "Knock off  4/4 x" }, s.GoalList);
+        s.FallCounted(s.Mannequins.Take(1), "Knock off", 4);
+        Engine.Seconds(2f);
+        Assert.Equal(Player.PlayerState.Normal, s.Player.playerState);
+        s.FallCounted(s.Mannequins.Take(3), "Knock off", 4, 1);
 
         Assert.Equal("Great", s.Next());
         Assert.True(s.StageClear.activeSelf);
@@ -136,11 +131,7 @@ public class TutorialTests : GameTest
         Assert.True(mannequins[0].body.velocity.x < 0f);
         Assert.Equal(Vector3.zero, mannequins[1].body.velocity);
         TutorialScenes.Until(() => s.Bomb != null);
-        foreach (Tutorial03Mannequin m in mannequins.Take(3))
-        {
-            s.Fall(m.transform);
-        }
-        Assert.Equal(new[] { "Bomb them  3/3 x" }, s.GoalList);
+        s.FallCounted(mannequins.Take(3), "Bomb them", 3);
 
         Assert.Equal("Now a missile", s.Next());
         Assert.Equal("Fire it", s.Next());
@@ -151,11 +142,7 @@ public class TutorialTests : GameTest
         TutorialScenes.Drag(new Vector2(1f, 0f), 0.15f);
         TutorialScenes.Until(() => missile.exploded);
         Assert.True(target.body.velocity.x > 0f);
-        foreach (Tutorial03Mannequin m in TutorialScenes.All<Tutorial03Mannequin>().Take(3))
-        {
-            s.Fall(m.transform);
-        }
-        Assert.Equal("Missile them  3/3 x", s.GoalList[1]);
+        s.FallCounted(TutorialScenes.All<Tutorial03Mannequin>().Take(3), "Missile them", 3);
 
         Assert.Equal("Wonderful", s.Next());
         Assert.True(s.CreditWindow.activeSelf);
