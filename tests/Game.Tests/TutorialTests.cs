@@ -242,12 +242,21 @@ public class TutorialTests : GameTest
         Assert.Equal("Welcome to the ring", s.Next());
     }
 
-    [Fact]
-    public void Tutorial05LastOneStandingPassesToTheLobby()
+    /// <summary>The Tutorial05 scene last loaded (a retry loads it again).</summary>
+    Tutorial05Scene opened;
+
+    /// <summary>Opens Tutorial05 and plays it to its match.</summary>
+    Tutorial05Scene Match()
     {
         Singleton<UserManager>.Instance.SetTutorialIndex(4);
-        Tutorial05Scene s = TutorialScenes.Tutorial05();
+        Engine.RegisterScene("Tutorial05", () => opened = TutorialScenes.Tutorial05());
+        Engine.OpenScene("Tutorial05");
+        return Started(opened);
+    }
 
+    /// <summary>Clicks through the opening lines until the match has started: 13 players in Tutorial mode, the human on role 1002.</summary>
+    static Tutorial05Scene Started(Tutorial05Scene s)
+    {
         Assert.Equal("The real match", s.Next());
         Assert.Equal("Thirteen of you", s.Next());
         Assert.Equal("Stay on the floor", s.Next());
@@ -255,6 +264,14 @@ public class TutorialTests : GameTest
         Assert.Equal(GameMode.Tutorial, GameController.instance.GameMode);
         Assert.Equal(13, s.Players.GetPlayers().Count);
         Assert.Equal(1002, s.Players.GetMajor().Character.ID);
+        return s;
+    }
+
+    [Fact]
+    public void Tutorial05LastOneStandingPassesToTheLobby()
+    {
+        Engine.RegisterScene("Main", MainSceneBuilder.Build);
+        Tutorial05Scene s = Match();
 
         foreach (PlayerData ai in s.Players.GetPlayers().Where(p => p.ally != 1).ToList())
         {
@@ -268,22 +285,18 @@ public class TutorialTests : GameTest
         Assert.Equal("Off to the lobby", s.Next());
         Assert.Equal("Have fun", s.Next());
         Assert.Equal("Main", Engine.SceneName);
+        Engine.Frame();
+        Assert.True(MainView.instance);
+        Assert.Empty(Engine.Errors);
         Assert.Equal(1984, PlayerPrefs.GetInt("TutorialCompleted"));
         Assert.Equal(5, Singleton<UserManager>.Instance.GetTutorialIndex());
         Assert.Equal((4, 3), Reports().Last());
     }
 
     /// <summary>Plays Tutorial05 to the match and knocks out AIs until the given number is left, then the human.</summary>
-    static Tutorial05Scene HumanOutWith(int aisLeft)
+    Tutorial05Scene HumanOutWith(int aisLeft)
     {
-        Singleton<UserManager>.Instance.SetTutorialIndex(4);
-        Tutorial05Scene s = null;
-        Engine.RegisterScene("Tutorial05", () => s = TutorialScenes.Tutorial05());
-        Engine.OpenScene("Tutorial05");
-        s.Next();
-        s.Next();
-        s.Next();
-        TutorialScenes.Until(() => s.Match.InitCompleted);
+        Tutorial05Scene s = Match();
         foreach (PlayerData ai in s.Players.GetPlayers().Where(p => p.ally != 1).Skip(aisLeft).ToList())
         {
             s.KnockOut(ai);
@@ -321,6 +334,7 @@ public class TutorialTests : GameTest
         Assert.NotNull(GameObject.Find("Tutorial05"));
         Assert.Equal(4, Singleton<UserManager>.Instance.GetTutorialIndex());
         Assert.Equal(0, PlayerPrefs.GetInt("TutorialCompleted"));
+        Started(opened);
     }
 
     [Fact]
