@@ -180,6 +180,9 @@ public class TutorialTests : GameTest
         TutorialScenes.Until(() => s.GoalList.Length == 1);
         Assert.Equal("Knock them out  0/3", s.GoalList[0]);
         Assert.False(s.Dog.APRController.stopped);
+        TutorialScenes.Drag(new Vector2(1f, 0f), 1f);
+        Assert.True(s.Player.playerRoot.transform.position.x > 1f);
+        Assert.Equal(1f, s.Player.playerRoot.transform.forward.x, 2);
 
         s.Fall(s.Dog.playerRoot.transform);
         Assert.True(s.Dog.APRController.stopped);
