@@ -47,11 +47,7 @@ public class TutorialTests : GameTest
         TutorialScenes.Drag(new Vector2(0f, 1f), 0.6f);
         Assert.True(s.Mannequins[2].roosterBody.velocity.z > 0f);
         Assert.All(s.Mannequins, m => Assert.False(m.Get<GameObject>("arrow").activeSelf));
-        foreach (Tutorial01Mannequin m in s.Mannequins)
-        {
-            s.Fall(m.transform);
-        }
-        Assert.Equal("Push off  3/3 x", s.GoalList[1]);
+        s.FallCounted(s.Mannequins, "Push off", 3);
 
         Assert.Equal("Well done", s.Next());
         Assert.True(s.StageClear.activeSelf);
@@ -90,11 +86,10 @@ public class TutorialTests : GameTest
         TutorialScenes.Click(s.Skill);
         Engine.Seconds(0.6f);
         Assert.Contains(s.Mannequins, m => m.roosterBody.velocity.magnitude > 0f);
-        foreach (Tutorial01Mannequin m in s.Mannequins.Take(4).ToList())
-        {
-            s.Fall(m.transform);
-        }
-        Assert.Equal(new[] { "Knock off  4/4 x" }, s.GoalList);
+        s.FallCounted(s.Mannequins.Take(1), "Knock off", 4);
+        Engine.Seconds(2f);
+        Assert.Equal(Player.PlayerState.Normal, s.Player.playerState);
+        s.FallCounted(s.Mannequins.Take(3), "Knock off", 4, 1);
 
         Assert.Equal("Great", s.Next());
         Assert.True(s.StageClear.activeSelf);
@@ -136,11 +131,7 @@ public class TutorialTests : GameTest
         Assert.True(mannequins[0].body.velocity.x < 0f);
         Assert.Equal(Vector3.zero, mannequins[1].body.velocity);
         TutorialScenes.Until(() => s.Bomb != null);
-        foreach (Tutorial03Mannequin m in mannequins.Take(3))
-        {
-            s.Fall(m.transform);
-        }
-        Assert.Equal(new[] { "Bomb them  3/3 x" }, s.GoalList);
+        s.FallCounted(mannequins.Take(3), "Bomb them", 3);
 
         Assert.Equal("Now a missile", s.Next());
         Assert.Equal("Fire it", s.Next());
@@ -151,11 +142,7 @@ public class TutorialTests : GameTest
         TutorialScenes.Drag(new Vector2(1f, 0f), 0.15f);
         TutorialScenes.Until(() => missile.exploded);
         Assert.True(target.body.velocity.x > 0f);
-        foreach (Tutorial03Mannequin m in TutorialScenes.All<Tutorial03Mannequin>().Take(3))
-        {
-            s.Fall(m.transform);
-        }
-        Assert.Equal("Missile them  3/3 x", s.GoalList[1]);
+        s.FallCounted(TutorialScenes.All<Tutorial03Mannequin>().Take(3), "Missile them", 3);
 
         Assert.Equal("Wonderful", s.Next());
         Assert.True(s.CreditWindow.activeSelf);
@@ -193,6 +180,9 @@ public class TutorialTests : GameTest
         TutorialScenes.Until(() => s.GoalList.Length == 1);
         Assert.Equal("Knock them out  0/3", s.GoalList[0]);
         Assert.False(s.Dog.APRController.stopped);
+        TutorialScenes.Drag(new Vector2(1f, 0f), 1f);
+        Assert.True(s.Player.playerRoot.transform.position.x > 1f);
+        Assert.Equal(1f, s.Player.playerRoot.transform.forward.x, 2);
 
         s.Fall(s.Dog.playerRoot.transform);
         Assert.True(s.Dog.APRController.stopped);
@@ -255,12 +245,21 @@ public class TutorialTests : GameTest
         Assert.Equal("Welcome to the ring", s.Next());
     }
 
-    [Fact]
-    public void Tutorial05LastOneStandingPassesToTheLobby()
+    /// <summary>The Tutorial05 scene last loaded (a retry loads it again).</summary>
+    Tutorial05Scene opened;
+
+    /// <summary>Opens Tutorial05 and plays it to its match.</summary>
+    Tutorial05Scene Match()
     {
         Singleton<UserManager>.Instance.SetTutorialIndex(4);
-        Tutorial05Scene s = TutorialScenes.Tutorial05();
+        Engine.RegisterScene("Tutorial05", () => opened = TutorialScenes.Tutorial05());
+        Engine.OpenScene("Tutorial05");
+        return Started(opened);
+    }
 
+    /// <summary>Clicks through the opening lines until the match has started: 13 players in Tutorial mode, the human on role 1002.</summary>
+    static Tutorial05Scene Started(Tutorial05Scene s)
+    {
         Assert.Equal("The real match", s.Next());
         Assert.Equal("Thirteen of you", s.Next());
         Assert.Equal("Stay on the floor", s.Next());
@@ -268,6 +267,14 @@ public class TutorialTests : GameTest
         Assert.Equal(GameMode.Tutorial, GameController.instance.GameMode);
         Assert.Equal(13, s.Players.GetPlayers().Count);
         Assert.Equal(1002, s.Players.GetMajor().Character.ID);
+        return s;
+    }
+
+    [Fact]
+    public void Tutorial05LastOneStandingPassesToTheLobby()
+    {
+        Engine.RegisterScene("Main", MainSceneBuilder.Build);
+        Tutorial05Scene s = Match();
 
         foreach (PlayerData ai in s.Players.GetPlayers().Where(p => p.ally != 1).ToList())
         {
@@ -281,22 +288,18 @@ public class TutorialTests : GameTest
         Assert.Equal("Off to the lobby", s.Next());
         Assert.Equal("Have fun", s.Next());
         Assert.Equal("Main", Engine.SceneName);
+        Engine.Frame();
+        Assert.True(MainView.instance);
+        Assert.Empty(Engine.Errors);
         Assert.Equal(1984, PlayerPrefs.GetInt("TutorialCompleted"));
         Assert.Equal(5, Singleton<UserManager>.Instance.GetTutorialIndex());
         Assert.Equal((4, 3), Reports().Last());
     }
 
     /// <summary>Plays Tutorial05 to the match and knocks out AIs until the given number is left, then the human.</summary>
-    static Tutorial05Scene HumanOutWith(int aisLeft)
+    Tutorial05Scene HumanOutWith(int aisLeft)
     {
-        Singleton<UserManager>.Instance.SetTutorialIndex(4);
-        Tutorial05Scene s = null;
-        Engine.RegisterScene("Tutorial05", () => s = TutorialScenes.Tutorial05());
-        Engine.OpenScene("Tutorial05");
-        s.Next();
-        s.Next();
-        s.Next();
-        TutorialScenes.Until(() => s.Match.InitCompleted);
+        Tutorial05Scene s = Match();
         foreach (PlayerData ai in s.Players.GetPlayers().Where(p => p.ally != 1).Skip(aisLeft).ToList())
         {
             s.KnockOut(ai);
@@ -334,6 +337,7 @@ public class TutorialTests : GameTest
         Assert.NotNull(GameObject.Find("Tutorial05"));
         Assert.Equal(4, Singleton<UserManager>.Instance.GetTutorialIndex());
         Assert.Equal(0, PlayerPrefs.GetInt("TutorialCompleted"));
+        Started(opened);
     }
 
     [Fact]
