@@ -22,6 +22,7 @@ public class ModeScene
     public TipView tipView;
     public MarathonView marathonView;
     public List<Crown> crowns;
+    public VariableJoystick joystick;
 
     /// <summary>The map the match plays on (once started).</summary>
     public GameMap Map => GameController.instance.CurrentMap;
@@ -29,7 +30,7 @@ public class ModeScene
     /// <summary>The "PointRace" scene: a PointRaceMap per round, a revive point above each block.</summary>
     public static ModeScene PointRace()
     {
-        ModeScene s = new ModeScene { match = MatchScene.Build<PointRaceMap>(4) };
+        ModeScene s = Match<PointRaceMap>();
         foreach (PointRaceMap map in s.match.maps)
         {
             map.revivePlayerPositions = map.fallHexagonBlocks.Concat(new[] { map.mainHex })
@@ -66,7 +67,7 @@ public class ModeScene
         Hidden(s.koView.koImg);
         Hidden(s.koView.stunImg);
 
-        FXPrefab("RainbowSmall", FXObject.FXType.Rainbow);
+        Props.Fx("RainbowSmall", FXObject.FXType.Rainbow);
         s.match.With(s.wordView).With(view).With(s.pointRace).With(s.realTimeRanking).With(s.ranking).With(feedback).With(s.koView);
         return s;
     }
@@ -77,7 +78,7 @@ public class ModeScene
     /// </summary>
     public static ModeScene Brawl()
     {
-        ModeScene s = new ModeScene { match = MatchScene.Build<GameMap>(4) };
+        ModeScene s = Match<GameMap>();
         s.wordView = Make<WordView>();
         s.pointRaceView = HUD();
         s.tipView = Make<TipView>();
@@ -121,6 +122,19 @@ public class ModeScene
         return s.Start().RunOpening();
     }
 
+    /// <summary>
+    /// MatchScene with game maps of type TMap and the joystick the human walks with; the prefabs its maps drop and its
+    /// roles' skills load registered, as Resources hold them.
+    /// </summary>
+    static ModeScene Match<TMap>() where TMap : GameMap
+    {
+        Props.MapDrops();
+        Props.SkillEffects();
+        ModeScene s = new ModeScene { match = MatchScene.Build<TMap>(4), joystick = Make<VariableJoystick>() };
+        s.match.With(s.joystick);
+        return s;
+    }
+
     public ModeScene Start()
     {
         match.Start();
@@ -153,20 +167,6 @@ public class ModeScene
         Engine.Frame();
     }
 
-    /// <summary>A buff the map drops (PowerBuffObject, SpeedBuffObject, SkillBuffObject, Gold_Big, …), registered at its path.</summary>
-    public static T BuffPrefab<T>(string path, BuffObject.BuffType type) where T : BuffObject
-    {
-        GameObject go = new GameObject(path);
-        go.SetActive(false);
-        go.AddComponent<MeshRenderer>();
-        go.AddComponent<Rigidbody>();
-        go.AddComponent<SphereCollider>().isTrigger = true;
-        T buff = go.AddComponent<T>();
-        buff.buffType = type;
-        Engine.Register(path, go);
-        return buff;
-    }
-
     /// <summary>PointRaceView, the matches' common HUD (time left, players left, score, revive count).</summary>
     static PointRaceView HUD()
     {
@@ -191,16 +191,6 @@ public class ModeScene
         crown.equipmentTransforms = new EquipmentTransformData[0];
         Engine.Register("Crowns/Crown" + place, go);
         return crown;
-    }
-
-    static void FXPrefab(string path, FXObject.FXType type)
-    {
-        GameObject go = new GameObject(path);
-        go.SetActive(false);
-        go.AddComponent<ParticleSystem>();
-        FXObject fx = go.AddComponent<FXObject>();
-        fx.fXType = type;
-        Engine.Register(path, go);
     }
 
     static T Make<T>(bool fill = true) where T : Component

@@ -16,7 +16,6 @@ public class ModeTests : GameTest
     {
         Controller(GameMode.Normal);
         ModeScene s = ModeScene.Brawl();
-        ModeScene.BuffPrefab<BuffObject>("PowerBuffObject", BuffObject.BuffType.PowerBuff);
         GameMap map = s.match.maps[0];
         List<HexagonBlock> blocks = map.fallHexagonBlocks.Where(b => b.name != "Block00").ToList();
         blocks.ForEach(b => b.fallType = HexagonBlock.FallType.Auto);

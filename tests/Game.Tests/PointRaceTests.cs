@@ -94,9 +94,6 @@ public class PointRaceTests : GameTest
     public void GoldBuffAddsItsScoreToTheRankingAndTheHumansScore()
     {
         ModeScene s = ModeScene.Race(4, 10f);
-        GoldBuff prefab = ModeScene.BuffPrefab<GoldBuff>("Gold_Big", BuffObject.BuffType.Gold);
-        prefab.goldType = GoldBuff.GoldType.Big;
-        prefab.score = 5;
         PlayerData major = PlayerManager.Instance.GetMajor();
         s.match.propsView.getGoldBigImg.gameObject.SetActive(false);
 
@@ -131,6 +128,24 @@ public class PointRaceTests : GameTest
             Engine.Frame();
         }
         Assert.Equal(new[] { 3f, 4f, 5f, 5f }, waits);
+    }
+
+    [Fact]
+    public void TheHumanWalksByTheJoystickAndTheCrazyPhasesDropsPlayOnToTheRanking()
+    {
+        ModeScene s = ModeScene.Race(4, 0.1f, 26f, 0.1f);
+        Transform human = PlayerManager.Instance.GetMajor().playerObject.playerRoot.transform;
+        float x = human.position.x;
+        CombatArena.Drag(new Vector2(500f, 300f), new Vector2(560f, 300f));
+        Engine.Seconds(0.5f);
+        Input.SetMouseButton(0, false);
+        Assert.True(human.position.x > x + 1f);
+
+        Engine.Seconds(26f);
+        Assert.True(s.ranking.panel.activeSelf);
+        Assert.Equal(new[] { "Bomb", "Pickable" }, SceneObjectPool<MapObjectPool, MapObject>.Instance.all.Select(m => m.name.Replace("(Clone)", "")));
+        Assert.Equal(new[] { "SkillBuffObject", "Gold_Small", "SpeedBuffObject" }, SceneObjectPool<BuffObjectPool, BuffObject>.Instance.all.Select(b => b.name.Replace("(Clone)", "")));
+        Assert.StartsWith("Plunger", SceneObjectPool<MeleeWeaponPool, MeleeWeapon>.Instance.all.Single().name);
     }
 
     [Fact]

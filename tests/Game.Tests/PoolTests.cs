@@ -106,8 +106,8 @@ public class PoolTests : GameTest
         Props.Box();
         Props.Bomb();
         Props.Plungers();
-        Props.Buff<GoldBuff>("Gold_Big", BuffObject.BuffType.Gold).goldType = GoldBuff.GoldType.Big;
-        Props.Buff<GoldBuff>("Gold_Small", BuffObject.BuffType.Gold).goldType = GoldBuff.GoldType.Small;
+        Props.Gold("Gold_Big", GoldBuff.GoldType.Big, 5);
+        Props.Gold("Gold_Small", GoldBuff.GoldType.Small, 1);
         BuffObjectPool buffs = SceneObjectPool<BuffObjectPool, BuffObject>.Instance;
         MeleeWeaponPool weapons = SceneObjectPool<MeleeWeaponPool, MeleeWeapon>.Instance;
 

@@ -171,4 +171,43 @@ public static class Props
         buff.buffType = type;
         return Done(buff, path);
     }
+
+    /// <summary>A gold buff of that size and score.</summary>
+    public static GoldBuff Gold(string path, GoldBuff.GoldType type, int score)
+    {
+        GoldBuff gold = Buff<GoldBuff>(path, BuffObject.BuffType.Gold);
+        gold.goldType = type;
+        gold.score = score;
+        return gold;
+    }
+
+    /// <summary>
+    /// Everything a game map drops, by the paths GameMap loads (box, bomb, missile, plungers and severed limb, gold egg,
+    /// the power, speed, skill and health buffs, big and small gold), and the bomb's blast.
+    /// </summary>
+    public static void MapDrops()
+    {
+        Box();
+        Bomb();
+        Missile();
+        Plungers();
+        GoldEgg();
+        Buff<BuffObject>("PowerBuffObject", BuffObject.BuffType.PowerBuff).provideForce = 3;
+        Buff<BuffObject>("SpeedBuffObject", BuffObject.BuffType.SpeedBuff).provideSpeed = 2;
+        Buff<BuffObject>("SkillBuffObject", BuffObject.BuffType.SkillBuff).provideSkillEnergyRadio = 0.5f;
+        Buff<HelthPointBuff>("HelthPointBuff", BuffObject.BuffType.HelthPointBuff);
+        Gold("Gold_Big", GoldBuff.GoldType.Big, 5);
+        Gold("Gold_Small", GoldBuff.GoldType.Small, 1);
+        Fx("FX_CloudExplosionYellow", FXObject.FXType.Bomb);
+    }
+
+    /// <summary>What the roles' skills load: the panda's and the hippo's blast, the monkey's dust, the unicorn's flash, the eagle's egg bomb, the hippo's target sign.</summary>
+    public static void SkillEffects()
+    {
+        Fx("BodySlam", FXObject.FXType.PandaSkill);
+        Fx("jumpDust", FXObject.FXType.MonkeySkill);
+        Fx("Flash_Gold", FXObject.FXType.UnicornSkill);
+        Bomb("EggBomb");
+        Done(Root("TargetSign", "Untagged").AddComponent<LifeTimeBehaviour>(), "TargetSign");
+    }
 }

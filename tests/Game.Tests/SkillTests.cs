@@ -37,17 +37,10 @@ public class SkillTests : GameTest
             .Select(n => n.numbers.FindIndex(i => i.gameObject.activeSelf)));
     }
 
-    static void Fx()
-    {
-        Props.Fx("BodySlam", FXObject.FXType.PandaSkill);
-        Props.Fx("jumpDust", FXObject.FXType.MonkeySkill);
-        Props.Fx("Flash_Gold", FXObject.FXType.UnicornSkill);
-    }
-
     static PlayerObject Hero(int id)
     {
         Arena.Build();
-        Fx();
+        Props.SkillEffects();
         PlayerObject hero = Arena.Spawn(id, 1, Vector3.zero);
         Engine.Frame();
         return hero;
@@ -59,7 +52,7 @@ public class SkillTests : GameTest
     public void TheSkillButtonShowsEnergyAgainstCostAndWhenFullATapSpendsItOnThePandasHopAndBlast()
     {
         Arena.Build();
-        Fx();
+        Props.SkillEffects();
         PlayerObject panda = Arena.Spawn(1002, 1, Vector3.zero);
         PlayerObject near = Arena.Spawn(1001, 2, new Vector3(3f, 0f, 0f), true);
         PlayerObject far = Arena.Spawn(1001, 3, new Vector3(12f, 0f, 0f), true);
@@ -127,7 +120,6 @@ public class SkillTests : GameTest
     public void TheEagleFliesAheadAndHisEggBombBlowsAwayEnemiesWhereHeTookOff()
     {
         PlayerObject eagle = Hero(1003);
-        Props.Bomb("EggBomb");
         Props.Fx("FX_CloudExplosionYellow", FXObject.FXType.Bomb);
         PlayerObject enemy = Arena.Spawn(1002, 2, new Vector3(0f, 0f, -2f), true);
 
