@@ -307,13 +307,8 @@ public class KnockoutTests : GameTest
     public void EveryoneRecoversEnergyEachSecondAndAnAICastsHisSkillAtHisAICost()
     {
         MatchScene match = Open(3);
-        GameObject dust = new GameObject("BodySlam");
-        dust.SetActive(false);
-        dust.AddComponent<ParticleSystem>();
-        dust.AddComponent<FXObject>().fXType = FXObject.FXType.PandaSkill;
-        Engine.Register("BodySlam", dust);
         PlayerData human = PlayerManager.Instance.GetMajor();
-        PlayerData ai = PlayerManager.Instance.GetPlayers().First(p => p.ally != 1 && p.Character.ID == 1002);
+        PlayerData ai = PlayerManager.Instance.GetPlayers().First(p => p.ally != 1 && p.Character.ID == 1001);
         ai.AddEnergy(ai.GetSkillEnergyCostAI() - ai.GetCurrentEnergy() - 1);
         human.AddEnergy(100 - human.GetCurrentEnergy());
         int aiEnergy = ai.GetCurrentEnergy();

@@ -119,4 +119,23 @@ public class MatchingTests : GameTest
         Assert.Equal(3, ai.playerObject.equipmentBonus.PowerLevel);
         Assert.Empty(PlayerManager.Instance.GetMajor().playerObject.Equipments);
     }
+
+    [Fact]
+    public void TheAIsCharactersFollowTheOddsOfTheRolesRound()
+    {
+        MatchingSceneBuilder.Lobby(1002, 9001, 0);
+        Dictionary<int, int> Mix()
+        {
+            PlayerManager.playerMaxCount = 300;
+            PlayerManager.Instance.InitPlayers();
+            return PlayerManager.Instance.GetPlayers().Where(p => p.ally != 1).GroupBy(p => p.Character.ID).ToDictionary(g => g.Key, g => g.Count());
+        }
+
+        Dictionary<int, int> first = Mix();
+        Assert.Equal(new[] { 1004, 1001, 1003, 1006 }, first.OrderByDescending(c => c.Value).Select(c => c.Key));
+        UserManager.Instance.SetRoleMapRound(1002, 9001, 2);
+        Dictionary<int, int> third = Mix();
+        Assert.Contains(1007, third.Keys);
+        Assert.DoesNotContain(1002, third.Keys);
+    }
 }
