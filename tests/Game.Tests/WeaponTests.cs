@@ -125,6 +125,15 @@ public class WeaponTests : GameTest
         Assert.Equal(15, human.GetPlayerData().totalScore);
         Assert.False(human.hasEquipment);
         Assert.False(coin.gameObject.activeSelf);
+
+        Props.Box();
+        MapObject box = SceneObjectPool<MapObjectPool, MapObject>.Instance.Get("Pickable", MapObject.MapObjectType.Pickable);
+        box.transform.position = human.playerRoot.transform.position;
+        PlayerObject next = Arena.Spawn(1001, 2, new Vector3(0f, 0f, 6f), true);
+        Assert.Same(coin, Drop<GoldCoin>("GoldEgg", MeleeWeapon.MeleeWeaponType.GoldEgg, new Vector3(0f, 0.5f, 6.3f)));
+        Engine.Seconds(0.6f);
+        Assert.Same(box, human.playerRoot.throwable);
+        Assert.Same(coin, next.weapon);
     }
 
     [Fact]
