@@ -51,4 +51,19 @@ public class LobbyTests : GameTest
         Assert.Equal("65", view.goldTxt.text);
         Assert.Equal("2", view.reputationTxt.text);
     }
+
+    [Fact]
+    public void EachYesOnTheGetGoldPopupLoadsOneAdForFiveGold()
+    {
+        MainSceneBuilder.Launch();
+        MainView view = MainSceneBuilder.Open();
+        for (int tap = 1; tap <= 3; tap++)
+        {
+            Click(view.getGoldBtn);
+            Click(view.popupView.yesBtn);
+            Engine.Frames(8);
+            Assert.Equal(60 + 5 * tap, UserManager.Instance.GetGold());
+        }
+        Assert.DoesNotContain("广告正在加载中...", SdkScenes.ShownToasts());
+    }
 }
