@@ -90,6 +90,27 @@ public class CombatRuleTests : GameTest
     }
 
     [Fact]
+    public void ACharactersReachIsTheSameWhicheverWayHeIsTurned()
+    {
+        PlayerObject human = Spawn(1002, 1, At(0f, 0f));
+        PlayerObject hippo = Spawn(1006, 2, At(2.6f, 0f));
+        hippo.enabled = false;
+        int shoves = 0;
+        human.playerRoot.PowerLevelCalculated += p => shoves++;
+        hippo.playerRoot.PowerLevelCalculated += p => shoves++;
+        foreach (float angle in new[] { 0f, 30f, 45f, 60f })
+        {
+            human.playerRoot.transform.rotation = hippo.playerRoot.transform.rotation = Quaternion.Euler(0f, angle, 0f);
+            Engine.Frames(2);
+            Assert.Equal(0, shoves);
+        }
+
+        hippo.playerRoot.transform.position = At(1.9f, 0f);
+        Engine.Frame();
+        Assert.NotEqual(0, shoves);
+    }
+
+    [Fact]
     public void ZoomCameraPullsTheCameraBackSmoothlyAndReturnsIt()
     {
         PlayerObject human = Spawn(1002, 1, At(0f, 0f));
