@@ -131,7 +131,7 @@ public class PointRaceTests : GameTest
     }
 
     [Fact]
-    public void TheHumanWalksByTheJoystickAndTheCrazyPhasesDropsPlayOnToTheRanking()
+    public void TheHumanWalksByTheJoystickAndTheCrazyPhaseDropsPlayOnToTheRanking()
     {
         ModeScene s = ModeScene.Race(4, 0.1f, 26f, 0.1f);
         Transform human = PlayerManager.Instance.GetMajor().playerObject.playerRoot.transform;
