@@ -8,47 +8,11 @@ using Xunit;
 
 public class ItemSpawningTests : GameTest
 {
-    /// <summary>Registers an item prefab at a pool's path: its body, mesh, trigger and blank parts.</summary>
-    static T Item<T>(string path, Action<T> setUp = null) where T : Component
-    {
-        GameObject go = new GameObject(path);
-        go.SetActive(false);
-        go.tag = "item";
-        go.AddComponent<Rigidbody>();
-        go.AddComponent<MeshRenderer>();
-        go.AddComponent<SphereCollider>().isTrigger = true;
-        T item = go.AddComponent<T>();
-        setUp?.Invoke(item);
-        Engine.Fill(item);
-        Engine.Register(path, go);
-        return item;
-    }
-
+    /// <summary>The prefabs the map drops, and the big gold Knockout drops.</summary>
     static void RegisterItems()
     {
-        Item<BuffObject>("PowerBuffObject", b => b.buffType = BuffObject.BuffType.PowerBuff);
-        Item<GoldBuff>("Gold_BigStar", b => { b.buffType = BuffObject.BuffType.Gold; b.goldType = GoldBuff.GoldType.Big; });
-        Item<MapObject>("Pickable", m => m.mapObjectType = MapObject.MapObjectType.Pickable);
-        Item<Bomb>("Bomb", m =>
-        {
-            m.mapObjectType = MapObject.MapObjectType.Bomb;
-            GameObject trigger = new GameObject("BombTrigger");
-            trigger.transform.SetParent(m.transform);
-            m.bombTrigger = trigger.AddComponent<BombTrigger>();
-            typeof(BombTrigger).GetField("theBomb", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(m.bombTrigger, m);
-        });
-        Item<Missile>("Missile", m =>
-        {
-            m.mapObjectType = MapObject.MapObjectType.Missile;
-            GameObject laser = new GameObject("laser");
-            laser.transform.SetParent(m.transform);
-            laser.AddComponent<AimingLaser>();
-            typeof(Missile).GetField("laser", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(m, laser);
-        });
-        for (int i = 0; i < 3; i++)
-        {
-            Item<Plunger>("Plungers/Plunger" + i, p => p.meleeWeaponType = MeleeWeapon.MeleeWeaponType.Plunger);
-        }
+        Props.MapDrops();
+        Props.Gold("Gold_BigStar", GoldBuff.GoldType.Big, 5);
     }
 
     static List<T> Spawned<T>(List<T> all) where T : Component => all.Where(c => c && c.gameObject.activeSelf).ToList();
