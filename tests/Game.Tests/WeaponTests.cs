@@ -156,4 +156,26 @@ public class WeaponTests : GameTest
         Engine.Seconds(3f);
         Assert.Equal(0, human.GetPlayerData().totalScore);
     }
+
+    [Fact]
+    public void AGoldCoinKnockedOutOfAnAIsHandsCanBeHeldAgainOnceItLies()
+    {
+        Arena.Build();
+        Props.GoldEgg();
+        PlayerObject ai = Arena.Spawn(1002, 2, Vector3.zero, true);
+        PlayerObject human = Arena.Spawn(1001, 1, new Vector3(0f, 0f, 6f));
+        GoldCoin coin = Drop<GoldCoin>("GoldEgg", MeleeWeapon.MeleeWeaponType.GoldEgg, new Vector3(0f, 0.5f, 0.3f));
+        Engine.Seconds(1f);
+        Assert.Same(coin, ai.playerRoot.weapon);
+
+        human.playerRoot.transform.position = new Vector3(0f, Arena.Stand, 0.8f);
+        Engine.Seconds(0.2f);
+        Assert.Null(ai.weapon);
+        human.playerRoot.transform.position = new Vector3(0f, Arena.Stand, 6f);
+        Engine.Seconds(1.2f);
+        coin.transform.position = ai.playerRoot.transform.position + new Vector3(0f, -0.5f, 0.3f);
+        Engine.Seconds(1f);
+        Assert.Same(coin, ai.playerRoot.weapon);
+        Assert.Same(ai.playerRoot.transform, coin.transform.parent);
+    }
 }

@@ -139,6 +139,9 @@ public class GoldCoin: MeleeWeapon
 		user.hasEquipment = false;
 		mainCollider.enabled = true;
 		user.weapon = null;
+		user.playerRoot.weapon = null;
+		user.pickingTime = 0f;
+		equipped = false;
 		user.launchCooldown = 0f;
 		user.isLaunchingWeapon = false;
 		yield return new WaitForSeconds(1f);
