@@ -185,7 +185,7 @@ namespace UnityEngine
                 }
                 foreach (Component c in go.components)
                 {
-                    if (c is Collider col && col.enabled && Object.Alive(col))
+                    if (c is Collider col && Live(col))
                     {
                         found.Add(col);
                     }
