@@ -284,7 +284,7 @@ public class APRController : MonoBehaviour
             float dy = fall * dt;
             if (dy < 0f && FindGround(position, StandHeight - dy, out groundY) && position.y + dy <= groundY + StandHeight)
             {
-                position.y = System.Math.Min(position.y, groundY + StandHeight);
+                position.y = groundY + StandHeight;
                 fall = 0f;
                 hasStood = true;
             }

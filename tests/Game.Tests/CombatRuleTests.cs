@@ -71,8 +71,9 @@ public class CombatRuleTests : GameTest
     }
 
     [Fact]
-    public void HumanWalksOnlyOnTheGroundAndNotWhileRecoveringFromAHit()
+    public void HumanWalksOnlyOnTheGroundAndUpAStepAndNotWhileRecoveringFromAHit()
     {
+        Block("Step", LayerType.Ground, new Vector3(0f, 0.3f, 20f), new Vector3(40f, 1f, 30f));
         PlayerObject human = Spawn(1002, 1, new Vector3(0f, 6f, 0f));
         Drag(new Vector2(500f, 300f), new Vector2(500f, 400f));
 
@@ -87,6 +88,8 @@ public class CombatRuleTests : GameTest
         Assert.Equal(z, RootOf(human).z);
         Engine.Seconds(0.3f);
         Assert.True(RootOf(human).z > z + 1f);
+        Assert.True(Until(2f, () => RootOf(human).z > 6f));
+        Assert.Equal(StandY + 0.3f, RootOf(human).y, 3);
     }
 
     [Fact]
