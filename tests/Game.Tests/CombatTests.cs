@@ -150,7 +150,7 @@ public class CombatTests : GameTest
     }
 
     [Fact]
-    public void ParalysisStopsTheControllerForItsTimeThenFreesIt()
+    public void ParalysisStopsAnActiveControllerForItsTimeThenFreesIt()
     {
         PlayerObject human = Spawn(1002, 1, At(0f, 0f));
         Engine.Frame();
@@ -166,6 +166,10 @@ public class CombatTests : GameTest
         Assert.False(human.APRController.stopped);
         Assert.True(effect == null);
         Assert.True(RootOf(human).z > 3f);
+
+        human.gameObject.SetActive(false);
+        human.playerRoot.gameObject.AddComponent<ParalysisEffect>().Apply(human);
+        Assert.False(human.APRController.stopped);
     }
 
     [Fact]

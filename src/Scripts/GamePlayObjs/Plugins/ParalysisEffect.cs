@@ -5,9 +5,9 @@ public class ParalysisEffect : MonoBehaviour
 {
     public void Apply(PlayerObject player, float duration = 1f)
     {
-        player.APRController.stopped = true;
         if (player && player.gameObject.activeSelf)
         {
+            player.APRController.stopped = true;
             StartCoroutine(ApplyEffect(player, duration));
         }
     }
