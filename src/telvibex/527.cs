@@ -765,11 +765,8 @@ public class PlayerObject : SceneObject
 
         if (targetFar)
         {
-            if (target)
-            {
-                launchCooldown = weapon.Launch(APRController.GetJoints(), launchPosition,
-                    (target as PlayerObject).playerRoot.transform.forward);
-            }
+            launchCooldown = weapon.Launch(APRController.GetJoints(), launchPosition,
+                playerRoot.transform.forward);
         }
         else
         {

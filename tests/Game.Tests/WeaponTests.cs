@@ -62,6 +62,23 @@ public class WeaponTests : GameTest
     }
 
     [Fact]
+    public void APlungerThrownWithNoEnemyAboutFliesAheadAndCanBePickedUpAgain()
+    {
+        Arena.Build();
+        Props.Plungers();
+        PlayerObject human = Arena.Spawn(1002, 1, Vector3.zero);
+        Plunger plunger = Drop<Plunger>("Plungers/Plunger", MeleeWeapon.MeleeWeaponType.Plunger, new Vector3(0f, 0.5f, 0.3f));
+        Engine.Seconds(0.7f);
+        Assert.Same(plunger, human.weapon);
+
+        LetGo();
+        Engine.Seconds(1.5f);
+        Assert.NotSame(human.weaponPosition, plunger.transform.parent);
+        Assert.True(plunger.transform.position.z > 1f);
+        Assert.False(plunger.hasOwner());
+    }
+
+    [Fact]
     public void ASeveredLimbAddsItsPowerWhileHeldAndIsDroppedOnAHardHitOnly()
     {
         Arena.Build();
