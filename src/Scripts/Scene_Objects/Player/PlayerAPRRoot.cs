@@ -183,7 +183,7 @@ public class PlayerAPRRoot : SceneObject
                 }
             }
         }
-        if (paralyzedDuration <= 0 && other.gameObject.layer == GameLayer.GetLayer(LayerType.SceneObject) || other.gameObject.layer == GameLayer.GetLayer(LayerType.MajorPlayer))
+        if (paralyzedDuration <= 0 && (other.gameObject.layer == GameLayer.GetLayer(LayerType.SceneObject) || other.gameObject.layer == GameLayer.GetLayer(LayerType.MajorPlayer)))
         {
             SceneObject obj = other.gameObject.GetComponent<SceneObject>();
             if (obj && obj is PlayerAPRRoot)
@@ -661,7 +661,10 @@ public class PlayerAPRRoot : SceneObject
         hitStates.Remove(hitterUUID);
         playerObject.AiEnabled = true;
         playerObject.APRController.stopped = false;
-        playerObject.GetAgent().enabled = true;
+        if (playerObject.canAttack)
+        {
+            playerObject.GetAgent().enabled = true;
+        }
     }
 
     private void OnGetBuff()
