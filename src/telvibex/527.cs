@@ -575,7 +575,7 @@ public class PlayerObject : SceneObject
                 }
 
                 var forceToLaunch = false;
-                if (throwChance > Random.Range(0, 1))
+                if (throwChance > Random.Range(0f, 1f))
                 {
                     forceToLaunch = true;
                     throwChance = -1f;
@@ -867,7 +867,6 @@ public class PlayerObject : SceneObject
                                 {
                                     shortestDist = dist;
                                     target = block;
-                                    return;
                                 }
                             }
                         }
@@ -1309,6 +1308,10 @@ public class PlayerObject : SceneObject
                 var joints = APRController.GetJoints();
                 weaponAttackCooldown = weapon.RightHandLightAttack(joints);
                 StartCoroutine(WaitForWeaponAttack());
+            }
+            else
+            {
+                return;
             }
 
             if (attackCooldown == 0)
