@@ -84,7 +84,8 @@ public class KnockoutTests : GameTest
         Assert.False(match.knockoutScene.GAME_PHASE_NORMAL_BGM.isPlaying);
         Engine.Seconds(1f);
         Assert.True(match.knockoutView.crazeTip1.color.a > 0f);
-        Assert.NotEqual(Color.white, match.knockoutScene.skybox.GetColor("_TopColor"));
+        Color sky = match.knockoutScene.skybox.GetColor("_TopColor");
+        Assert.True(sky.r == 1f && sky.g > 0.2f && sky.g < 0.5f, sky.ToString());
 
         human.HelthPoint = 1;
         Fall(human);

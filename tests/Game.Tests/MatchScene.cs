@@ -143,6 +143,7 @@ public class MatchScene
         }
 
         knockoutScene = Make<KnockoutScene>("KnockoutScene");
+        knockoutScene.GAME_PHASE_NORMAL_TOP_COLOR = Color.white;
         knockoutScene.GAME_PHASE_CRAZY_TOP_COLOR = Color.red;
         knockoutScene.GAME_PHASE_CRAZY_BOTTOM_COLOR = Color.yellow;
         knockoutView = Make<KnockoutView>("KnockoutView");

@@ -31,7 +31,7 @@ public class PointRaceTests : GameTest
         Engine.Seconds(1.2f);
         Assert.Equal("1", s.pointRaceView.scoreTxt.text);
         Color sky = s.pointRace.skybox.GetColor("_TopColor");
-        Assert.True(sky.r > 0.5f && sky.g == 0f, sky.ToString());
+        Assert.True(sky.r == 1f && sky.g > 0.2f && sky.g < 0.5f, sky.ToString());
         Assert.False(victim.playerObject.playerRoot.isDied);
         Assert.Contains(s.Map.GetComponent<PointRaceMap>().revivePlayerPositions, p => Vector3.Distance(p.position, victim.playerObject.playerRoot.transform.position) < 1f);
 

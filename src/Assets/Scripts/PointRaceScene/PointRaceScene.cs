@@ -140,6 +140,8 @@ public class PointRaceScene : MonoBehaviour
         //天空盒
         skybox.SetColor(TopColor, GAME_PHASE_BEGIN_TOP_COLOR);
         skybox.SetColor(BottomColor, GAME_PHASE_BEGIN_BOTTOM_COLOR);
+        currentTopColor = GAME_PHASE_BEGIN_TOP_COLOR;
+        currentBottomColor = GAME_PHASE_BEGIN_BOTTOM_COLOR;
         PlayerManager.Instance.OnPlayerSort += ShowCrowns;
         GameSceneController.instance.OnPlayerSpawn += PlayerSpawn;
         map = GameController.instance.CurrentMap;

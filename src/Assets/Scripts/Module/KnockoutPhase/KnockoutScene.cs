@@ -56,6 +56,8 @@ public class KnockoutScene : MonoBehaviour
             skybox.SetColor(TopColor, GAME_PHASE_NORMAL_TOP_COLOR);
             skybox.SetColor(BottomColor, GAME_PHASE_NORMAL_BOTTOM_COLOR);
         }
+        currentTopColor = GAME_PHASE_NORMAL_TOP_COLOR;
+        currentBottomColor = GAME_PHASE_NORMAL_BOTTOM_COLOR;
 
         currentMapSeriesData = GameController.instance.ChooseMapData;
 
