@@ -121,6 +121,15 @@ namespace DG.Tweening
 
         internal void Add(float at, Tween tween)
         {
+            // As in DOTween, a sequence is locked once updated: a tween added then plays on its own, a callback never runs.
+            if (Elapsed > 0f)
+            {
+                if (tween is Marker)
+                {
+                    tween.Deactivate();
+                }
+                return;
+            }
             tween.Owner = this;
             items.Add(new KeyValuePair<float, Tween>(at, tween));
             Duration = Math.Max(Duration, at + tween.Span);

@@ -88,6 +88,12 @@ public class PointRaceTests : GameTest
         Engine.Seconds(2.1f);
         Assert.False(ais[0].playerObject.playerRoot.isDied);
         Assert.Equal(s.crowns[0].name + "(Clone)", ais[0].playerObject.GetComponentsInChildren<Crown>().Single().name);
+
+        // the multipliers fly off one after another, each once it has faded in where it is
+        List<RectTransform> icons = s.pointRaceView.killTheFirstThreeScorePrefabs;
+        Assert.True(CombatArena.Until(1f, () => icons[0].anchoredPosition != Vector2.zero));
+        Assert.Equal(Vector2.zero, icons[1].anchoredPosition);
+        Assert.True(CombatArena.Until(0.5f, () => icons[1].anchoredPosition != Vector2.zero));
     }
 
     [Fact]

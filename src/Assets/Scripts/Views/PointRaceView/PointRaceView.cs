@@ -162,13 +162,13 @@ public class PointRaceView : MonoBehaviour
 
     public void OnKillTheFirstThreeScore()
     {
-        var sequence = DOTween.Sequence();
         StartCoroutine(IE_OnKillTheFirstThreeScore());
 
         IEnumerator IE_OnKillTheFirstThreeScore()
         {
             foreach (var item in killTheFirstThreeScorePrefabs)
             {
+                var sequence = DOTween.Sequence();
                 float originalAnchoredPositionX = item.anchoredPosition.x;
                 float originalAnchoredPositionY = item.anchoredPosition.y;
                 float x = Random.Range(originalAnchoredPositionX - offset, originalAnchoredPositionX + offset);
