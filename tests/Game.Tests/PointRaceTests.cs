@@ -137,6 +137,21 @@ public class PointRaceTests : GameTest
     }
 
     [Fact]
+    public void PlayersRevivingTogetherShareTheOnlyRevivePoint()
+    {
+        MatchScene.Controller(GameMode.PointRace, 1002);
+        PlayerManager.playerMaxCount = 3;
+        ModeScene s = ModeScene.PointRace();
+        s.match.maps.ForEach(m => ((PointRaceMap)m).revivePlayerPositions.RemoveRange(1, 15));
+        s.Start().RunOpening();
+        List<PlayerData> ais = PlayerManager.Instance.GetPlayers().Where(p => p.ally != 1).ToList();
+        ais.ForEach(ai => ModeScene.Kill(ai));
+        Engine.Seconds(3.1f);
+        Vector3 point = s.Map.GetComponent<PointRaceMap>().revivePlayerPositions[0].position;
+        Assert.All(ais, ai => Assert.True(Vector3.Distance(point, ai.playerObject.playerRoot.transform.position) < 1f));
+    }
+
+    [Fact]
     public void TheHumanWalksByTheJoystickAndTheCrazyPhaseDropsPlayOnToTheRanking()
     {
         ModeScene s = ModeScene.Race(4, 0.1f, 26f, 0.1f);

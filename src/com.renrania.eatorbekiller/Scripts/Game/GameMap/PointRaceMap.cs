@@ -27,6 +27,10 @@ public class PointRaceMap : GameMap
     public override Vector3 GetRandomRevivePlayerPos()
     {
         var length = revivePositions.Count;
+        if (length == 0)
+        {
+            return revivePlayerPositions[Random.Range(0, revivePlayerPositions.Count)].position;
+        }
         var i = Random.Range(0, length);
         var pos = revivePositions[i];
         revivePositions.RemoveAt(i);
