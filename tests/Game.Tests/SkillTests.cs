@@ -59,6 +59,8 @@ public class SkillTests : GameTest
         SkillButton button = Button();
         Activate(button);
         PlayerData data = panda.GetPlayerData();
+        Engine.Frame();
+        Assert.Equal("0", Shown(button.n2));
         data.AddEnergy(5);
         Engine.Frame();
 
@@ -74,10 +76,12 @@ public class SkillTests : GameTest
         Assert.Equal(1f, button.progressBar.fillAmount);
         Assert.True(button.angerIcons[1].gameObject.activeSelf);
         Assert.False(button.idleIcons[1].gameObject.activeSelf);
+        Engine.Seconds(0.5f);
 
         Click(button.self);
         Assert.Equal(0, data.GetCurrentEnergy());
         Engine.Seconds(0.2f);
+        Assert.Equal(1f, button.back3.color.a);
         Assert.Equal(Player.PlayerState.SkillFocus, panda.playerState);
         Assert.True(At(panda).y > Arena.Stand + 1.5f);
         Assert.False(near.APRController.stopped);

@@ -9,7 +9,7 @@ namespace View
         public float width;
 
         private readonly List<Number> _numbers = new List<Number>();
-        private int _value;
+        private int _value = -1;
 
         public void Show(int value)
         {

@@ -28,6 +28,7 @@ namespace View
 
         private Vector3 _position;
         private Sequence _sequence;
+        private Tween _glint;
 
         private void Start()
         {
@@ -118,7 +119,7 @@ namespace View
 
         private void PlayerChange(bool dead)
         {
-            if (GameSceneController.instance.CurrentGameState == GameState.End)
+            if (GameSceneController.instance && GameSceneController.instance.CurrentGameState == GameState.End)
             {
                 return;
             }
@@ -151,13 +152,14 @@ namespace View
             var color = new Color(currentColor.r, currentColor.g, currentColor.b, 0);
             _sequence.AppendCallback(() =>
             {
-                back3.DOColor(color, 0.35f).SetLoops(-1, LoopType.Yoyo);
+                _glint = back3.DOColor(color, 0.35f).SetLoops(-1, LoopType.Yoyo);
             });
         }
 
         private void Reset()
         {
             _sequence?.Kill();
+            _glint?.Kill();
             back1.gameObject.SetActive(true);
             back2.gameObject.SetActive(false);
             back3.gameObject.SetActive(false);
