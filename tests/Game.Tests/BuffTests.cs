@@ -38,6 +38,8 @@ public class BuffTests : GameTest
 
         Engine.Seconds(9.8f);
         Assert.Equal(power + 3, human.GetData().GetPower(0));
+        Assert.False(view.getPowerBuffImg.gameObject.activeSelf);
+        Assert.Equal(Vector2.zero, view.getPowerBuffImg.rectTransform.anchoredPosition);
         Engine.Seconds(0.3f);
         Assert.Equal(power, human.GetData().GetPower(0));
         Assert.Same(look, human.meshRenderers[0].material);

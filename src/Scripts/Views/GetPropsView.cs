@@ -41,9 +41,17 @@ public class GetPropsView : MonoBehaviour
     private TweenerCore<Color, Color, DG.Tweening.Plugins.Options.ColorOptions> velocityDoColorCore;
     private TweenerCore<Color, Color, DG.Tweening.Plugins.Options.ColorOptions> skillDoColorCore;
 
+    //三个道具图片飞起之前的位置
+    private Vector2 powerBuffImgAnchorPos;
+    private Vector2 velocityBuffImgAnchorPos;
+    private Vector2 skillBuffImgAnchorPos;
+
     void Awake()
     {
         instance = this;
+        powerBuffImgAnchorPos = getPowerBuffImg.rectTransform.anchoredPosition;
+        velocityBuffImgAnchorPos = getVelocityBuffImg.rectTransform.anchoredPosition;
+        skillBuffImgAnchorPos = getSkillBuffImg.rectTransform.anchoredPosition;
     }
 
     void OnDestroy()
@@ -89,7 +97,7 @@ public class GetPropsView : MonoBehaviour
         getPowerBuffImg.rectTransform.DOAnchorPos(new Vector2(2, 330), 1.5f).onComplete = () =>
         {
             getPowerBuffImg.gameObject.SetActive(false);
-            getPowerBuffImg.GetComponent<RectTransform>().anchoredPosition = new Vector2(2, 330);
+            getPowerBuffImg.GetComponent<RectTransform>().anchoredPosition = powerBuffImgAnchorPos;
         };
     }
 
@@ -100,7 +108,7 @@ public class GetPropsView : MonoBehaviour
         getVelocityBuffImg.rectTransform.DOAnchorPos(new Vector2(2, 330), 1.5f).onComplete = () =>
         {
             getVelocityBuffImg.gameObject.SetActive(false);
-            getVelocityBuffImg.GetComponent<RectTransform>().anchoredPosition = new Vector2(2, 330);
+            getVelocityBuffImg.GetComponent<RectTransform>().anchoredPosition = velocityBuffImgAnchorPos;
         };
     }
 
@@ -112,7 +120,7 @@ public class GetPropsView : MonoBehaviour
         getSkillBuffImg.rectTransform.DOAnchorPos(new Vector2(2, 330), 1.5f).onComplete = () =>
         {
             getSkillBuffImg.gameObject.SetActive(false);
-            getSkillBuffImg.GetComponent<RectTransform>().anchoredPosition = new Vector2(2, 330);
+            getSkillBuffImg.GetComponent<RectTransform>().anchoredPosition = skillBuffImgAnchorPos;
         };
     }
 
