@@ -220,11 +220,11 @@ public class GameSceneController : MonoBehaviour
             PlayerData player = playersCache[randomIndex];
             Debug.Log("AI:"+player.ally);
             //装备数据保存在currentEquipmentIds
-            if (!player.currentEquipmentIds.Contains(equipment.id))
+            if (!player.currentEquipmentIds.Any(id => GameController.instance.equipmentRepository.GetById(id).equipmentType == equipment.equipmentType))
             {
                 player.currentEquipmentIds.Add(equipment.id);
             }
-            for (int j = 0; j < player.currentEquipmentIds.Count; j++)
+            for (int j = player.currentEquipmentIds.Count - 1; j >= 0; j--)
             {
                 //每把装备根据id保存在currentEquipmentIds中，先根据id取出装备信息
                 int currentEquipmentId = player.currentEquipmentIds[j];

@@ -218,12 +218,12 @@ public class MatchingScene : MonoBehaviour
 
             Debug.Log("AI:"+p.ally);
 
-            if (!p.currentEquipmentIds.Contains(h1.id))
+            if (!p.currentEquipmentIds.Any(x => GameController.instance.equipmentRepository.GetById(x).equipmentType == h1.equipmentType))
             {
                 p.currentEquipmentIds.Add(h1.id);
             }
 
-            for (int j = 0; j < p.currentEquipmentIds.Count; j++)
+            for (int j = p.currentEquipmentIds.Count - 1; j >= 0; j--)
             {
                 var i2 = p.currentEquipmentIds[j];
                 var e = GameController.instance.equipmentRepository.GetById(i2);
