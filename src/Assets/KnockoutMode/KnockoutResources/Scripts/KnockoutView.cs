@@ -732,7 +732,7 @@ public class KnockoutView : MonoBehaviour
         {
             PlayerData player = Singleton<PlayerManager>.Instance.GetPlayer(item.Ally);
 
-            PlayerAPRRoot playerRoot = player.playerObject.playerRoot;
+            PlayerAPRRoot playerRoot = player != null && player.playerObject ? player.playerObject.playerRoot : null;
             if (playerRoot)
             {
                 Vector3 targetPos = GameController.instance.CurrentMap.mainHex.transform.position;

@@ -140,7 +140,7 @@ public class PlayerManager : Singleton<PlayerManager>, IPlayerManager
         }
         energyTimer -= EnergyRecoverInterval;
 
-        foreach (PlayerData player in players.ToList())
+        foreach (PlayerData player in players.Where(p => p.Character != null).ToList())
         {
             player.AddEnergy(player.Character.EnergyRecover);
             if (player.ally != MajorAlly && player.PlayerSkill != null && player.playerObject && !player.playerObject.playerRoot.isDied
