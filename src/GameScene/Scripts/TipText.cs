@@ -30,6 +30,7 @@ public class TipText : MonoBehaviour
         contentTxt.gameObject.SetActive(true);
         leftNameTxt.text = leftContent;
         rightNameTxt.text = rightContent;
+        StopAllCoroutines();
         StartCoroutine(DelayDisappeared());
         return this;
     }

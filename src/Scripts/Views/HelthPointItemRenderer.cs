@@ -65,6 +65,9 @@ public class HelthPointItemRenderer : ItemRenderer
     public void Recover()
     {
         icon.gameObject.SetActive(true);
+        heartBrokenGo.SetActive(false);
+        leftHeartImg.rectTransform.anchoredPosition = originLeftHeartAncorPos;
+        rightHeartImg.rectTransform.anchoredPosition = originRightHeartAncorPos;
         icon.DOColor(new Color(1, 1, 1, 1), 0.5f);
     }
 }

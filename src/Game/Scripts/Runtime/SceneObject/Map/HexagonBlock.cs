@@ -148,7 +148,7 @@ public class HexagonBlock : SceneObject
 
     public void Twinkle()
     {
-        if (rb)
+        if (rb && !IsTwinkleing)
         {
             navMeshSourceTag.enabled = false;
             IsTwinkleing = true;
