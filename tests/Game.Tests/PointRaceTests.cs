@@ -31,7 +31,7 @@ public class PointRaceTests : GameTest
         Engine.Seconds(1.2f);
         Assert.Equal("1", s.pointRaceView.scoreTxt.text);
         Color sky = s.pointRace.skybox.GetColor("_TopColor");
-        Assert.True(sky.r > 0.5f && sky.g == 0f, sky.ToString());
+        Assert.True(sky.r == 1f && sky.g > 0.2f && sky.g < 0.5f, sky.ToString());
         Assert.False(victim.playerObject.playerRoot.isDied);
         Assert.Contains(s.Map.GetComponent<PointRaceMap>().revivePlayerPositions, p => Vector3.Distance(p.position, victim.playerObject.playerRoot.transform.position) < 1f);
 
@@ -88,6 +88,12 @@ public class PointRaceTests : GameTest
         Engine.Seconds(2.1f);
         Assert.False(ais[0].playerObject.playerRoot.isDied);
         Assert.Equal(s.crowns[0].name + "(Clone)", ais[0].playerObject.GetComponentsInChildren<Crown>().Single().name);
+
+        // the multipliers fly off one after another, each once it has faded in where it is
+        List<RectTransform> icons = s.pointRaceView.killTheFirstThreeScorePrefabs;
+        Assert.True(CombatArena.Until(1f, () => icons[0].anchoredPosition != Vector2.zero));
+        Assert.Equal(Vector2.zero, icons[1].anchoredPosition);
+        Assert.True(CombatArena.Until(0.5f, () => icons[1].anchoredPosition != Vector2.zero));
     }
 
     [Fact]
@@ -128,6 +134,21 @@ public class PointRaceTests : GameTest
             Engine.Frame();
         }
         Assert.Equal(new[] { 3f, 4f, 5f, 5f }, waits);
+    }
+
+    [Fact]
+    public void PlayersRevivingTogetherShareTheOnlyRevivePoint()
+    {
+        MatchScene.Controller(GameMode.PointRace, 1002);
+        PlayerManager.playerMaxCount = 3;
+        ModeScene s = ModeScene.PointRace();
+        s.match.maps.ForEach(m => ((PointRaceMap)m).revivePlayerPositions.RemoveRange(1, 15));
+        s.Start().RunOpening();
+        List<PlayerData> ais = PlayerManager.Instance.GetPlayers().Where(p => p.ally != 1).ToList();
+        ais.ForEach(ai => ModeScene.Kill(ai));
+        Engine.Seconds(3.1f);
+        Vector3 point = s.Map.GetComponent<PointRaceMap>().revivePlayerPositions[0].position;
+        Assert.All(ais, ai => Assert.True(Vector3.Distance(point, ai.playerObject.playerRoot.transform.position) < 1f));
     }
 
     [Fact]
