@@ -434,6 +434,11 @@ public class TutorialTests : GameTest
         TutorialScenes.Until(() => !popup.isRunning);
         Assert.False(popup.gameObject.activeSelf);
         Assert.Equal(1f, popup.Get<UnityEngine.UI.Image>("background").color.a);
+
+        popup.Set("content", null).Print();
+        Engine.Seconds(1f);
+        Assert.InRange(background.position.x, -400f, -100f);
+        TutorialScenes.Until(() => !popup.isRunning, 5f);
     }
 
     [Fact]

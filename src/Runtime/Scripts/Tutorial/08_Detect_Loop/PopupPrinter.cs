@@ -127,10 +127,13 @@ public class PopupPrinter : MonoBehaviour
 
         gameObject.SetActive(false);
 
-        transform.position = hidePosition.position;
-        contentColor = content.color;
-        contentColor.a = 1;
-        content.color = contentColor;
+        background.transform.position = hidePosition.position;
+        if (content != null)
+        {
+            contentColor = content.color;
+            contentColor.a = 1;
+            content.color = contentColor;
+        }
         var imgColor = background.color;
         imgColor.a = 1;
         background.color = imgColor;
