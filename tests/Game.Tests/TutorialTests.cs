@@ -403,6 +403,14 @@ public class TutorialTests : GameTest
         Assert.False(s.Dialog.isRunning);
         Assert.False(s.Dialog.gameObject.activeSelf);
 
+        AudioClip clip = Resources.Load<AudioClip>("Audio/Dialog");
+        s.Dialog.Print(new[] { "Two", "Lines" }, new[] { clip, clip });
+        Assert.Equal("Two", s.Line);
+        TutorialScenes.Click(s.DialogButton);
+        TutorialScenes.Until(() => s.Line == "Lines");
+        s.Next();
+        Assert.False(s.Dialog.gameObject.activeSelf);
+
         s.Dialog.Print("One", null);
         Assert.Throws<System.InvalidOperationException>(() => s.Dialog.Print("Two", null));
         Assert.Equal("One", s.Line);

@@ -125,6 +125,7 @@ public class DialogPrinter : MonoBehaviour
             throw new ArgumentOutOfRangeException("dialog length and audio clip length aren't equal");
         }
         isRunning = true;
+        dialogNode.SetActive(true);
         StartCoroutine(_Print(strings, clips));
     }
 
@@ -132,6 +133,7 @@ public class DialogPrinter : MonoBehaviour
     {
         for (int i = 0; i < strings.Length; i++)
         {
+            content.text = strings[i];
             float duration = clips[i].length;
             audioPlayer.clip = clips[i];
             audioPlayer.Play();
