@@ -174,9 +174,14 @@ public class TutorialTests : GameTest
     public void Tutorial04EveryAIOutWinsTheStage()
     {
         Tutorial04Scene s = TutorialScenes.Tutorial04();
+        Transform goal = s.Tutorial.Get<Transform>("centerGoal");
+        goal.position = new Vector3(-600f, 0f, 0f);
 
         Assert.Equal("Welcome to the ring", s.Next());
         Assert.Equal("Woof, come on", s.Next());
+        TutorialScenes.Until(() => goal.position.x > -600f);
+        Engine.Seconds(0.2f);
+        Assert.InRange(goal.position.x, -400f, -200f);
         TutorialScenes.Until(() => s.GoalList.Length == 1);
         Assert.Equal("Knock them out  0/3", s.GoalList[0]);
         Assert.False(s.Dog.APRController.stopped);

@@ -150,7 +150,7 @@ public class Tutorial04 : MonoBehaviour, IPlayerManager
         while (moveDuration > 0)
         {
             yield return null;
-            centerGoal.position = Vector3.MoveTowards(centerGoal.position, screenCenter.position, centerGoalSpeed);
+            centerGoal.position = Vector3.MoveTowards(centerGoal.position, screenCenter.position, centerGoalSpeed * Time.deltaTime);
             moveDuration -= Time.deltaTime;
         }
         centerGoal.position = screenCenter.position;
