@@ -244,12 +244,12 @@ public class Tutorial04 : MonoBehaviour, IPlayerManager
             bombSpawnCountDown -= Time.deltaTime;
             if (missileSpawnCountDown <= 0f)
             {
-                missileSpawnCountDown = 20f;
+                missileSpawnCountDown = missileSpawnTimer;
                 Instantiate(tutorialMissile, GetSpawnPoint(), tutorialMissile.transform.rotation).gameObject.SetActive(true);
             }
             if (bombSpawnCountDown <= 0f)
             {
-                bombSpawnCountDown = 10f;
+                bombSpawnCountDown = bombSpawnTimer;
                 Instantiate(tutorialBomb, GetSpawnPoint(), tutorialBomb.transform.rotation).gameObject.SetActive(true);
             }
         }
