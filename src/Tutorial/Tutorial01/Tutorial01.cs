@@ -360,7 +360,7 @@ public class Tutorial01 : MonoBehaviour
 
                 if (Management.ManagementTools.Instance != null)
                 {
-                    Management.ManagementTools.Instance.GameEventVerification.OnTutorialFinish(0, 5, playerFallenCount, 0, (int)(Time.time - gameStartTime), 0, goals[goalIndex - 1].baseText);
+                    Management.ManagementTools.Instance.GameEventVerification.OnTutorialFinish(0, 5, playerFallenCount, 0, (int)(Time.time - gameStartTime), 0, goals[System.Math.Max(goalIndex - 1, 0)].baseText);
                 }                
 
                 joyStick.SetActive(true);
