@@ -154,12 +154,16 @@ public class TutorialTests : GameTest
     }
 
     [Fact]
-    public void Tutorial03BombFallenOffTheStageIsGivenAgain()
+    public void Tutorial03PlayerOrBombFallenOffTheStageIsPutBack()
     {
         Tutorial03Scene s = TutorialScenes.Tutorial03();
+        TutorialScenes.Until(() => s.Dialog.isRunning);
+        s.Fall(s.Player.playerRoot.transform);
+        s.Next();
+        Assert.Equal("Oops", s.Next());
         s.Next();
         s.Next();
-        s.Next();
+        Assert.InRange(s.Player.playerRoot.transform.position.magnitude, 0f, 0.1f);
         Tutorial03Bomb bomb = s.Bomb;
         Assert.Equal(s.WeaponSpawnPoints[0].position, bomb.transform.position);
 

@@ -259,7 +259,7 @@ public class Tutorial03 : MonoBehaviour
         if (obj.name.Contains("Mannequin")) {
             Destroy(obj);
             availableMannequinCount -= 1;
-            goalPrinter.CompleteGoal(goals[goalIndex - 1]);
+            goalPrinter.CompleteGoal(goals[Math.Max(goalIndex - 1, 0)]);
             if (Time.time - lastCompleteTime > soundInterval && singleGoalAudio != null) {
                 lastCompleteTime = Time.time;
                 singleGoalAudio.Play();
@@ -348,7 +348,7 @@ public class Tutorial03 : MonoBehaviour
 
     IEnumerator OnPlayerFallen() {
         playerFallenCount++;
-        ManagementTools.Instance.GameEventVerification.OnTutorialFinish(2, 5, playerFallenCount, 0, (int)((Time.time - gameStartTime)), 0, goals[goalIndex - 1].baseText);
+        ManagementTools.Instance.GameEventVerification.OnTutorialFinish(2, 5, playerFallenCount, 0, (int)((Time.time - gameStartTime)), 0, goals[Math.Max(goalIndex - 1, 0)].baseText);
         playerCharacter.bruteForceThrowMode = true;
         yield return new WaitForSeconds(1.0f);
         playerCharacter.bruteForceThrowMode = false;
