@@ -160,6 +160,7 @@ public class TutorialTests : GameTest
         TutorialScenes.Until(() => s.Dialog.isRunning);
         s.Fall(s.Player.playerRoot.transform);
         s.Next();
+        Engine.Seconds(5f);
         Assert.Equal("Oops", s.Next());
         s.Next();
         s.Next();

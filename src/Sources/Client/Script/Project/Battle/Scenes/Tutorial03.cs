@@ -156,6 +156,9 @@ public class Tutorial03 : MonoBehaviour
         while(popup.isRunning) {
             yield return null;
         }
+        while(dialogPrinter.isRunning) {
+            yield return null;
+        }
 
         dialogPrinter.Print(dialogs[dialogIndex], dialogClips[dialogIndex++]);
             while(dialogPrinter.isRunning) {
