@@ -114,8 +114,8 @@ public class Tutorial01Mannequin : MonoBehaviour
         {
             lastShake = Time.time;
 
-            float x = Random.Range(0f, 1f);
-            float z = Random.Range(0f, 1f);
+            float x = Random.Range(-1f, 1f);
+            float z = Random.Range(-1f, 1f);
 
             Vector3 shakeDirection = new Vector3(x, 0, z);
             shakeDirection.Normalize();
