@@ -441,7 +441,7 @@ public class Tutorial02 : MonoBehaviour
         }
         for (int i = 0; i < mannequinSpawnPoints.Length; i++)
         {
-            int randomIndex = UnityEngine.Random.Range(0, i);
+            int randomIndex = UnityEngine.Random.Range(0, i + 1);
             Transform temp = mannequinSpawnPoints[i];
             mannequinSpawnPoints[i] = mannequinSpawnPoints[randomIndex];
             mannequinSpawnPoints[randomIndex] = temp;

@@ -432,7 +432,7 @@ public class Tutorial03 : MonoBehaviour
         }
 
         for (int i = 0; i < mannequinSpawnPoints.Length; ++i) {   
-            int randomIndex = UnityEngine.Random.Range(0, i);  
+            int randomIndex = UnityEngine.Random.Range(0, i + 1);  
             Transform tempGO = mannequinSpawnPoints[i]; 
             mannequinSpawnPoints[i] = mannequinSpawnPoints[randomIndex];
             Debug.Log(randomIndex);
