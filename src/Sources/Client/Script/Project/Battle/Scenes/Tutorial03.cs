@@ -309,7 +309,7 @@ public class Tutorial03 : MonoBehaviour
             if (spawnedMissile == null || spawnedMissile.exploded){
                 yield return new WaitForSeconds(1.5f);
                 int randomIndex = UnityEngine.Random.Range(0, weaponSpawnPoints.Length-1);
-                GameObject nMissile = Instantiate(missile, weaponSpawnPoints[missileSpawnIndex++].position, bomb.transform.rotation);
+                GameObject nMissile = Instantiate(missile, weaponSpawnPoints[missileSpawnIndex++].position, missile.transform.rotation);
                 if (missileSpawnIndex >= weaponSpawnPoints.Length) {
                     missileSpawnIndex = 0;
                 }
