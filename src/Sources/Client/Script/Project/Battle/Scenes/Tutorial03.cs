@@ -215,7 +215,7 @@ public class Tutorial03 : MonoBehaviour
         spawnedMissile = nMissile.GetComponent<Tutorial03Missile>();
 
         if (10 - availableMannequinCount > 0) {
-            SpawnMannequins(10);
+            SpawnMannequins(10 - availableMannequinCount);
             availableMannequinCount = 10;
         }
 
