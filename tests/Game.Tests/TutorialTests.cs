@@ -154,12 +154,17 @@ public class TutorialTests : GameTest
     }
 
     [Fact]
-    public void Tutorial03BombFallenOffTheStageIsGivenAgain()
+    public void Tutorial03PlayerOrBombFallenOffTheStageIsPutBack()
     {
         Tutorial03Scene s = TutorialScenes.Tutorial03();
+        TutorialScenes.Until(() => s.Dialog.isRunning);
+        s.Fall(s.Player.playerRoot.transform);
+        s.Next();
+        Engine.Seconds(5f);
+        Assert.Equal("Oops", s.Next());
         s.Next();
         s.Next();
-        s.Next();
+        Assert.InRange(s.Player.playerRoot.transform.position.magnitude, 0f, 0.1f);
         Tutorial03Bomb bomb = s.Bomb;
         Assert.Equal(s.WeaponSpawnPoints[0].position, bomb.transform.position);
 
@@ -174,9 +179,14 @@ public class TutorialTests : GameTest
     public void Tutorial04EveryAIOutWinsTheStage()
     {
         Tutorial04Scene s = TutorialScenes.Tutorial04();
+        Transform goal = s.Tutorial.Get<Transform>("centerGoal");
+        goal.position = new Vector3(-600f, 0f, 0f);
 
         Assert.Equal("Welcome to the ring", s.Next());
         Assert.Equal("Woof, come on", s.Next());
+        TutorialScenes.Until(() => goal.position.x > -600f);
+        Engine.Seconds(0.2f);
+        Assert.InRange(goal.position.x, -400f, -200f);
         TutorialScenes.Until(() => s.GoalList.Length == 1);
         Assert.Equal("Knock them out  0/3", s.GoalList[0]);
         Assert.False(s.Dog.APRController.stopped);
@@ -403,6 +413,14 @@ public class TutorialTests : GameTest
         Assert.False(s.Dialog.isRunning);
         Assert.False(s.Dialog.gameObject.activeSelf);
 
+        AudioClip clip = Resources.Load<AudioClip>("Audio/Dialog");
+        s.Dialog.Print(new[] { "Two", "Lines" }, new[] { clip, clip });
+        Assert.Equal("Two", s.Line);
+        TutorialScenes.Click(s.DialogButton);
+        TutorialScenes.Until(() => s.Line == "Lines");
+        s.Next();
+        Assert.False(s.Dialog.gameObject.activeSelf);
+
         s.Dialog.Print("One", null);
         Assert.Throws<System.InvalidOperationException>(() => s.Dialog.Print("Two", null));
         Assert.Equal("One", s.Line);
@@ -434,6 +452,11 @@ public class TutorialTests : GameTest
         TutorialScenes.Until(() => !popup.isRunning);
         Assert.False(popup.gameObject.activeSelf);
         Assert.Equal(1f, popup.Get<UnityEngine.UI.Image>("background").color.a);
+
+        popup.Set("content", null).Print();
+        Engine.Seconds(1f);
+        Assert.InRange(background.position.x, -400f, -100f);
+        TutorialScenes.Until(() => !popup.isRunning, 5f);
     }
 
     [Fact]

@@ -156,6 +156,9 @@ public class Tutorial03 : MonoBehaviour
         while(popup.isRunning) {
             yield return null;
         }
+        while(dialogPrinter.isRunning) {
+            yield return null;
+        }
 
         dialogPrinter.Print(dialogs[dialogIndex], dialogClips[dialogIndex++]);
             while(dialogPrinter.isRunning) {
@@ -212,7 +215,7 @@ public class Tutorial03 : MonoBehaviour
         spawnedMissile = nMissile.GetComponent<Tutorial03Missile>();
 
         if (10 - availableMannequinCount > 0) {
-            SpawnMannequins(10);
+            SpawnMannequins(10 - availableMannequinCount);
             availableMannequinCount = 10;
         }
 
@@ -259,7 +262,7 @@ public class Tutorial03 : MonoBehaviour
         if (obj.name.Contains("Mannequin")) {
             Destroy(obj);
             availableMannequinCount -= 1;
-            goalPrinter.CompleteGoal(goals[goalIndex - 1]);
+            goalPrinter.CompleteGoal(goals[Math.Max(goalIndex - 1, 0)]);
             if (Time.time - lastCompleteTime > soundInterval && singleGoalAudio != null) {
                 lastCompleteTime = Time.time;
                 singleGoalAudio.Play();
@@ -306,7 +309,7 @@ public class Tutorial03 : MonoBehaviour
             if (spawnedMissile == null || spawnedMissile.exploded){
                 yield return new WaitForSeconds(1.5f);
                 int randomIndex = UnityEngine.Random.Range(0, weaponSpawnPoints.Length-1);
-                GameObject nMissile = Instantiate(missile, weaponSpawnPoints[missileSpawnIndex++].position, bomb.transform.rotation);
+                GameObject nMissile = Instantiate(missile, weaponSpawnPoints[missileSpawnIndex++].position, missile.transform.rotation);
                 if (missileSpawnIndex >= weaponSpawnPoints.Length) {
                     missileSpawnIndex = 0;
                 }
@@ -348,7 +351,7 @@ public class Tutorial03 : MonoBehaviour
 
     IEnumerator OnPlayerFallen() {
         playerFallenCount++;
-        ManagementTools.Instance.GameEventVerification.OnTutorialFinish(2, 5, playerFallenCount, 0, (int)((Time.time - gameStartTime)), 0, goals[goalIndex - 1].baseText);
+        ManagementTools.Instance.GameEventVerification.OnTutorialFinish(2, 5, playerFallenCount, 0, (int)((Time.time - gameStartTime)), 0, goals[Math.Max(goalIndex - 1, 0)].baseText);
         playerCharacter.bruteForceThrowMode = true;
         yield return new WaitForSeconds(1.0f);
         playerCharacter.bruteForceThrowMode = false;
@@ -429,7 +432,7 @@ public class Tutorial03 : MonoBehaviour
         }
 
         for (int i = 0; i < mannequinSpawnPoints.Length; ++i) {   
-            int randomIndex = UnityEngine.Random.Range(0, i);  
+            int randomIndex = UnityEngine.Random.Range(0, i + 1);  
             Transform tempGO = mannequinSpawnPoints[i]; 
             mannequinSpawnPoints[i] = mannequinSpawnPoints[randomIndex];
             Debug.Log(randomIndex);
