@@ -43,6 +43,8 @@ public class PoolTests : GameTest
         Assert.True(pickable.gameObject.activeSelf);
         Assert.False(bomb.gameObject.activeSelf);
         Assert.Equal(2, Maps.all.Count);
+        Assert.Equal(new[] { pickable }, controller.CurrentMap.MapObjects);
+        Assert.Equal(new[] { bomb }, Maps.cache);
 
         controller.CleanupSceneObjectPool();
         Engine.Frame();
@@ -72,6 +74,7 @@ public class PoolTests : GameTest
         Assert.Same(fx, pool.Get("BodySlam", FXObject.FXType.PandaSkill));
         Assert.True(fx.gameObject.activeSelf);
         Assert.True(Playing(fx.audioSource));
+        Assert.Empty(pool.cache);
         Assert.NotSame(fx, pool.Get("BodySlam", FXObject.FXType.PandaSkill));
     }
 
@@ -97,12 +100,13 @@ public class PoolTests : GameTest
         Assert.NotSame(dog, pool.Get("CharacterDeathAudio/1002", 1002));
         Assert.Same(dog, pool.Get("CharacterDeathAudio/1001", 1001));
         Assert.True(dog.gameObject.activeSelf);
+        Assert.Empty(pool.cache);
     }
 
     [Fact]
     public void PoolsHandOutOnlyARecycledObjectOfTheKindAsked()
     {
-        Arena.Build();
+        GameController controller = Arena.Build();
         Props.Box();
         Props.Bomb();
         Props.Plungers();
@@ -117,14 +121,21 @@ public class PoolTests : GameTest
 
         BuffObject big = buffs.Get("Gold_Big", BuffObject.BuffType.Gold, GoldBuff.GoldType.Big);
         buffs.Recycle(big);
-        Assert.Equal(GoldBuff.GoldType.Small, buffs.GetGoldBuff("Gold_Small", GoldBuff.GoldType.Small).goldType);
+        GoldBuff small = buffs.GetGoldBuff("Gold_Small", GoldBuff.GoldType.Small);
+        Assert.Equal(GoldBuff.GoldType.Small, small.goldType);
         Assert.Same(big, buffs.GetGoldBuff("Gold_Big", GoldBuff.GoldType.Big));
+        Assert.Equal(new BuffObject[] { small, big }, controller.CurrentMap.BuffObjects);
+        buffs.Recycle(big);
+        Assert.Same(big, buffs.Get("Gold_Big", BuffObject.BuffType.Gold, GoldBuff.GoldType.Big));
+        Assert.Equal(new BuffObject[] { small, big }, controller.CurrentMap.BuffObjects);
+        Assert.Empty(buffs.cache);
 
         MeleeWeapon plunger = weapons.Get("Plungers/Plunger", MeleeWeapon.MeleeWeaponType.Plunger);
         Assert.StartsWith("Plunger", plunger.name);
         weapons.Recycle(plunger);
         Assert.Equal(MeleeWeapon.MeleeWeaponType.SeveredLimb, weapons.Get("Plungers/SeveredLimb", MeleeWeapon.MeleeWeaponType.SeveredLimb).meleeWeaponType);
         Assert.Same(plunger, weapons.Get("Plungers/Plunger", MeleeWeapon.MeleeWeaponType.Plunger));
+        Assert.Empty(weapons.cache);
     }
 
     [Fact]

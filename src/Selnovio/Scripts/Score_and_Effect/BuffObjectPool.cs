@@ -25,8 +25,13 @@ public class BuffObjectPool : SceneObjectPool<BuffObjectPool, BuffObject>
         if (cache.Count > 0)
         {
             res = cache[0];
-            cache.RemoveAt(0);
+            this.cache.Remove(res);
             res.gameObject.SetActive(true);
+
+            if (GameController.instance)
+            {
+                GameController.instance.CurrentMap.BuffObjects.Add(res);
+            }
 
             return res;
         }
@@ -55,8 +60,13 @@ public class BuffObjectPool : SceneObjectPool<BuffObjectPool, BuffObject>
         if (cache.Count > 0)
         {
             res = cache[0] as GoldBuff;
-            cache.RemoveAt(0);
+            this.cache.Remove(res);
             res.gameObject.SetActive(true);
+
+            if (GameController.instance)
+            {
+                GameController.instance.CurrentMap.BuffObjects.Add(res);
+            }
 
             return res;
         }
@@ -67,6 +77,8 @@ public class BuffObjectPool : SceneObjectPool<BuffObjectPool, BuffObject>
         if (GameController.instance)
         {
             res.transform.SetParent(GameController.instance.buffCollection.transform);
+
+            GameController.instance.CurrentMap.BuffObjects.Add(res);
         }
 
         all.Add(res);

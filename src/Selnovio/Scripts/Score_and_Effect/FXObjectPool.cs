@@ -16,7 +16,7 @@ public class FXObjectPool : SceneObjectPool<FXObjectPool, FXObject>
         if (cache.Count > 0)
         {
             res = cache[0];
-            cache.RemoveAt(0);
+            this.cache.Remove(res);
             res.gameObject.SetActive(true);
 
             return res;

@@ -16,8 +16,13 @@ public class MapObjectPool : SceneObjectPool<MapObjectPool, MapObject>
         if (cache.Count > 0)
         {
             res = cache[0];
-            cache.RemoveAt(0);
+            this.cache.Remove(res);
             res.gameObject.SetActive(true);
+
+            if (GameController.instance)
+            {
+                GameController.instance.CurrentMap.MapObjects.Add(res);
+            }
 
             return res;
         }
