@@ -51,6 +51,7 @@ public class WeaponTests : GameTest
         Assert.False(enemy.canAttack);
         Assert.True(enemy.playerRoot.stunImg.gameObject.activeSelf);
         Assert.False(human.hasEquipment);
+        Assert.True(plunger.hasOwner()); // nobody takes it while it spins on his head
 
         Engine.Seconds(2.6f);
         Assert.True(enemy.canAttack);

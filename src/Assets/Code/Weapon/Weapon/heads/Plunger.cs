@@ -323,9 +323,11 @@ public class Plunger : MeleeWeapon
         }
 
         if (!isUsingWeaponArt)
+        {
             triggerBody.isKinematic = false;
+            RecoverState();
+        }
         airborne = false;
-        RecoverState();
     }
     #endregion
 
