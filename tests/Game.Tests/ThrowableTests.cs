@@ -110,7 +110,7 @@ public class ThrowableTests : GameTest
     }
 
     [Fact]
-    public void ABombPushesByDistanceBand()
+    public void ABombPushesByDistanceBandAndOnceReusedNotThoseOfItsLastBlast()
     {
         Arena.Build();
         Props.Bomb();
@@ -134,6 +134,14 @@ public class ThrowableTests : GameTest
         Assert.Equal(0.71f, forces[1] / forces[0], 2);
         Assert.Equal(0.41f, forces[2] / forces[0], 2);
         Assert.Equal(0f, forces[3]);
+
+        SceneObjectPool<MapObjectPool, MapObject>.Instance.Recycle(bomb);
+        Engine.Frame();
+        System.Array.Clear(forces, 0, 4);
+        Assert.Same(bomb, Drop("Bomb", MapObject.MapObjectType.Bomb, new Vector3(0f, Arena.Stand, 30f)));
+        Engine.Frames(2);
+        bomb.bombTrigger.Detonate();
+        Assert.Equal(new float[4], forces); // nobody near its new spot
     }
 
     [Fact]

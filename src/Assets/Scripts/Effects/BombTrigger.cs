@@ -34,6 +34,7 @@ public class BombTrigger: MonoBehaviour
     {
         exploded = false;
         faction = 0;
+        players.Clear();
         if(colliders != null && colliders.Length > 0)
         {
 			foreach(var collider in colliders)
