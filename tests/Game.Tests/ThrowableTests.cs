@@ -177,6 +177,19 @@ public class ThrowableTests : GameTest
         Assert.True(enemy.APRController.stopped);
         Assert.Equal(1, enemy.playerRoot.attackerFaction);
         Assert.Same(missile, enemy.playerRoot.attacker);
+
+        enemy.playerRoot.transform.position = new Vector3(20f, Arena.Stand, 6f);
+        int pushes = 0;
+        enemy.playerRoot.HitForceCalculated += f => pushes++;
+        PlayerObject next = Arena.Spawn(1001, 3, new Vector3(0f, 0f, 6f), true);
+        Engine.Seconds(2f);
+        Assert.Same(missile, Drop("Missile", MapObject.MapObjectType.Missile, new Vector3(0f, 0.5f, 0.3f)));
+        Engine.Seconds(0.6f);
+        Assert.Same(missile, human.playerRoot.throwable);
+        LetGo();
+        Engine.Seconds(1f);
+        Assert.True(next.APRController.stopped);
+        Assert.Equal(0, pushes); // its first flight's target, far off now
     }
 
     [Fact]

@@ -285,6 +285,7 @@ public class Missile : MapObject, TriggerListener
     {
         boxCollider.enabled = true;
         travelDuration = 0f;
+        targets.Clear();
         MagicRecycle();
         if (calledCameraZoomAndNotDone && zoomCamera != null)
         {
