@@ -159,6 +159,24 @@ public class WeaponTests : GameTest
     }
 
     [Fact]
+    public void AGoldCoinItsHolderThrowsScoresNothing()
+    {
+        Arena.Build();
+        Props.GoldEgg();
+        PlayerObject human = Arena.Spawn(1002, 1, Vector3.zero);
+        Arena.Spawn(1001, 2, new Vector3(0f, 0f, 6f), true);
+        GoldCoin coin = Drop<GoldCoin>("GoldEgg", MeleeWeapon.MeleeWeaponType.GoldEgg, new Vector3(0f, 0.5f, 0.3f));
+        Engine.Seconds(1f);
+        Assert.Same(coin, human.weapon);
+
+        LetGo();
+        Engine.Seconds(3f);
+        Assert.Null(human.weapon);
+        Assert.NotSame(human.playerRoot.transform, coin.transform.parent);
+        Assert.Equal(0, human.GetPlayerData().totalScore);
+    }
+
+    [Fact]
     public void AGoldCoinKnockedOutOfAnAIsHandsCanBeHeldAgainOnceItLies()
     {
         Arena.Build();

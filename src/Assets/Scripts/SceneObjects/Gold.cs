@@ -131,6 +131,8 @@ public class GoldCoin: MeleeWeapon
 		{
 			yield break;
 		}
+		user.playerRoot.OnAttacked -= OnAttacked;
+		isHeld = false;
 		var direction = new Vector3(Random.Range(0, 1f), 0, Random.Range(0, 1f));
 		direction.Normalize();
 		transform.parent = originalParent;
