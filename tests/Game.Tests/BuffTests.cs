@@ -27,6 +27,10 @@ public class BuffTests : GameTest
 
         BuffObject buff = Drop<BuffObject>("PowerBuffObject", BuffObject.BuffType.PowerBuff, human);
         Assert.Contains(buff, GameController.instance.CurrentMap.BuffObjects);
+        buff.transform.position += new Vector3(3f, 0f, 0f); // first on the floor out of his reach: it stops falling
+        Engine.Seconds(0.2f);
+        Assert.True(buff.GetComponent<Rigidbody>().isKinematic);
+        buff.transform.position -= new Vector3(3f, 0f, 0f);
         Engine.Frame();
         Assert.Equal(power + 3, human.GetData().GetPower(0));
         Assert.Same(human.playerRoot.getPowerBuffMat, human.meshRenderers[0].material);

@@ -76,8 +76,8 @@ public class BuffObject : SceneObject
 
     protected virtual bool IsGround(float maxDistance = 3f)
     {
-        Ray ray = new Ray(meshRenderer.bounds.center, new Vector3(0, meshRenderer.bounds.center.y, 0));
-        Debug.DrawRay(meshRenderer.bounds.center, new Vector3(0, meshRenderer.bounds.center.y, 0), Color.red);
+        Ray ray = new Ray(meshRenderer.bounds.center, Vector3.down);
+        Debug.DrawRay(meshRenderer.bounds.center, Vector3.down, Color.red);
         return Physics.Raycast(ray, out var hit, maxDistance,1 << GameLayer.GetLayer(LayerType.Ground))
             ? true
             : false;
