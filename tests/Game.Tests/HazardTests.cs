@@ -55,7 +55,7 @@ public class HazardTests : GameTest
         Assert.True(body.velocity.x < 0f);
         Assert.True(body.velocity.y > 0f);
         Arena.Fly(body, 5);
-        Assert.Equal(-45f, GameUtility.GetInspectorRotationValue(spring.transform.parent).z, 0);
+        Assert.Equal(45f, GameUtility.GetInspectorRotationValue(spring.transform.parent).z, 0); // its italicZRotation, tilted the way the box goes
         Engine.Seconds(1.1f);
         Assert.Equal(0f, GameUtility.GetInspectorRotationValue(spring.transform.parent).z, 0);
     }

@@ -121,7 +121,7 @@ public class Spring : MonoBehaviour
             }
             else if (springType == SpringType.ItalicX)
             {
-                var rotate = transform.parent.DOLocalRotate(new Vector3(-45, parentOriginRotationValue.y, parentOriginRotationValue.z), 0.1f);
+                var rotate = transform.parent.DOLocalRotate(new Vector3(ItalicXRotation, parentOriginRotationValue.y, parentOriginRotationValue.z), 0.1f);
                 rotate.onComplete += () =>
                 {
                     var rotate2 = transform.parent.DOLocalRotate(new Vector3(0, parentOriginRotationValue.y, parentOriginRotationValue.z), 0.1f).SetDelay(1f);
@@ -135,7 +135,7 @@ public class Spring : MonoBehaviour
             }
             else if (springType == SpringType.ItalicZ)
             {
-                var rotate = transform.parent.DOLocalRotate(new Vector3(parentOriginRotationValue.x, parentOriginRotationValue.y, -45), 0.1f);
+                var rotate = transform.parent.DOLocalRotate(new Vector3(parentOriginRotationValue.x, parentOriginRotationValue.y, italicZRotation), 0.1f);
                 rotate.onComplete += () =>
                 {
                     var rotate2 = transform.parent.DOLocalRotate(new Vector3(parentOriginRotationValue.x, parentOriginRotationValue.y, 0), 0.1f).SetDelay(1f);
