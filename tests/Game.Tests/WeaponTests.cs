@@ -88,7 +88,7 @@ public class WeaponTests : GameTest
     }
 
     [Fact]
-    public void TheHammerHeadKnocksDownAnEnemyItMeetsWhileSwinging()
+    public void TheHammerHeadKnocksDownAnEnemyItMeetsWhileSwingingAndIsThrownOnceItsPickupIsOver()
     {
         Arena.Build();
         Props.Hammer();
@@ -106,6 +106,12 @@ public class WeaponTests : GameTest
         Engine.Frame();
         Assert.True(enemy.APRController.stopped);
         Assert.True(enemy.playerRoot.rb.velocity.z > 0f);
+
+        LetGo();
+        Engine.Frame();
+        Assert.Same(human.weaponPosition, hammer.transform.parent); // its pickup takes half a second
+        Engine.Seconds(0.2f);
+        Assert.NotSame(human.weaponPosition, hammer.transform.parent);
     }
 
     [Fact]

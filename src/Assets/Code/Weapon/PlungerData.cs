@@ -7,7 +7,6 @@ public class PlungerData : WarHammerData
 
         AddWeaponArtData();
         AddLaunchData();
-        AddPickupData();
     }
 
     private void AddRightHandLightAttackData()

@@ -6,6 +6,7 @@ public class WarHammerData : WeaponData
     public WarHammerData()
     {
         AddRightHandLightAttackData();
+        AddPickupData();
     }
 
     private void AddRightHandLightAttackData()
