@@ -167,7 +167,7 @@ public class MapObject : SceneObject
         {
             yield return null;
             spentTime += Time.deltaTime;
-            center.transform.position = Vector3.Slerp(fromPos, target.position, spentTime);
+            center.transform.position = Vector3.Slerp(fromPos, target.position, spentTime / duration);
         }
 
         while (!launched)
@@ -230,7 +230,7 @@ public class MapObject : SceneObject
         yield return null;
 
         triggerBody.AddForce(direction * launchSpeed, ForceMode.VelocityChange);
-        float airborneDuration = Time.deltaTime;
+        airborneDuration = Time.deltaTime;
         while (true)
         {
             yield return null;
