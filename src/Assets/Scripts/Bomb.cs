@@ -75,6 +75,7 @@ public class Bomb: MapObject
 		if(calledCameraZoomAndNotDone && zoomCamera != null)
 		{
 			zoomCamera.ZoomIn();
+			calledCameraZoomAndNotDone = false;
 		}
 		base.OnDisable();
 		RecoverMaterialColor();
