@@ -35,7 +35,7 @@ public class SwingArm : MonoBehaviour
 
         if (swingDuration < swingTime)
         {
-            arm.RotateAround(axis.position, axis.forward, speed * Time.deltaTime);
+            arm.RotateAround(axis.position, axis.forward, speed * Mathf.Min(Time.deltaTime, swingTime - swingDuration));
             swingDuration += Time.deltaTime;
         }
         else
