@@ -110,7 +110,7 @@ public class ThrowableTests : GameTest
     }
 
     [Fact]
-    public void ABombPushesByDistanceBand()
+    public void ABombPushesByDistanceBandAndOnceReusedNotThoseOfItsLastBlast()
     {
         Arena.Build();
         Props.Bomb();
@@ -134,6 +134,14 @@ public class ThrowableTests : GameTest
         Assert.Equal(0.71f, forces[1] / forces[0], 2);
         Assert.Equal(0.41f, forces[2] / forces[0], 2);
         Assert.Equal(0f, forces[3]);
+
+        SceneObjectPool<MapObjectPool, MapObject>.Instance.Recycle(bomb);
+        Engine.Frame();
+        System.Array.Clear(forces, 0, 4);
+        Assert.Same(bomb, Drop("Bomb", MapObject.MapObjectType.Bomb, new Vector3(0f, Arena.Stand, 30f)));
+        Engine.Frames(2);
+        bomb.bombTrigger.Detonate();
+        Assert.Equal(new float[4], forces); // nobody near its new spot
     }
 
     [Fact]
@@ -169,6 +177,19 @@ public class ThrowableTests : GameTest
         Assert.True(enemy.APRController.stopped);
         Assert.Equal(1, enemy.playerRoot.attackerFaction);
         Assert.Same(missile, enemy.playerRoot.attacker);
+
+        enemy.playerRoot.transform.position = new Vector3(20f, Arena.Stand, 6f);
+        int pushes = 0;
+        enemy.playerRoot.HitForceCalculated += f => pushes++;
+        PlayerObject next = Arena.Spawn(1001, 3, new Vector3(0f, 0f, 6f), true);
+        Engine.Seconds(2f);
+        Assert.Same(missile, Drop("Missile", MapObject.MapObjectType.Missile, new Vector3(0f, 0.5f, 0.3f)));
+        Engine.Seconds(0.6f);
+        Assert.Same(missile, human.playerRoot.throwable);
+        LetGo();
+        Engine.Seconds(1f);
+        Assert.True(next.APRController.stopped);
+        Assert.Equal(0, pushes); // its first flight's target, far off now
     }
 
     [Fact]

@@ -51,6 +51,7 @@ public class WeaponTests : GameTest
         Assert.False(enemy.canAttack);
         Assert.True(enemy.playerRoot.stunImg.gameObject.activeSelf);
         Assert.False(human.hasEquipment);
+        Assert.True(plunger.hasOwner()); // nobody takes it while it spins on his head
 
         Engine.Seconds(2.6f);
         Assert.True(enemy.canAttack);
@@ -104,7 +105,7 @@ public class WeaponTests : GameTest
     }
 
     [Fact]
-    public void TheHammerHeadKnocksDownAnEnemyItMeetsWhileSwinging()
+    public void TheHammerHeadKnocksDownAnEnemyItMeetsWhileSwingingAndIsThrownOnceItsPickupIsOver()
     {
         Arena.Build();
         Props.Hammer();
@@ -122,6 +123,12 @@ public class WeaponTests : GameTest
         Engine.Frame();
         Assert.True(enemy.APRController.stopped);
         Assert.True(enemy.playerRoot.rb.velocity.z > 0f);
+
+        LetGo();
+        Engine.Frame();
+        Assert.Same(human.weaponPosition, hammer.transform.parent); // its pickup takes half a second
+        Engine.Seconds(0.2f);
+        Assert.NotSame(human.weaponPosition, hammer.transform.parent);
     }
 
     [Fact]
@@ -171,6 +178,24 @@ public class WeaponTests : GameTest
         Assert.NotSame(human.playerRoot.transform, coin.transform.parent);
 
         Engine.Seconds(3f);
+        Assert.Equal(0, human.GetPlayerData().totalScore);
+    }
+
+    [Fact]
+    public void AGoldCoinItsHolderThrowsScoresNothing()
+    {
+        Arena.Build();
+        Props.GoldEgg();
+        PlayerObject human = Arena.Spawn(1002, 1, Vector3.zero);
+        Arena.Spawn(1001, 2, new Vector3(0f, 0f, 6f), true);
+        GoldCoin coin = Drop<GoldCoin>("GoldEgg", MeleeWeapon.MeleeWeaponType.GoldEgg, new Vector3(0f, 0.5f, 0.3f));
+        Engine.Seconds(1f);
+        Assert.Same(coin, human.weapon);
+
+        LetGo();
+        Engine.Seconds(3f);
+        Assert.Null(human.weapon);
+        Assert.NotSame(human.playerRoot.transform, coin.transform.parent);
         Assert.Equal(0, human.GetPlayerData().totalScore);
     }
 
