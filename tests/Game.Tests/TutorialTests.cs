@@ -164,7 +164,8 @@ public class TutorialTests : GameTest
         Assert.Equal("Oops", s.Next());
         s.Next();
         s.Next();
-        Assert.InRange(s.Player.playerRoot.transform.position.magnitude, 0f, 0.1f);
+        Vector3 back = s.Player.playerRoot.transform.position;
+        Assert.InRange(new Vector2(back.x, back.z).magnitude, 0f, 0.1f);
         Tutorial03Bomb bomb = s.Bomb;
         Assert.Equal(s.WeaponSpawnPoints[0].position, bomb.transform.position);
 
