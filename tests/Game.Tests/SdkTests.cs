@@ -62,12 +62,15 @@ public class SdkTests : GameTest
     }
 
     [Fact]
-    public void RewardedAdGivesFiveGoldAndLoadsAgainOnceClosed()
+    public void RewardedAdGivesFiveGoldOnceVerifiedAndLoadsAgainOnceClosed()
     {
         LoginView login = OpenLogin();
 
         login.AdTest2();
-        Engine.Frames(6);
+        Engine.Frames(3);
+        Assert.Contains("onRewardedAdShow", ShownToasts());
+        Assert.Equal(60, UserManager.Instance.GetGold());
+        Engine.Frames(3);
         Assert.Equal(65, UserManager.Instance.GetGold());
         Assert.Contains("onRewardedAdClosed", ShownToasts());
 

@@ -160,8 +160,6 @@ namespace Management.AD
         {
             PrintD("onRewardedAdShow");
             ToastManager.Instance.ShowToast("onRewardedAdShow");
-            UserManager.Instance.AddGold(5);
-            ManagementTools.Instance.GameEventVerification.OnTrophyChange(5, UserManager.Instance.GetGold(), "广告激励");
         }
 
         private void Android_onRewardClick()
@@ -195,6 +193,11 @@ namespace Management.AD
             string printLog = "onFullVideoAdShow : rewardVerify = " + rewardVerify + "--rewardAmount = " + rewardAmount + "--rewardName = " + rewardName;
             PrintD(printLog);
             ToastManager.Instance.ShowToast(printLog);
+            if (rewardVerify)
+            {
+                UserManager.Instance.AddGold(5);
+                ManagementTools.Instance.GameEventVerification.OnTrophyChange(5, UserManager.Instance.GetGold(), "广告激励");
+            }
             ReleaseAdObject();
         }
         private void Android_onSkippedVideo()
