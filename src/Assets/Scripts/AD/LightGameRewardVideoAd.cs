@@ -98,6 +98,7 @@ namespace Management.AD
                 PrintD("OnRewardVideoAdLoad");
                 ToastManager.Instance.ShowToast("OnRewardVideoAdLoad");
                 _mediationRewardVideoAd = rewardVideoAd;
+                RegisterRewardVideoAdInteractionListener();
                 if (_isLoadingAd)
                 {
                     ToastManager.Instance.ShowToast("广告正在加载中...");
@@ -140,7 +141,7 @@ namespace Management.AD
 
         #region 交互广告回调
         /// <summary>
-        /// 加载到广告并缓存下来后，注册广告相关事情，此时还未开始广告播放，提前注册是为了更好捕获播放的反馈
+        /// 加载到广告时（展示前）及缓存下来后，注册广告相关事情，此时还未开始广告播放，提前注册是为了更好捕获播放的反馈
         /// </summary>
         private void RegisterRewardVideoAdInteractionListener()
         {
