@@ -235,7 +235,7 @@ public class ObjectProperty
     /// <returns></returns>
     public int GetKillEnergyGain()
     {
-        return KillEnergyGain + _equipmentBonus.KillEnergyGain;
+        return KillEnergyGain + (_equipmentBonus?.KillEnergyGain ?? 0);
     }
 
     /// <summary>
@@ -244,7 +244,7 @@ public class ObjectProperty
     /// <returns></returns>
     public float GetScoreBonus()
     {
-        return ScoreBonus + _equipmentBonus.ScoreBonus;
+        return ScoreBonus + (_equipmentBonus?.ScoreBonus ?? 0);
     }
 
     /// <summary>
@@ -253,7 +253,7 @@ public class ObjectProperty
     /// <returns></returns>
     public float GetBuffBonus()
     {
-        return BuffBonus + _equipmentBonus.BuffBonus;
+        return BuffBonus + (_equipmentBonus?.BuffBonus ?? 0);
     }
 
     /// <summary>
@@ -262,7 +262,7 @@ public class ObjectProperty
     /// <returns></returns>
     public float GetEnergyCostReduction()
     {
-        return EnergyCostReduction + _equipmentBonus.EnergyCostReduction;
+        return EnergyCostReduction + (_equipmentBonus?.EnergyCostReduction ?? 0);
     }
 
     /// <summary>
@@ -271,7 +271,7 @@ public class ObjectProperty
     /// <returns></returns>
     public float GetExplosionRadioBonus()
     {
-        return ExplosionRadiusBonus + _equipmentBonus.ExplosionRadiusBonus;
+        return ExplosionRadiusBonus + (_equipmentBonus?.ExplosionRadiusBonus ?? 0);
     }
 
     public string Uuid = Guid.NewGuid().ToString();
