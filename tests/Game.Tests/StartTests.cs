@@ -79,6 +79,7 @@ public class StartTests : GameTest
         Assert.True(user.AddRoleEquipment(1004, 7));
         user.SetRoleMapRound(1004, 9002, 2);
         user.SetTutorialIndex(3);
+        user.SetUserNick("Ann");
         Restart();
 
         user = UserManager.Instance;
@@ -90,5 +91,6 @@ public class StartTests : GameTest
         Assert.Equal(2, user.GetRoleCurrentMapRound(1004, 9002));
         Assert.Equal(2, user.GetRoleHighestMapRound(1004, 9002));
         Assert.Equal(3, user.GetTutorialIndex());
+        Assert.Equal("Ann", user.GetUserNick());
     }
 }

@@ -15,7 +15,10 @@ public class UserManager : Singleton<UserManager>
     public UserManager()
     {
         user = SaveUtil.LoadData<UserData>("UserData", null, null, false);
-        SetUserNick("User");
+        if (user.nickName == null)
+        {
+            SetUserNick("User");
+        }
         if (user.unlockedRoles == null)
         {
             user.unlockedRoles = new List<int> { 1002 };
