@@ -42,6 +42,15 @@ public class MapSeriesTests : GameTest
         Arrow(view.leftBtn);
         Assert.Equal(9001, GameController.instance.ChooseMapData.id);
         Assert.Equal("9001", view.mapImg.sprite.name);
+
+        // the wardrobe opened while the arrow's move has cleared the model puts the role back on its map
+        Click(view.rightBtn);
+        Click(view.equipmentFieldBtn1);
+        Assert.Equal("4", view.powerTxt.text);
+        Engine.Frame();
+        Assert.Equal(1002, Models(view).Single().GetData().ID);
+        Engine.Seconds(0.6f);
+        Assert.Single(Models(view));
     }
 
     [Fact]

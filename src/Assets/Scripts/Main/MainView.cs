@@ -1140,6 +1140,9 @@ public class MainView : MonoBehaviour
         if (player == null)
         {
             player = Instantiate(Resources.Load<PlayerObject>("Sceneobject/" + modelId));
+            player.SetSceneObjectData(CharacterManager.Instance.GetCharacterDataById(modelId));
+            player.transform.SetParent(mainScene.GetMap(modelId).spawnPoint);
+            player.transform.localPosition = Vector3.zero;
             playerObjects.Add(player);
         }
 
