@@ -18,7 +18,8 @@ namespace Utils
                     DontDestroyOnLoad(gameSettings);
                 }
 
-                if (gameSettings.GetComponent<T>() == null)
+                _instance = gameSettings.GetComponent<T>();
+                if (_instance == null)
                 {
                     _instance = gameSettings.AddComponent<T>();
                 }
