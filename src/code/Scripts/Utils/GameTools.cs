@@ -36,7 +36,7 @@ namespace Utils
             StringBuilder sb = new StringBuilder();
             foreach (byte item in result)
             {
-                sb.Append(item.ToString("x"));
+                sb.Append(item.ToString("x2"));
             }
             return sb.ToString().ToLower();
         }
