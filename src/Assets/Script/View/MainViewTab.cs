@@ -49,6 +49,7 @@ public class MainViewTab : ItemRenderer
         if (isActive)
         {
             CloseView();
+            mainViewTabCollection.SetMaskActive(false);
             
             DoCloseCamera();
         }
