@@ -572,6 +572,8 @@ namespace UnityEngine
 
         internal static void Invoke(MonoBehaviour owner, string method, float delay) => invokes.Add((Time.time + delay, owner, method));
 
+        internal static void CancelInvoke(MonoBehaviour owner, string method) => invokes.RemoveAll(i => i.owner == (object)owner && i.method == method);
+
         static void RunInvokes()
         {
             foreach (var item in invokes.ToArray())

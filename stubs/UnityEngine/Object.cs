@@ -292,6 +292,8 @@ namespace UnityEngine
         public void StopAllCoroutines() => Engine.StopCoroutines(this);
 
         public void Invoke(string methodName, float time) => Engine.Invoke(this, methodName, time);
+
+        public void CancelInvoke(string methodName) => Engine.CancelInvoke(this, methodName);
     }
 
     public sealed class Coroutine

@@ -142,6 +142,7 @@ namespace View
             {
                 return;
             }
+            CancelInvoke(nameof(Cancel));
             if (_mAnimator)
             {
                 _mAnimator.Play(ExitKey);
