@@ -121,10 +121,10 @@ public class SettlementHallItemParent : MonoBehaviour
                         mainView.GetGold(this.data.currentMap, this.data.currentRound, () => {
                             mainView.settlementHall.confirmBtn.gameObject.SetActive(true);
                         });
-                        if (scaleCoroutine != null)
-                        {
-                            StopCoroutine(scaleCoroutine);
-                        }
+                    }
+                    if (scaleCoroutine != null)
+                    {
+                        StopCoroutine(scaleCoroutine);
                     }
                     
                 };//角色立绘滚动
