@@ -237,7 +237,7 @@ namespace Management.GameData
         }
         public void OnEventV3()
         {
-            LGLogManager.OnEventV3("test1", "{app:name}");
+            LGLogManager.OnEventV3("test1", "{\"app\":\"name\"}");
             Debug.Log("自定义埋点上报");
         }
 
