@@ -38,7 +38,7 @@ public class RoleItemRenderer : ItemRenderer
     {
         headOriginMat = head.material;
         HandleData();
-        button.onClick.AddListener(()=> { OnButtonClick(); });
+        button.onClick.AddListener(OnButtonClick);
 
         head.SetNativeSize();
         head.rectTransform.sizeDelta = head.rectTransform.sizeDelta * 2f;
