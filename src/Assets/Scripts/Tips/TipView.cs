@@ -47,8 +47,10 @@ public class TipView : MonoBehaviour {
         };
         if (isFactory) {
             standardIcon.gameObject.SetActive (true);
+            eliminateIcon.gameObject.SetActive (false);
         } else {
             eliminateIcon.gameObject.SetActive (true);
+            standardIcon.gameObject.SetActive (false);
         }
 
         return this;
