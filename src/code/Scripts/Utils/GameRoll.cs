@@ -37,7 +37,7 @@ namespace Utils
         {
             if (min >= max)
             {
-                return max - 1f;
+                return max;
             }
             return UnityEngine.Random.Range(min, max);
         }
