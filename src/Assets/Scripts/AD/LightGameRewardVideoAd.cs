@@ -98,6 +98,7 @@ namespace Management.AD
                 PrintD("OnRewardVideoAdLoad");
                 ToastManager.Instance.ShowToast("OnRewardVideoAdLoad");
                 _mediationRewardVideoAd = rewardVideoAd;
+                RegisterRewardVideoAdInteractionListener();
                 if (_isLoadingAd)
                 {
                     ToastManager.Instance.ShowToast("广告正在加载中...");
@@ -140,7 +141,7 @@ namespace Management.AD
 
         #region 交互广告回调
         /// <summary>
-        /// 加载到广告并缓存下来后，注册广告相关事情，此时还未开始广告播放，提前注册是为了更好捕获播放的反馈
+        /// 加载到广告时（展示前）及缓存下来后，注册广告相关事情，此时还未开始广告播放，提前注册是为了更好捕获播放的反馈
         /// </summary>
         private void RegisterRewardVideoAdInteractionListener()
         {
@@ -160,8 +161,6 @@ namespace Management.AD
         {
             PrintD("onRewardedAdShow");
             ToastManager.Instance.ShowToast("onRewardedAdShow");
-            UserManager.Instance.AddGold(5);
-            ManagementTools.Instance.GameEventVerification.OnTrophyChange(5, UserManager.Instance.GetGold(), "广告激励");
         }
 
         private void Android_onRewardClick()
@@ -195,6 +194,11 @@ namespace Management.AD
             string printLog = "onFullVideoAdShow : rewardVerify = " + rewardVerify + "--rewardAmount = " + rewardAmount + "--rewardName = " + rewardName;
             PrintD(printLog);
             ToastManager.Instance.ShowToast(printLog);
+            if (rewardVerify)
+            {
+                UserManager.Instance.AddGold(5);
+                ManagementTools.Instance.GameEventVerification.OnTrophyChange(5, UserManager.Instance.GetGold(), "广告激励");
+            }
             ReleaseAdObject();
         }
         private void Android_onSkippedVideo()
