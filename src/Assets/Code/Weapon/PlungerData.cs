@@ -86,17 +86,4 @@ public class PlungerData : WarHammerData
         launchDuration.Add(0.1f);
 
     }
-    private void AddPickupData()
-    {
-        JointData[] jdata = new JointData[13];
-        for (int i = 0; i < jdata.Length; i++)
-        {
-            jdata[i] = null;
-        }
-        jdata[(int)JointType.LeftUpperArm] = new JointData(new Quaternion(-0.2f, 0.0f, 0.0f, 1f));
-        jdata[(int)JointType.LeftForeArm] = new JointData(new Quaternion(0.51f, -0.18f, 0.1f, 1f));
-
-        pickup.Add(jdata);
-        pickupDuration.Add(0.5f);
-    }
 }
