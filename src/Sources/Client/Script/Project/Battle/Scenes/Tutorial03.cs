@@ -125,10 +125,10 @@ public class Tutorial03 : MonoBehaviour
     protected virtual void Awake()
     {
         playerCharacter.ally = 1;
-        PlayerData userPlayerPrefs = new PlayerData();
-        userPlayerPrefs.Character = new ObjectProperty();
-        userPlayerPrefs.Character.VelocityLevel = 7;
-        playerCharacter.SetPlayerData(userPlayerPrefs);
+        PlayerData playerData = new PlayerData();
+        playerData.Character = new ObjectProperty();
+        playerData.Character.VelocityLevel = 7;
+        playerCharacter.SetPlayerData(playerData);
         zoomCamera.Init(tutorialCamera);
         StartCoroutine(RunTutorial03());
         goalPrinter.gameObject.SetActive(false);
