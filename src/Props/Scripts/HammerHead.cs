@@ -33,8 +33,8 @@ public class HammerHead : SceneObject
                 if (!hitObjects.Contains(root))
                 {
                     hitObjects.Add(root);
-                    Vector3 stackTrace = GetForceDirection(root.gameObject.transform.position);
-                    root.HitWithObject(this, stackTrace * attackPower, magicNumber, 0.5f);
+                    Vector3 forceDirection = GetForceDirection(root.gameObject.transform.position);
+                    root.HitWithObject(this, forceDirection * attackPower, magicNumber, 0.5f);
                 }
             }
         }

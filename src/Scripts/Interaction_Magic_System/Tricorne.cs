@@ -12,9 +12,9 @@ public class Tricorne : Equipment
 
         originalScale = transform.localScale;
 
-        Transform chestTransform = wearer.APRController.GetARPHead().transform;
+        Transform headTransform = wearer.APRController.GetARPHead().transform;
         originalParent = transform.parent;
-        transform.parent = chestTransform;
+        transform.parent = headTransform;
 
         // find data from ID
         EquipmentTransformData currentData = this.defaultTransform;

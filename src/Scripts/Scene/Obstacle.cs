@@ -117,8 +117,8 @@ public sealed class Obstacle : PlayerAPRRoot
                 default:
                     throw new System.AggregateException();
             }
-            GameObject prefab = SceneObjectPool<MapObjectPool, MapObject>.Instance.Get(name, mapObject.mapObjectType).gameObject;
-            prefab.transform.localPosition = new Vector3(transform.position.x, transform.position.y + 10, transform.position.z);
+            GameObject dropped = SceneObjectPool<MapObjectPool, MapObject>.Instance.Get(name, mapObject.mapObjectType).gameObject;
+            dropped.transform.localPosition = new Vector3(transform.position.x, transform.position.y + 10, transform.position.z);
             return;
         }
 
@@ -158,8 +158,8 @@ public sealed class Obstacle : PlayerAPRRoot
                     break;
             }
             
-            GameObject prefab = SceneObjectPool<BuffObjectPool, BuffObject>.Instance.Get(name, buff.buffType, goldType).gameObject;
-            prefab.transform.localPosition = new Vector3(transform.position.x, transform.position.y + 10, transform.position.z);
+            GameObject dropped = SceneObjectPool<BuffObjectPool, BuffObject>.Instance.Get(name, buff.buffType, goldType).gameObject;
+            dropped.transform.localPosition = new Vector3(transform.position.x, transform.position.y + 10, transform.position.z);
             return;
         }
         MeleeWeapon weapon;
@@ -174,8 +174,8 @@ public sealed class Obstacle : PlayerAPRRoot
                     break;
                 
             }
-            GameObject prefab = SceneObjectPool<MeleeWeaponPool, MeleeWeapon>.Instance.Get(name, weapon.meleeWeaponType).gameObject;
-            prefab.transform.localPosition = new Vector3(transform.position.x, transform.position.y + 10, transform.position.z);
+            GameObject dropped = SceneObjectPool<MeleeWeaponPool, MeleeWeapon>.Instance.Get(name, weapon.meleeWeaponType).gameObject;
+            dropped.transform.localPosition = new Vector3(transform.position.x, transform.position.y + 10, transform.position.z);
             return;
         }
     }

@@ -45,11 +45,11 @@ public class CharacterDeathAuidoObjectPool : SceneObjectPool<CharacterDeathAuido
 
     public override void Clear()
     {
-        foreach (CharacterDeathAuidoObject fXObject in this.all)
+        foreach (CharacterDeathAuidoObject audioObject in this.all)
         {
-            if (fXObject)
+            if (audioObject)
             {
-                MonoBehaviour.Destroy(fXObject.gameObject);
+                MonoBehaviour.Destroy(audioObject.gameObject);
             }
         }
 

@@ -73,8 +73,8 @@ public class BombTrigger: MonoBehaviour
 			return;
 		}
 		exploded = true;
-		var collider = SceneObjectPool<FXObjectPool, FXObject>.Instance.Get("FX_CloudExplosionYellow", FXObject.FXType.Bomb);
-		collider.gameObject.transform.position = this.gameObject.transform.position;
+		var explosionFX = SceneObjectPool<FXObjectPool, FXObject>.Instance.Get("FX_CloudExplosionYellow", FXObject.FXType.Bomb);
+		explosionFX.gameObject.transform.position = this.gameObject.transform.position;
 		DelayedDetonation();
 	}
 

@@ -11,8 +11,8 @@ public class FanLeaves : HammerHead
         {
             PlayerAPRRoot root = GameUtility.FindAPRRootFromPart(other.gameObject).gameObject
                 .GetComponent<PlayerAPRRoot>();
-            Vector3 stackTrace = GetForceDirection(root.gameObject.transform.position);
-            root.HitWithObject(this, stackTrace * attackPower, magicNumber, 0.5f);
+            Vector3 forceDirection = GetForceDirection(root.gameObject.transform.position);
+            root.HitWithObject(this, forceDirection * attackPower, magicNumber, 0.5f);
         }
     }
 
@@ -25,9 +25,9 @@ public class FanLeaves : HammerHead
                 .GetComponent<SceneObject>();
             if (root is PlayerAPRRoot)
             {
-                PlayerAPRRoot playerObject = root as PlayerAPRRoot;
-                Vector3 stackTrace = GetForceDirection(playerObject.gameObject.transform.position);
-                playerObject.HitWithObject(this, stackTrace * attackPower, magicNumber, 0.5f);
+                PlayerAPRRoot playerRoot = root as PlayerAPRRoot;
+                Vector3 forceDirection = GetForceDirection(playerRoot.gameObject.transform.position);
+                playerRoot.HitWithObject(this, forceDirection * attackPower, magicNumber, 0.5f);
             }
         }
     }
