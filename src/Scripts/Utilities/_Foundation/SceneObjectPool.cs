@@ -3,27 +3,27 @@ using System.Collections.Generic;
 /// <summary>
 /// This class is used to store scene objects and improve system performance
 /// </summary>
-public class SceneObjectPool<T0, T1> where T0 : class, new()
+public class SceneObjectPool<TPool, TObject> where TPool : class, new()
 {
     // Singleton
-    static T0 instance;
-    public static T0 Instance
+    static TPool instance;
+    public static TPool Instance
     {
         get
         {
             if (instance == null)
             {
-                instance = new T0();
+                instance = new TPool();
             }
             return instance;
         }
     }
 
     // Object caches
-    public List<T1> cache = new List<T1>();
-    public List<T1> all = new List<T1>();
+    public List<TObject> cache = new List<TObject>();
+    public List<TObject> all = new List<TObject>();
 
-    public virtual void Recycle(T1 sceneObject)
+    public virtual void Recycle(TObject sceneObject)
     {
 
     }

@@ -28,16 +28,16 @@ public class SwingAxis : MonoBehaviour
 
         if (Mathf.Abs(currentAngle) < Mathf.Abs(180))
         {
-            float tmp = currentSpeed * Time.deltaTime;
-            if (Mathf.Abs(currentAngle + tmp) > 180)
+            float deltaAngle = currentSpeed * Time.deltaTime;
+            if (Mathf.Abs(currentAngle + deltaAngle) > 180)
             {
                 if (currentAngle < 0)
-                    tmp = -180 - currentAngle;
+                    deltaAngle = -180 - currentAngle;
                 else
-                    tmp = 180 - currentAngle;
+                    deltaAngle = 180 - currentAngle;
             }
-            currentAngle += tmp;
-            swingAxis.Rotate(0, 0, tmp, Space.Self);
+            currentAngle += deltaAngle;
+            swingAxis.Rotate(0, 0, deltaAngle, Space.Self);
             currentSpeed += acceleration;
         }
         else

@@ -39,8 +39,8 @@ public class Spring : MonoBehaviour
                 var move = transform.DOLocalMoveY(xHeight, 0.1f);
                 move.onComplete += () =>
                 {
-                    var ito = transform.DOLocalMoveY(originPos.y, 0.1f);
-                    ito.onComplete += () =>
+                    var moveBack = transform.DOLocalMoveY(originPos.y, 0.1f);
+                    moveBack.onComplete += () =>
                     {
                         isTrigger = false;
                     };
@@ -52,8 +52,8 @@ public class Spring : MonoBehaviour
                 var rotate = transform.parent.DOLocalRotate(new Vector3(ItalicXRotation, parentOriginRotationValue.y, parentOriginRotationValue.z), 0.1f);
                 rotate.onComplete += () =>
                 {
-                    var rotate2 = transform.parent.DOLocalRotate(new Vector3(0, parentOriginRotationValue.y, parentOriginRotationValue.z), 0.1f).SetDelay(1f);
-                    rotate2.onComplete += () =>
+                    var rotateBack = transform.parent.DOLocalRotate(new Vector3(0, parentOriginRotationValue.y, parentOriginRotationValue.z), 0.1f).SetDelay(1f);
+                    rotateBack.onComplete += () =>
                     {
                         isTrigger = false;
                     };
@@ -74,8 +74,8 @@ public class Spring : MonoBehaviour
                 var rotate = transform.parent.DOLocalRotate(new Vector3(parentOriginRotationValue.x, parentOriginRotationValue.y, italicZRotation), 0.1f);
                 rotate.onComplete += () =>
                 {
-                    var rotate2 = transform.parent.DOLocalRotate(new Vector3(parentOriginRotationValue.x, parentOriginRotationValue.y, 0), 0.1f).SetDelay(1f);
-                    rotate2.onComplete += () =>
+                    var rotateBack = transform.parent.DOLocalRotate(new Vector3(parentOriginRotationValue.x, parentOriginRotationValue.y, 0), 0.1f).SetDelay(1f);
+                    rotateBack.onComplete += () =>
                     {
                         isTrigger = false;
                     };
@@ -111,8 +111,8 @@ public class Spring : MonoBehaviour
                 var move = transform.DOLocalMoveY(xHeight, 0.1f);
                 move.onComplete += () =>
                 {
-                    var ito = transform.DOLocalMoveY(originPos.y, 0.1f).SetDelay(1f);
-                    ito.onComplete += () =>
+                    var moveBack = transform.DOLocalMoveY(originPos.y, 0.1f).SetDelay(1f);
+                    moveBack.onComplete += () =>
                     {
                         isTrigger = false;
                     };
@@ -124,8 +124,8 @@ public class Spring : MonoBehaviour
                 var rotate = transform.parent.DOLocalRotate(new Vector3(ItalicXRotation, parentOriginRotationValue.y, parentOriginRotationValue.z), 0.1f);
                 rotate.onComplete += () =>
                 {
-                    var rotate2 = transform.parent.DOLocalRotate(new Vector3(0, parentOriginRotationValue.y, parentOriginRotationValue.z), 0.1f).SetDelay(1f);
-                    rotate2.onComplete += () =>
+                    var rotateBack = transform.parent.DOLocalRotate(new Vector3(0, parentOriginRotationValue.y, parentOriginRotationValue.z), 0.1f).SetDelay(1f);
+                    rotateBack.onComplete += () =>
                     {
                         isTrigger = false;
                     };
@@ -138,8 +138,8 @@ public class Spring : MonoBehaviour
                 var rotate = transform.parent.DOLocalRotate(new Vector3(parentOriginRotationValue.x, parentOriginRotationValue.y, italicZRotation), 0.1f);
                 rotate.onComplete += () =>
                 {
-                    var rotate2 = transform.parent.DOLocalRotate(new Vector3(parentOriginRotationValue.x, parentOriginRotationValue.y, 0), 0.1f).SetDelay(1f);
-                    rotate2.onComplete += () =>
+                    var rotateBack = transform.parent.DOLocalRotate(new Vector3(parentOriginRotationValue.x, parentOriginRotationValue.y, 0), 0.1f).SetDelay(1f);
+                    rotateBack.onComplete += () =>
                     {
                         isTrigger = false;
                     };

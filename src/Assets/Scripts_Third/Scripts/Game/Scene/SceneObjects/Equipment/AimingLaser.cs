@@ -24,12 +24,12 @@ public class AimingLaser : MonoBehaviour
 
         if (Physics.Raycast(transform.position, transform.forward, out hit))
         {
-            var temp            = transform.parent;
+            var parent          = transform.parent;
             transform.parent    = null;
-            var temp2           = line.transform.localScale;
-            temp2.z             = hit.distance;
-            transform.localScale= temp2;
-            transform.parent    = temp;
+            var scale           = line.transform.localScale;
+            scale.z             = hit.distance;
+            transform.localScale= scale;
+            transform.parent    = parent;
             hitPoint.position   = hit.point;
             hitPoint.gameObject.SetActive(true);
 
@@ -37,12 +37,12 @@ public class AimingLaser : MonoBehaviour
         }
         else
         {
-            var temp            = transform.parent;
+            var parent          = transform.parent;
             transform.parent    = null;
-            var temp2           = line.transform.localScale;
-            temp2.z             = laserLength;
-            transform.localScale= temp2;
-            transform.parent    = temp;
+            var scale           = line.transform.localScale;
+            scale.z             = laserLength;
+            transform.localScale= scale;
+            transform.parent    = parent;
             hitPoint.gameObject.SetActive(false);
         }
     }

@@ -12,8 +12,7 @@ public class ChefHat : Equipment
         currentWearer                   = wearer;
         originalParent                  = transform.parent;
         originalScale                   = transform.localScale;
-        var temp                        = wearer.APRController.GetARPHead().transform;
-        transform.parent                = temp;
+        transform.parent                = wearer.APRController.GetARPHead().transform;
         
         var transformData               = defaultTransform;
         for (int i = 0; i < equipmentTransforms.Length; i++)

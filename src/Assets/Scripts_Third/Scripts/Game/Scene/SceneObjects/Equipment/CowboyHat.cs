@@ -15,8 +15,7 @@ public class CowboyHat : Equipment
         originalScale                   = transform.localScale;
         originalParent                  = transform.parent;
         currentWearer                   = wearer;
-        var temp1                       = wearer.APRController.GetARPHead().transform;
-        transform.parent                = temp1;
+        transform.parent                = wearer.APRController.GetARPHead().transform;
         
         var transformData               = defaultTransform;
         for (int i=0;i<equipmentTransforms.Length;i++)
