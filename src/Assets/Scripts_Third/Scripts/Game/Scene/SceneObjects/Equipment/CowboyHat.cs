@@ -1,24 +1,26 @@
 using UnityEngine;
 
-public class ChefHat : Equipment
+public class CowboyHat : Equipment
 {
+    public int           speed = 1;
+
     private PlayerObject currentWearer;
-    private Transform    originalParent;
     private Vector3      originalScale;
+    private Transform    originalParent;
+
     public override void Equip(PlayerObject wearer)
     {
         base.Equip(wearer);
 
-        currentWearer                   = wearer;
-        originalParent                  = transform.parent;
         originalScale                   = transform.localScale;
-        var temp                        = wearer.APRController.GetARPHead().transform;
-        transform.parent                = temp;
+        originalParent                  = transform.parent;
+        currentWearer                   = wearer;
+        transform.parent                = wearer.APRController.GetARPHead().transform;
         
         var transformData               = defaultTransform;
-        for (int i = 0; i < equipmentTransforms.Length; i++)
+        for (int i=0;i<equipmentTransforms.Length;i++)
         {
-            if(equipmentTransforms[i].id==wearer.data.ID)
+            if(wearer.data.ID==equipmentTransforms[i].id)
             {
                 transformData           = equipmentTransforms[i];
                 break;
@@ -35,7 +37,7 @@ public class ChefHat : Equipment
     {
         base.Unequip(wearer);
 
-        transform.parent                = null;
+        transform.parent                = originalParent;
         transform.localScale            = originalScale;
         currentWearer                   = null;
         wearer.Equipments.Remove(this);

@@ -1,27 +1,23 @@
 using UnityEngine;
 
-public class CowboyHat : Equipment
+public class ChefHat : Equipment
 {
-    public int           speed = 1;
-
     private PlayerObject currentWearer;
-    private Vector3      originalScale;
     private Transform    originalParent;
-
+    private Vector3      originalScale;
     public override void Equip(PlayerObject wearer)
     {
         base.Equip(wearer);
 
-        originalScale                   = transform.localScale;
-        originalParent                  = transform.parent;
         currentWearer                   = wearer;
-        var temp1                       = wearer.APRController.GetARPHead().transform;
-        transform.parent                = temp1;
+        originalParent                  = transform.parent;
+        originalScale                   = transform.localScale;
+        transform.parent                = wearer.APRController.GetARPHead().transform;
         
         var transformData               = defaultTransform;
-        for (int i=0;i<equipmentTransforms.Length;i++)
+        for (int i = 0; i < equipmentTransforms.Length; i++)
         {
-            if(wearer.data.ID==equipmentTransforms[i].id)
+            if(equipmentTransforms[i].id==wearer.data.ID)
             {
                 transformData           = equipmentTransforms[i];
                 break;
@@ -38,7 +34,7 @@ public class CowboyHat : Equipment
     {
         base.Unequip(wearer);
 
-        transform.parent                = originalParent;
+        transform.parent                = null;
         transform.localScale            = originalScale;
         currentWearer                   = null;
         wearer.Equipments.Remove(this);
