@@ -35,8 +35,8 @@ public class LoginView : MonoBehaviour
     }
     void Update()
     {
-        var ams = Mathf.CeilToInt(progressImg.fillAmount * 100);
-        gameNumbers.SetValue(ams);
+        var percent = Mathf.CeilToInt(progressImg.fillAmount * 100);
+        gameNumbers.SetValue(percent);
     }
     void OnStartGame()
     {

@@ -374,9 +374,9 @@ public class UserManager : Singleton<UserManager>
     {//返回对应角色最高得分
         if (user.roleHighestMapScoreDict.TryGetValue(modelId, out var mapIntDictionary))
         {
-            if (mapIntDictionary.TryGetValue(mapSeriesId, out var mapRound))
+            if (mapIntDictionary.TryGetValue(mapSeriesId, out var mapScore))
             {
-                return mapRound;
+                return mapScore;
             }
 
             return 0;

@@ -77,26 +77,26 @@ public class SettlementHall : MonoBehaviour
                 lastItemParent.characterIconRect.color = new Color(1, 1, 1, 1);
                 lastItemParent.promotedImg.gameObject.SetActive(true);
                 Debug.Log(data.currentRound);
-                StartCoroutine(Coroutine1());
+                StartCoroutine(FadeToNextBadge());
             };
 
-            IEnumerator Coroutine1()
+            IEnumerator FadeToNextBadge()
             {
                 yield return new WaitForSeconds(0f);
                 lastBadgeAnim.Gradient(0, () =>
                 {
                     lastBadgeAnim.gameObject.SetActive(false);
                     currentBadge.PlayLightAnim();
-                    StartCoroutine(Coroutine2());
+                    StartCoroutine(ShowNewBadge());
                 });
                 yield return new WaitForSeconds(1.3f);
                 lastItemParent.GradientGraphics(0, () =>
                 {
-                    StartCoroutine(Coroutine4());
+                    StartCoroutine(ShowCurrentMap());
                 });
             }//播放渐变进入下一个任务徽章的动画
 
-            IEnumerator Coroutine2()
+            IEnumerator ShowNewBadge()
             {
                 yield return new WaitForSeconds(0f);
                 currentBadgeAnim.gameObject.SetActive(true);
@@ -104,7 +104,7 @@ public class SettlementHall : MonoBehaviour
                 });
             }//显示新徽章
 
-            IEnumerator Coroutine4()
+            IEnumerator ShowCurrentMap()
             {
                 yield return new WaitForSeconds(0f);
                 lastItemParent.gameObject.SetActive(false);

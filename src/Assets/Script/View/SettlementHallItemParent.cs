@@ -100,9 +100,9 @@ public class SettlementHallItemParent : MonoBehaviour
             characterIconRect.rectTransform.anchoredPosition = rect;//把角色设置在终点
             
             Coroutine scaleCoroutine = null;
-            StartCoroutine(Coroutine1());
-            scaleCoroutine = StartCoroutine(Coroutine2());
-            IEnumerator Coroutine1()
+            StartCoroutine(MoveCharacterIcon());
+            scaleCoroutine = StartCoroutine(ScaleItemsNearIcon());
+            IEnumerator MoveCharacterIcon()
             {               
                 yield return new WaitForSeconds(0.5f);
                 fillImg.DOFillAmount(fill, 3);//地图滚动
@@ -131,7 +131,7 @@ public class SettlementHallItemParent : MonoBehaviour
                 
             }
 
-            IEnumerator Coroutine2()
+            IEnumerator ScaleItemsNearIcon()
             {
                 while (true)
                 {
@@ -204,7 +204,7 @@ public class SettlementHallItemParent : MonoBehaviour
     /// <param name="a"></param>
     public void GradientGraphics(float a, Action onComplete =null)
     {
-        IEnumerator Coroutine1()
+        IEnumerator CompleteAfterFade()
         {
             yield return new WaitForSeconds(0.5f);
             if (onComplete!=null)
@@ -223,7 +223,7 @@ public class SettlementHallItemParent : MonoBehaviour
             item.DOColor(new Color(1, 1, 1, a), 0.5f);
         }
 
-        StartCoroutine(Coroutine1());
+        StartCoroutine(CompleteAfterFade());
     }
 
     void DoRect(int id)

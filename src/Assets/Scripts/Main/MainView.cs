@@ -844,9 +844,9 @@ public class MainView : MonoBehaviour
                 badge.SetChildActive(false);
             }
         }
-        Badge p = GetBadge(mapId);
-        p.SetChildActive(false);
-        p.GetBadgeAnim(round).gameObject.SetActive(true);
+        Badge mapBadge = GetBadge(mapId);
+        mapBadge.SetChildActive(false);
+        mapBadge.GetBadgeAnim(round).gameObject.SetActive(true);
     }
 
     public void UpdateMapRound(int modelId)
@@ -1241,10 +1241,10 @@ public class MainView : MonoBehaviour
                 && !IsEquipmentMaskActive() && !IssettlementHallActive()
                 && Physics.Raycast(ray, out RaycastHit hit, 100, 1 << GameLayer.GetLayer(LayerType.SceneObject)) && hit.collider != null)
             {
-                PlayerAPRRoot playerAry = hit.collider.GetComponent<PlayerAPRRoot>();
-                if (playerAry)
+                PlayerAPRRoot playerRoot = hit.collider.GetComponent<PlayerAPRRoot>();
+                if (playerRoot)
                 {
-                    int modelId = playerAry.playerObject.GetData().ID;
+                    int modelId = playerRoot.playerObject.GetData().ID;
                     List<int> unlockRoles = UserManager.Instance.GetUnlockedRoles();
                     if (unlockRoles.Contains(modelId))
                     {
@@ -1297,17 +1297,17 @@ public class MainView : MonoBehaviour
 
         List<Equipment> objEquipments = playerObject.Equipments;
 
-        List<Equipment> objEquipments2 = new List<Equipment>();
+        List<Equipment> previewEquipments = new List<Equipment>();
 
         for (int k = 0; k < objEquipments.Count; k++)
         {
             if (!roleEquipments.Contains(objEquipments[k].id))
             {
-                objEquipments2.Add(objEquipments[k]);
+                previewEquipments.Add(objEquipments[k]);
             }
         }
 
-        foreach (Equipment equipment in objEquipments2)
+        foreach (Equipment equipment in previewEquipments)
         {
             equipment.Unequip(playerObject);
         }
@@ -1519,25 +1519,25 @@ public class MainView : MonoBehaviour
 
         Equipment equipment = GameController.instance.equipmentRepository.GetById(equipmentId);
 
-        Equipment equipment1 = Instantiate<Equipment>(equipment);
+        Equipment newEquipment = Instantiate<Equipment>(equipment);
 
-        Debug.Log(equipment1.equipmentType);
+        Debug.Log(newEquipment.equipmentType);
         //装配时设置对应的层
         if (isSetEquipmentLayer)
         {
             equipmentLight.intensity = 0.5f;
-            equipment1.SetLayer(GameLayer.GetLayer(LayerType.Unit));
+            newEquipment.SetLayer(GameLayer.GetLayer(LayerType.Unit));
         }
 
-        Equipment equipment2 = player.Equipments.FirstOrDefault(x => x.equipmentType == equipment1.equipmentType);
+        Equipment wornEquipment = player.Equipments.FirstOrDefault(x => x.equipmentType == newEquipment.equipmentType);
 
-        equipment2?.Unequip(player);
+        wornEquipment?.Unequip(player);
 
-        equipment2?.ResetMeshRenderers();
+        wornEquipment?.ResetMeshRenderers();
 
-        equipment1.Equip(player);
+        newEquipment.Equip(player);
 
-        equipment1.ResetMeshRenderers();
+        newEquipment.ResetMeshRenderers();
 
         if (isActiveEquipments)
         {
@@ -2108,11 +2108,11 @@ public class MainView : MonoBehaviour
 
             if (ManagementTools.Instance)
             {
-                var rootge = ManagementTools.Instance.GameEventVerification;
-                if (rootge != null)
+                var verification = ManagementTools.Instance.GameEventVerification;
+                if (verification != null)
                 {
                     var currency = GameController.instance.equipmentRepository.storeGetEquipmentCost;
-                    rootge.OnEquipmentGain(1, eqquipment.id, eqquipment.itemName, 1, 1, 1, "purchase in item store", "main view", 1, currency, 0);
+                    verification.OnEquipmentGain(1, eqquipment.id, eqquipment.itemName, 1, 1, 1, "purchase in item store", "main view", 1, currency, 0);
                 }
             }
         }

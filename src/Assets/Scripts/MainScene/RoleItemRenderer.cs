@@ -134,9 +134,9 @@ public class RoleItemRenderer : ItemRenderer
         mainView.RecoverRoleItem();
         nick.gameObject.SetActive(true);
         
-        int idx = MapSeriesManager.GetIndex(GameController.instance.LastChooseMapData);
-        int idx2 = MapSeriesManager.GetIndex(GameController.instance.ChooseMapData);
-        if (idx != idx2)
+        int lastMapIndex = MapSeriesManager.GetIndex(GameController.instance.LastChooseMapData);
+        int mapIndex = MapSeriesManager.GetIndex(GameController.instance.ChooseMapData);
+        if (lastMapIndex != mapIndex)
         {
             mainView.highestScoreBg.gameObject.SetActive(false);
             mainView.highestTitleBg.gameObject.SetActive(false);

@@ -11,17 +11,17 @@ namespace Utils
         {
             get
             {
-                GameObject gameSettings = GameObject.Find(GameManagerName);
-                if (gameSettings == null)
+                GameObject gameManager = GameObject.Find(GameManagerName);
+                if (gameManager == null)
                 {
-                    gameSettings = new GameObject(GameManagerName);
-                    DontDestroyOnLoad(gameSettings);
+                    gameManager = new GameObject(GameManagerName);
+                    DontDestroyOnLoad(gameManager);
                 }
 
-                _instance = gameSettings.GetComponent<T>();
+                _instance = gameManager.GetComponent<T>();
                 if (_instance == null)
                 {
-                    _instance = gameSettings.AddComponent<T>();
+                    _instance = gameManager.AddComponent<T>();
                 }
                 return _instance;
             }
@@ -29,13 +29,13 @@ namespace Utils
 
         protected void RemoveInstance()
         {
-            GameObject gameSettings = GameObject.Find(GameManagerName);
-            if (gameSettings == null)
+            GameObject gameManager = GameObject.Find(GameManagerName);
+            if (gameManager == null)
             {
                 return;
             }
 
-            T instance = gameSettings.GetComponent<T>();
+            T instance = gameManager.GetComponent<T>();
             if (instance != null)
             {
                 Destroy(instance);
