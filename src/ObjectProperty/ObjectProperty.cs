@@ -84,7 +84,7 @@ public class ObjectProperty
     
     public ObjectProperty Clone()
     {
-        ObjectProperty property = new ObjectProperty()
+        return new ObjectProperty()
         {
             ID=this.ID,
             Name=this.Name,
@@ -99,7 +99,6 @@ public class ObjectProperty
             EnergyCostReduction=this.EnergyCostReduction,
             ExplosionRadiusBonus=this.ExplosionRadiusBonus
         };
-        return property;
     }
 
     public virtual void ApplyBonus(ObjectProperty property)

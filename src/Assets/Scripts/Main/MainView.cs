@@ -1085,8 +1085,7 @@ public class MainView : MonoBehaviour
             mapIds = Resources.LoadAll<Sprite>("Sprites/Lobby/Map/MapID");
         }
 
-        Sprite mapId = mapIds.FirstOrDefault(x => x.name == id.ToString());
-        mapImg.sprite = mapId;
+        mapImg.sprite = mapIds.FirstOrDefault(x => x.name == id.ToString());
         mapImg.SetNativeSize();
     }
 

@@ -16,12 +16,10 @@ namespace Utils
         /// </summary>
         public static string GetUserId()
         {
-            string userId;
             DateTime utcNow = DateTime.Now.ToUniversalTime();
             string nowTime = ((utcNow.Ticks - 621355968000000000L) / 10000000L).ToString();
             string macAddress = GameTools.GetMacAddress();
-            userId = GameTools.EncryptMD5(nowTime + macAddress);
-            return userId;
+            return GameTools.EncryptMD5(nowTime + macAddress);
         }
 
         /// <summary>
