@@ -65,7 +65,7 @@ namespace View
 
         public Toast ShowToast(string str)
         {
-            return ShowToast(str, 3f);
+            return ShowToast(str, Toast.DuringLong);
         }
 
         public Toast ShowToast(string str, float duringTime)
@@ -75,7 +75,7 @@ namespace View
         
         public Toast ShowToast(string str, Color backColor, Color textColor)
         {
-            return ShowToast(str, backColor, textColor, 0.5f);
+            return ShowToast(str, backColor, textColor, Toast.DuringShor);
         }
 
         public Toast ShowToast(string str, Color backColor, Color textColor, float duringTime)
