@@ -128,12 +128,12 @@ public class PlayerAPRRoot : SceneObject
             }
             else
             {
-                MeleeWeapon obj1;
-                if (other.gameObject.TryGetComponent<MeleeWeapon>(out obj1))
+                MeleeWeapon meleeWeapon;
+                if (other.gameObject.TryGetComponent<MeleeWeapon>(out meleeWeapon))
                 {
-                    if(!obj1.hasOwner() && playerObject.canAttack && !hitStates.ContainsKey(obj1.GetUUID()) && playerObject.CanDoPickingUp())
+                    if(!meleeWeapon.hasOwner() && playerObject.canAttack && !hitStates.ContainsKey(meleeWeapon.GetUUID()) && playerObject.CanDoPickingUp())
                     {
-                        weapon = obj1;
+                        weapon = meleeWeapon;
                         playerObject.TryPickingUp(weapon);
                         weapon.faction = ally;
                     }
@@ -171,12 +171,12 @@ public class PlayerAPRRoot : SceneObject
             }
             else
             {
-                MeleeWeapon obj1;
-                if (other.gameObject.TryGetComponent<MeleeWeapon>(out obj1))
+                MeleeWeapon meleeWeapon;
+                if (other.gameObject.TryGetComponent<MeleeWeapon>(out meleeWeapon))
                 {
-                    if (!obj1.hasOwner() && !hitStates.ContainsKey(obj1.GetUUID()) && playerObject.CanDoPickingUp() && playerObject.canAttack)
+                    if (!meleeWeapon.hasOwner() && !hitStates.ContainsKey(meleeWeapon.GetUUID()) && playerObject.CanDoPickingUp() && playerObject.canAttack)
                     {
-                        weapon = obj1;
+                        weapon = meleeWeapon;
                         playerObject.TryPickingUp(weapon);
                         weapon.faction = ally;
                     }
@@ -571,8 +571,8 @@ public class PlayerAPRRoot : SceneObject
 
     private IEnumerator ReviveCountDown()
     {
-        int a = playerObject.GetPlayerData().GetDiffValue();
-        for (int i = a; i < 7; i++)
+        int firstImageIndex = playerObject.GetPlayerData().GetDiffValue();
+        for (int i = firstImageIndex; i < 7; i++)
         {
             GameSceneController.instance.playerReviveImage.ShowReviveCountDownImage(i);
             yield return new WaitForSeconds(1f);

@@ -599,14 +599,14 @@ public class PlayerObject : SceneObject
                     {
                         if (target is PlayerObject targetPlayer)
                         {
-                            var row = targetPlayer.playerRoot;
-                            var dirToTarget = row.transform.position - playerRoot.transform.position;
+                            var targetRoot = targetPlayer.playerRoot;
+                            var dirToTarget = targetRoot.transform.position - playerRoot.transform.position;
                             dirToTarget.Normalize();
                             var throwAngle = Vector3.Angle(direction, dirToTarget);
                             if (Mathf.Abs(throwAngle) < 60f)
                             {
                                 Debug.Log("direction angle is " + throwAngle);
-                                playerRoot.LaunchPickedObject(launchPos, row.transform);
+                                playerRoot.LaunchPickedObject(launchPos, targetRoot.transform);
                             }
                             else
                             {
@@ -635,8 +635,8 @@ public class PlayerObject : SceneObject
                         {
                             lastAiWeaponCheckTime = Time.time;
                             var targetPlayerObject = target as PlayerObject;
-                            var row = targetPlayerObject.playerRoot;
-                            var dirToTarget = row.transform.position - playerRoot.transform.position;
+                            var targetRoot = targetPlayerObject.playerRoot;
+                            var dirToTarget = targetRoot.transform.position - playerRoot.transform.position;
                             dirToTarget.Normalize();
                             var throwAngle = Vector3.Angle(playerRoot.transform.forward, dirToTarget);
 
@@ -644,7 +644,7 @@ public class PlayerObject : SceneObject
                             if (Mathf.Abs(throwAngle) < 60f)
                             {
                                 var joints = APRController.GetJoints();
-                                weapon.Launch(joints, launchPosition, row.transform);
+                                weapon.Launch(joints, launchPosition, targetRoot.transform);
                             }
                             else
                             {
@@ -709,8 +709,8 @@ public class PlayerObject : SceneObject
         if (target != null && target is PlayerObject)
         {
             Debug.Log($"faction {ally} target name {target.gameObject.name}");
-            var row = (target as PlayerObject).playerRoot;
-            var dirToTarget = row.transform.position - playerRoot.transform.position;
+            var targetRoot = (target as PlayerObject).playerRoot;
+            var dirToTarget = targetRoot.transform.position - playerRoot.transform.position;
             dirToTarget.Normalize();
             var dirTarget = dirToTarget;
             dirTarget.y = 0;
@@ -723,7 +723,7 @@ public class PlayerObject : SceneObject
             else
             {
                 Debug.Log("launch towards target");
-                playerRoot.LaunchPickedObject(launchPos, row.transform);
+                playerRoot.LaunchPickedObject(launchPos, targetRoot.transform);
             }
         }
         else
@@ -1015,12 +1015,12 @@ public class PlayerObject : SceneObject
                             }
                             if (target == null)
                             {
-                                var tmp = playerManager.GetPlayers();
-                                for (int i = 0; i < tmp.Count; ++i )
+                                var allPlayers = playerManager.GetPlayers();
+                                for (int i = 0; i < allPlayers.Count; ++i )
                                 {
-                                    if (tmp[i].playerObject != null)
+                                    if (allPlayers[i].playerObject != null)
                                     {
-                                        target = tmp[i].playerObject;
+                                        target = allPlayers[i].playerObject;
                                         return;
                                     }
                                 }
@@ -1052,10 +1052,10 @@ public class PlayerObject : SceneObject
             {
                 if (target is PlayerObject)
                 {
-                    var casted = target as PlayerObject;
-                    if (!casted) return;
-                    var dist = Vector3.Distance(casted.playerRoot.transform.position, playerRoot.transform.position);
-                    AIMove(agent, Vector3.zero, casted.playerRoot.transform);
+                    var targetPlayer = target as PlayerObject;
+                    if (!targetPlayer) return;
+                    var dist = Vector3.Distance(targetPlayer.playerRoot.transform.position, playerRoot.transform.position);
+                    AIMove(agent, Vector3.zero, targetPlayer.playerRoot.transform);
 
                     if (GameController.instance.GameMode == GameMode.Knockout)
                     {
@@ -1558,8 +1558,8 @@ public class PlayerObject : SceneObject
                     playerRoot.transform.LookAt(nearPlayer.playerObject.GetMainBody().transform);
                 }
 
-                var tc1 = meshRenderers[0].material.color;
-                var tc2 = meshRenderers[1].material.color;
+                var originColor0 = meshRenderers[0].material.color;
+                var originColor1 = meshRenderers[1].material.color;
                 var rushPos = GetMainBody().transform.forward.normalized * (raduis - 0.0f) +
                               GetMainBody().transform.position;
                 meshRenderers[0].material.color = Color.red;
@@ -1573,8 +1573,8 @@ public class PlayerObject : SceneObject
                 {
                     ReSetSkillState();
                     playerData.Character.PowerLevel -= 3;
-                    meshRenderers[0].material.color = tc1;
-                    meshRenderers[1].material.color = tc2;
+                    meshRenderers[0].material.color = originColor0;
+                    meshRenderers[1].material.color = originColor1;
 
                    if (runEffect)
                    {
@@ -1607,7 +1607,7 @@ public class PlayerObject : SceneObject
             //Eagle
             case 1003:
             {
-                int effectRaduis = 10;
+                int jumpHeight = 10;
                 int raduis = 10;
                 var tempBody = GetMainBody().transform;
                 var startPos = tempBody.position;
@@ -1619,7 +1619,7 @@ public class PlayerObject : SceneObject
 
                 _currentSequence.Append(GetMainBody().transform.DOMoveZ(endPos.z, 1f).SetEase(Ease.Linear));
                 _currentSequence.Insert(0, GetMainBody().transform.DOMoveX(endPos.x, 1f).SetEase(Ease.Linear));
-                _currentSequence.Insert(0, GetMainBody().transform.DOMoveY(y + effectRaduis, 0.5f).SetEase(Ease.OutCirc));
+                _currentSequence.Insert(0, GetMainBody().transform.DOMoveY(y + jumpHeight, 0.5f).SetEase(Ease.OutCirc));
                 _currentSequence.Insert(0.5f, GetMainBody().transform.DOMoveY(y, 0.5f).SetEase(Ease.InCirc))
                     .onComplete += ReSetSkillState;
 
@@ -1700,12 +1700,12 @@ public class PlayerObject : SceneObject
             // Hippo
             case 1006:
             {
-                var forward = GetMainBody().transform;
-                var duration = 5;
+                var body = GetMainBody().transform;
+                var jumpHeight = 5;
                 var raduis = 13;
-                var startPos = forward.position;
+                var startPos = body.position;
                 var y = startPos.y + 1;
-                var endPos = forward.forward * raduis + startPos;
+                var endPos = body.forward * raduis + startPos;
 
                 var tempTarget = Instantiate(Resources.Load<LifeTimeBehaviour>("TargetSign"));
                 var tempPos = endPos;
@@ -1714,7 +1714,7 @@ public class PlayerObject : SceneObject
                 _currentSequence = DOTween.Sequence();
                 _currentSequence.Append(GetMainBody().transform.DOMoveZ(endPos.z, 1f).SetEase(Ease.Linear));
                 _currentSequence.Insert(0, GetMainBody().transform.DOMoveX(endPos.x, 1f).SetEase(Ease.Linear));
-                _currentSequence.Insert(0, GetMainBody().transform.DOMoveY(y + duration, 0.5f).SetEase(Ease.OutCirc));
+                _currentSequence.Insert(0, GetMainBody().transform.DOMoveY(y + jumpHeight, 0.5f).SetEase(Ease.OutCirc));
                 _currentSequence.Insert(0.5f, GetMainBody().transform.DOMoveY(y, 0.5f).SetEase(Ease.InCirc))
                     .onComplete += () =>
                     {
@@ -1745,8 +1745,8 @@ public class PlayerObject : SceneObject
                             continue;
                         }
 
-                        var timp = p.playerObject.playerRoot;
-                        var targetPos = timp.transform.position;
+                        var otherRoot = p.playerObject.playerRoot;
+                        var targetPos = otherRoot.transform.position;
                         var currentPos = playerRoot.transform.position;
                         var forceV = targetPos - currentPos;
                         forceV.y = 0;
@@ -1756,13 +1756,13 @@ public class PlayerObject : SceneObject
                         forceV.Normalize();
                         forceV.y = Mathf.Sqrt(forceV.x * forceV.x + forceV.z * forceV.z) / 3;
 
-                        var m1 = (currentPos - targetPos).magnitude;
-                        timp.playerObject.target = null;
-                        if (m1 <= flashRadius)
+                        var distance = (currentPos - targetPos).magnitude;
+                        otherRoot.playerObject.target = null;
+                        if (distance <= flashRadius)
                         {
-                            timp.playerObject.UnicornDebuff();
-                            timp.attacker = this;
-                            timp.attackerFaction = ally;
+                            otherRoot.playerObject.UnicornDebuff();
+                            otherRoot.attacker = this;
+                            otherRoot.attackerFaction = ally;
                         }
                     }
 
@@ -1878,8 +1878,8 @@ public class PlayerObject : SceneObject
         float fatness = 10;
         int maxrepel = 420;
         int minrepel = 380;
-        float upwardsModifier = 0.5f;
-        float maxRandomfatness = Random.Range(41f, 100000000f);
+        float hitDuration = 0.5f;
+        float hitterUUID = Random.Range(41f, 100000000f);
         float paralysisTime = 1;
 
         var players = playerManager.GetPlayers();
@@ -1908,12 +1908,12 @@ public class PlayerObject : SceneObject
                 forceV.Normalize();
                 forceV.y = Mathf.Sqrt(forceV.x * forceV.x + forceV.z * forceV.z) / 3;
 
-                var m1 = (pos - originP).magnitude;
+                var distance = (pos - originP).magnitude;
                 playerRoot.playerObject.target = null;
-                if (m1 <= raduis)
-                    playerRoot.HitWithObject(this, forceV * maxrepel, maxRandomfatness, upwardsModifier);
-                else if (m1 <= raduis * 2)
-                    playerRoot.HitWithObject(this, forceV * minrepel, maxRandomfatness, upwardsModifier);
+                if (distance <= raduis)
+                    playerRoot.HitWithObject(this, forceV * maxrepel, hitterUUID, hitDuration);
+                else if (distance <= raduis * 2)
+                    playerRoot.HitWithObject(this, forceV * minrepel, hitterUUID, hitDuration);
                 else
                     continue;
 
