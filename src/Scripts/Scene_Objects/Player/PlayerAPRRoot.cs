@@ -399,7 +399,7 @@ public class PlayerAPRRoot : SceneObject
                     Debug.Log(playerRank);
                     if(playerRank <= 2)
                     {
-                        playerObject.GetPlayerData().DeathReviveTimer = 2;
+                        playerObject.GetPlayerData().DeathReviveTimer = PlayerData.FIGHT_STAGE_REVIVE_TIMER;
                     }
                 }
                 StartCoroutine(PointRaceRevivePlayer(playerObject.GetPlayerData().DeathReviveTimer));
@@ -524,7 +524,7 @@ public class PlayerAPRRoot : SceneObject
         Destroy(gameObject);
         Destroy(playerObject.gameObject);
         GameSceneController.instance.RevivePlayer(playerObject.ally);
-        if (playerObject.GetPlayerData().DeathReviveTimer < 5)
+        if (playerObject.GetPlayerData().DeathReviveTimer < PlayerData.REVIVE_TOTAL)
         {
             playerObject.GetPlayerData().DeathReviveTimer++;
         }
@@ -572,7 +572,7 @@ public class PlayerAPRRoot : SceneObject
     private IEnumerator ReviveCountDown()
     {
         int firstImageIndex = playerObject.GetPlayerData().GetDiffValue();
-        for (int i = firstImageIndex; i < 7; i++)
+        for (int i = firstImageIndex; i < PlayerData.REVIVE_TOTAL_LIMIT; i++)
         {
             GameSceneController.instance.playerReviveImage.ShowReviveCountDownImage(i);
             yield return new WaitForSeconds(1f);
