@@ -82,7 +82,7 @@ public class APRController : MonoBehaviour
     /// <summary>No own movement, turning or punching while set.</summary>
     public bool stopped;
 
-    /// <summary>Balancing steps of the legs (set off for the AIs); the stand-in ragdoll takes none.</summary>
+    /// <summary>Balancing steps of the legs (set off for the AIs); this ragdoll takes none.</summary>
     public bool useStepPrediction = true;
 
     /// <summary>Walking speed added to the velocity the movement calls are given.</summary>

@@ -1708,8 +1708,7 @@ public class PlayerObject : SceneObject
                 var endPos = body.forward * raduis + startPos;
 
                 var tempTarget = Instantiate(Resources.Load<LifeTimeBehaviour>("TargetSign"));
-                var tempPos = endPos;
-                tempTarget.transform.position = new Vector3(tempPos.x, y - 1, tempPos.z);
+                tempTarget.transform.position = new Vector3(endPos.x, y - 1, endPos.z);
 
                 _currentSequence = DOTween.Sequence();
                 _currentSequence.Append(GetMainBody().transform.DOMoveZ(endPos.z, 1f).SetEase(Ease.Linear));
