@@ -128,12 +128,12 @@ public class PlayerAPRRoot : SceneObject
             }
             else
             {
-                MeleeWeapon obj1;
-                if (other.gameObject.TryGetComponent<MeleeWeapon>(out obj1))
+                MeleeWeapon meleeWeapon;
+                if (other.gameObject.TryGetComponent<MeleeWeapon>(out meleeWeapon))
                 {
-                    if(!obj1.hasOwner() && playerObject.canAttack && !hitStates.ContainsKey(obj1.GetUUID()) && playerObject.CanDoPickingUp())
+                    if(!meleeWeapon.hasOwner() && playerObject.canAttack && !hitStates.ContainsKey(meleeWeapon.GetUUID()) && playerObject.CanDoPickingUp())
                     {
-                        weapon = obj1;
+                        weapon = meleeWeapon;
                         playerObject.TryPickingUp(weapon);
                         weapon.faction = ally;
                     }
@@ -171,12 +171,12 @@ public class PlayerAPRRoot : SceneObject
             }
             else
             {
-                MeleeWeapon obj1;
-                if (other.gameObject.TryGetComponent<MeleeWeapon>(out obj1))
+                MeleeWeapon meleeWeapon;
+                if (other.gameObject.TryGetComponent<MeleeWeapon>(out meleeWeapon))
                 {
-                    if (!obj1.hasOwner() && !hitStates.ContainsKey(obj1.GetUUID()) && playerObject.CanDoPickingUp() && playerObject.canAttack)
+                    if (!meleeWeapon.hasOwner() && !hitStates.ContainsKey(meleeWeapon.GetUUID()) && playerObject.CanDoPickingUp() && playerObject.canAttack)
                     {
-                        weapon = obj1;
+                        weapon = meleeWeapon;
                         playerObject.TryPickingUp(weapon);
                         weapon.faction = ally;
                     }
@@ -399,7 +399,7 @@ public class PlayerAPRRoot : SceneObject
                     Debug.Log(playerRank);
                     if(playerRank <= 2)
                     {
-                        playerObject.GetPlayerData().DeathReviveTimer = 2;
+                        playerObject.GetPlayerData().DeathReviveTimer = PlayerData.FIGHT_STAGE_REVIVE_TIMER;
                     }
                 }
                 StartCoroutine(PointRaceRevivePlayer(playerObject.GetPlayerData().DeathReviveTimer));
@@ -524,7 +524,7 @@ public class PlayerAPRRoot : SceneObject
         Destroy(gameObject);
         Destroy(playerObject.gameObject);
         GameSceneController.instance.RevivePlayer(playerObject.ally);
-        if (playerObject.GetPlayerData().DeathReviveTimer < 5)
+        if (playerObject.GetPlayerData().DeathReviveTimer < PlayerData.REVIVE_TOTAL)
         {
             playerObject.GetPlayerData().DeathReviveTimer++;
         }
@@ -571,8 +571,8 @@ public class PlayerAPRRoot : SceneObject
 
     private IEnumerator ReviveCountDown()
     {
-        int a = playerObject.GetPlayerData().GetDiffValue();
-        for (int i = a; i < 7; i++)
+        int firstImageIndex = playerObject.GetPlayerData().GetDiffValue();
+        for (int i = firstImageIndex; i < PlayerData.REVIVE_TOTAL_LIMIT; i++)
         {
             GameSceneController.instance.playerReviveImage.ShowReviveCountDownImage(i);
             yield return new WaitForSeconds(1f);
