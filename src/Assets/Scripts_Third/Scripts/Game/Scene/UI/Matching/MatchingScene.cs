@@ -34,95 +34,95 @@ public class MatchingScene : MonoBehaviour
 
     private void InitPlayerObject()
     {
-        var temp     = Singleton<PlayerManager>.Instance.GetPlayers();
+        var players     = Singleton<PlayerManager>.Instance.GetPlayers();
 
-        onInit?.Invoke(temp.Count);
+        onInit?.Invoke(players.Count);
 
         List<PlayerData> all=new List<PlayerData>();
 
-        while (temp.Count>0)
+        while (players.Count>0)
         {
-            int i = UnityEngine.Random.Range(0, temp.Count);
+            int i = UnityEngine.Random.Range(0, players.Count);
 
-            var data = temp[i];
+            var data = players[i];
 
             all.Add(data);
 
-            temp.Remove(data);
+            players.Remove(data);
         }
 
         List<PlayerData> aiList=new List<PlayerData>();
 
-        var temp2= all.Where(y => y.ally != 1).ToList();
-        if (temp2.Count>0)
+        var aiPool= all.Where(y => y.ally != 1).ToList();
+        if (aiPool.Count>0)
         {
-            var a2 = UnityEngine.Random.Range(0,9);
-            if (a2 > temp2.Count)
+            var aiCount = UnityEngine.Random.Range(0,9);
+            if (aiCount > aiPool.Count)
             {
-                a2 = temp2.Count;
+                aiCount = aiPool.Count;
             }
-            for (int j=0;j<a2;j++)
+            for (int j=0;j<aiCount;j++)
             {
-                int i = UnityEngine.Random.Range(0,temp2.Count);
-                aiList.Add(temp2[i]);
-                temp2.RemoveAt(i);
+                int i = UnityEngine.Random.Range(0,aiPool.Count);
+                aiList.Add(aiPool[i]);
+                aiPool.RemoveAt(i);
             }
 
         }
 
-        Debug.Log(temp2.Count);
+        Debug.Log(aiPool.Count);
 
-        int a=0;
+        int spawnX=0;
 
         for(int p=0;p<all.Count;p++)
         {
             PlayerData pd = all[p];
             int id = pd.Character.ID;
 
-            var p2 = LoadSceneObject(id) as PlayerObject;
+            var playerObject = LoadSceneObject(id) as PlayerObject;
 
-            if (p2)
+            if (playerObject)
             {
-                p2.ally = pd.ally;
+                playerObject.ally = pd.ally;
 
-                p2.SetPlayerData(pd);
+                playerObject.SetPlayerData(pd);
 
-                pd.Character.SetEquipmentBonus(p2.equipmentBonus);
+                pd.Character.SetEquipmentBonus(playerObject.equipmentBonus);
 
-                p2.SetSceneObjectData(pd.Character);
+                playerObject.SetSceneObjectData(pd.Character);
 
-                pd.playerObject = p2;
+                pd.playerObject = playerObject;
 
-                Equip(p2);
+                Equip(playerObject);
 
                 //创建容器
-                var p1 = Instantiate(matchingSpawnPointPrefab, transform);
-                p1.gameObject.SetActive(true);
+                var spawnPoint = Instantiate(matchingSpawnPointPrefab, transform);
+                spawnPoint.gameObject.SetActive(true);
 
-                var pos = p1.transform.localPosition;
+                var pos = spawnPoint.transform.localPosition;
 
-                p1.transform.localPosition = new Vector3(a, pos.y, pos.z);
+                spawnPoint.transform.localPosition = new Vector3(spawnX, pos.y, pos.z);
 
-                p2.transform.SetParent(p1.transform);
+                playerObject.transform.SetParent(spawnPoint.transform);
 
-                p2.playerRoot.transform.position = new Vector3(p1.transform.localPosition.x,p1.transform.localPosition.y+1,p1.transform.localPosition.z);
+                playerObject.playerRoot.transform.position = new Vector3(spawnPoint.transform.localPosition.x,spawnPoint.transform.localPosition.y+1,spawnPoint.transform.localPosition.z);
 
-                p1.renderCamera.targetTexture = renderTextures[p];
-                var headTransform = p2.APRController.GetARPHead().transform;
-                p1.SetCameraTarget(headTransform);
+                spawnPoint.renderCamera.targetTexture = renderTextures[p];
+                var headTransform = playerObject.APRController.GetARPHead().transform;
+                spawnPoint.SetCameraTarget(headTransform);
 
                 float displayDelay = UnityEngine.Random.Range(0.01f,0.4f);
                 if (pd.ally == 1)
                 {
                     displayDelay = 0;
 
-                    p2.IsDisplayDirectionalIndicator = false;
+                    playerObject.IsDisplayDirectionalIndicator = false;
 
                 }
 
-                foreach (var temp3 in aiList)
+                foreach (var ai in aiList)
                 {
-                    if (pd.ally==temp3.ally)
+                    if (pd.ally==ai.ally)
                     {
                         displayDelay = 0;
                         break;
@@ -136,7 +136,7 @@ public class MatchingScene : MonoBehaviour
                     onInstantiateCompelete?.Invoke();
                 }
 
-                a+= 100;
+                spawnX+= 100;
             }
         }
 
@@ -146,20 +146,20 @@ public class MatchingScene : MonoBehaviour
 
         Debug.Log("Init");
 
-        foreach (var a4 in all)
+        foreach (var data in all)
         {
-            Singleton<PlayerManager>.Instance.AddPlayer(a4);
+            Singleton<PlayerManager>.Instance.AddPlayer(data);
         }
 
 
 
-        foreach (var a3 in Singleton<PlayerManager>.Instance.GetPlayers())
+        foreach (var player in Singleton<PlayerManager>.Instance.GetPlayers())
         {
-            if (a3.currentEquipmentIds.Count>0)
+            if (player.currentEquipmentIds.Count>0)
             {
-                foreach (var t in a3.currentEquipmentIds)
+                foreach (var t in player.currentEquipmentIds)
                 {
-                    Debug.Log("Id:"+a3.ally+"  c:"+t);
+                    Debug.Log("Id:"+player.ally+"  c:"+t);
                 }
             }
         }
@@ -181,15 +181,15 @@ public class MatchingScene : MonoBehaviour
 
         for(int i=0;i<aiCheatEquipments.Count;i++)
         {
-            var a = aiCheatEquipments[i];
+            var equipmentCount = aiCheatEquipments[i];
 
             var star = i + 1;
-            var all = GameController.instance.equipmentRepository.GetEquipmentsByStarLevel(star);
+            var equipments = GameController.instance.equipmentRepository.GetEquipmentsByStarLevel(star);
 
-            for(int j=0;j<a;j++)
+            for(int j=0;j<equipmentCount;j++)
             {
-                int k = UnityEngine.Random.Range(0, all.Count);
-                var e = all[k];
+                int k = UnityEngine.Random.Range(0, equipments.Count);
+                var e = equipments[k];
 
                 ids.Add(e.id);
             }
@@ -209,30 +209,30 @@ public class MatchingScene : MonoBehaviour
         }
         for (int i=0;i<ids.Count;i++)
         {
-            var h = ids[i];
-            var h1 = GameController.instance.equipmentRepository.GetById(h);
-            var h2 = h1.starLevel;
+            var equipmentId = ids[i];
+            var equipment = GameController.instance.equipmentRepository.GetById(equipmentId);
+            var starLevel = equipment.starLevel;
 
             int k = UnityEngine.Random.Range(0, ais.Count);
             var p = ais[k];
 
             Debug.Log("AI:"+p.ally);
 
-            if (!p.currentEquipmentIds.Any(x => GameController.instance.equipmentRepository.GetById(x).equipmentType == h1.equipmentType))
+            if (!p.currentEquipmentIds.Any(x => GameController.instance.equipmentRepository.GetById(x).equipmentType == equipment.equipmentType))
             {
-                p.currentEquipmentIds.Add(h1.id);
+                p.currentEquipmentIds.Add(equipment.id);
             }
 
             for (int j = p.currentEquipmentIds.Count - 1; j >= 0; j--)
             {
-                var i2 = p.currentEquipmentIds[j];
-                var e = GameController.instance.equipmentRepository.GetById(i2);
-                if (e.equipmentType == h1.equipmentType && e.starLevel <= h1.starLevel)
+                var currentEquipmentId = p.currentEquipmentIds[j];
+                var e = GameController.instance.equipmentRepository.GetById(currentEquipmentId);
+                if (e.equipmentType == equipment.equipmentType && e.starLevel <= equipment.starLevel)
                 {
-                    p.currentEquipmentIds.Remove(i2);
-                    if (!p.currentEquipmentIds.Contains(h1.id))
+                    p.currentEquipmentIds.Remove(currentEquipmentId);
+                    if (!p.currentEquipmentIds.Contains(equipment.id))
                     {
-                        p.currentEquipmentIds.Add(h1.id);
+                        p.currentEquipmentIds.Add(equipment.id);
                     }
                 }
             }
@@ -259,9 +259,9 @@ public class MatchingScene : MonoBehaviour
         {
             var all=Singleton<UserManager>.Instance.GetEquipmentsById(player.GetData().ID);
 
-            foreach (var temp in all)
+            foreach (var id in all)
             {
-                Instantiate(GameController.instance.equipmentRepository.GetById(temp)).Equip(player);
+                Instantiate(GameController.instance.equipmentRepository.GetById(id)).Equip(player);
             }
 
         }

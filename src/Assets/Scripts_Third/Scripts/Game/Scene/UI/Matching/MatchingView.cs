@@ -43,33 +43,33 @@ public class MatchingView : MonoBehaviour
 
     public void InstantiateRender(RenderTexture render, PlayerData data,float displayDelay)
     {
-        var temp = Instantiate(matchingItemPrefab,parent);
-        temp.SetPlayerData(data);
-        temp.gameObject.SetActive(true);
+        var item = Instantiate(matchingItemPrefab,parent);
+        item.SetPlayerData(data);
+        item.gameObject.SetActive(true);
 
-        temp.rendererImg.texture = render;
+        item.rendererImg.texture = render;
 
-        temp.DisplayDelay = displayDelay;
+        item.DisplayDelay = displayDelay;
         if (displayDelay>0)
         {
-            list.Add(temp);
+            list.Add(item);
             return;
         }
 
-        temp.transform.SetSiblingIndex(siblingIndex);
+        item.transform.SetSiblingIndex(siblingIndex);
 
-        if (temp.GetData().ally == 1)
+        if (item.GetData().ally == 1)
         {
-            temp.majorImg.gameObject.SetActive(true);
+            item.majorImg.gameObject.SetActive(true);
         }
         else
         {
-            temp.spawnedImg.gameObject.SetActive(true);
+            item.spawnedImg.gameObject.SetActive(true);
             siblingIndex++;
         }
 
-        temp.rendererImg.gameObject.SetActive(true);
-        temp.nickNameTxt.gameObject.SetActive(true);
+        item.rendererImg.gameObject.SetActive(true);
+        item.nickNameTxt.gameObject.SetActive(true);
 
         index++;
 
@@ -89,25 +89,25 @@ public class MatchingView : MonoBehaviour
     {
         if (list.Count>0)
         {
-            var temp= list[0];
+            var item= list[0];
 
-            if (temp.DisplayDelay > 0)
+            if (item.DisplayDelay > 0)
             {
-                temp.DisplayDelay -= Time.deltaTime;
+                item.DisplayDelay -= Time.deltaTime;
             }
             else
             {
-                if (temp.GetData().ally == 1)
+                if (item.GetData().ally == 1)
                 {
-                    temp.majorImg.gameObject.SetActive(true);
+                    item.majorImg.gameObject.SetActive(true);
                 }
                 else
                 {
-                    temp.spawnedImg.gameObject.SetActive(true);
+                    item.spawnedImg.gameObject.SetActive(true);
                 }
 
-                temp.rendererImg.gameObject.SetActive(true);
-                temp.nickNameTxt.gameObject.SetActive(true);
+                item.rendererImg.gameObject.SetActive(true);
+                item.nickNameTxt.gameObject.SetActive(true);
 
                 index++;
 
