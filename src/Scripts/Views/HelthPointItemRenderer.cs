@@ -47,8 +47,8 @@ public class HelthPointItemRenderer : ItemRenderer
 
             //右边的心向右移动，同时反向旋转
             Sequence rightMoveAndRotation = DOTween.Sequence();
-            var rightButtomLocalMovePoint = new Vector2(originRightHeartAncorPos.x + 10, originRightHeartAncorPos.y);
-            rightMoveAndRotation.Append(rightHeartImg.rectTransform.DOAnchorPos(rightButtomLocalMovePoint, 0.3f));
+            var rightHeartLocalMovePoint = new Vector2(originRightHeartAncorPos.x + 10, originRightHeartAncorPos.y);
+            rightMoveAndRotation.Append(rightHeartImg.rectTransform.DOAnchorPos(rightHeartLocalMovePoint, 0.3f));
             rightMoveAndRotation.Append(rightHeartImg.transform.DORotate(new Vector3(0, 0, -15), 0.3f));
             rightMoveAndRotation.AppendCallback(() =>
             {

@@ -344,10 +344,10 @@ public class GameMap : MonoBehaviour
                 HexagonBlock fallHexagonBlock = list[index];
                 if (fallHexagonBlock)
                 {
-                    BuffObject powerBuffObject = SceneObjectPool<BuffObjectPool, BuffObject>.Instance.Get("SpeedBuffObject", BuffObject.BuffType.SpeedBuff, GoldBuff.GoldType.Big);
+                    BuffObject speedBuffObject = SceneObjectPool<BuffObjectPool, BuffObject>.Instance.Get("SpeedBuffObject", BuffObject.BuffType.SpeedBuff, GoldBuff.GoldType.Big);
 
                     var v = fallHexagonBlock.Mesh.bounds.center;
-                    powerBuffObject.transform.position = new Vector3(v.x, 5f, v.z);
+                    speedBuffObject.transform.position = new Vector3(v.x, 5f, v.z);
                 }
             }
         }
@@ -375,10 +375,10 @@ public class GameMap : MonoBehaviour
                 HexagonBlock fallHexagonBlock = list[index];
                 if (fallHexagonBlock)
                 {
-                    BuffObject powerBuffObject = SceneObjectPool<BuffObjectPool, BuffObject>.Instance.Get("SkillBuffObject", BuffObject.BuffType.SkillBuff, GoldBuff.GoldType.Big);
+                    BuffObject skillBuffObject = SceneObjectPool<BuffObjectPool, BuffObject>.Instance.Get("SkillBuffObject", BuffObject.BuffType.SkillBuff, GoldBuff.GoldType.Big);
 
                     var v = fallHexagonBlock.Mesh.bounds.center;
-                    powerBuffObject.transform.position = new Vector3(v.x, 5f, v.z);
+                    skillBuffObject.transform.position = new Vector3(v.x, 5f, v.z);
                 }
             }
         }
@@ -406,10 +406,10 @@ public class GameMap : MonoBehaviour
                 HexagonBlock fallHexagonBlock = list[index];
                 if (fallHexagonBlock)
                 {
-                    BuffObject powerBuffObject = SceneObjectPool<BuffObjectPool, BuffObject>.Instance.Get("HelthPointBuff", BuffObject.BuffType.HelthPointBuff, GoldBuff.GoldType.Big);
+                    BuffObject hpBuffObject = SceneObjectPool<BuffObjectPool, BuffObject>.Instance.Get("HelthPointBuff", BuffObject.BuffType.HelthPointBuff, GoldBuff.GoldType.Big);
 
                     var v = fallHexagonBlock.Mesh.bounds.center;
-                    powerBuffObject.transform.position = new Vector3(v.x, 5f, v.z);
+                    hpBuffObject.transform.position = new Vector3(v.x, 5f, v.z);
                 }
             }
         }
@@ -499,10 +499,10 @@ public class GameMap : MonoBehaviour
                 HexagonBlock fallHexagonBlock = list[index];
                 if (fallHexagonBlock)
                 {
-                    MeleeWeapon plunger = SceneObjectPool<MeleeWeaponPool, MeleeWeapon>.Instance.Get("Plungers/SeveredLimb", MeleeWeapon.MeleeWeaponType.SeveredLimb);
+                    MeleeWeapon severedLimb = SceneObjectPool<MeleeWeaponPool, MeleeWeapon>.Instance.Get("Plungers/SeveredLimb", MeleeWeapon.MeleeWeaponType.SeveredLimb);
 
                     var v = fallHexagonBlock.Mesh.bounds.center;
-                    plunger.transform.position = new Vector3(v.x, 5f, v.z);
+                    severedLimb.transform.position = new Vector3(v.x, 5f, v.z);
                 }
             }
         }
@@ -593,10 +593,10 @@ public class GameMap : MonoBehaviour
                     HexagonBlock fallHexagonBlock = list[index];
                     if (fallHexagonBlock)
                     {
-                        BuffObject powerBuffObject = SceneObjectPool<BuffObjectPool, BuffObject>.Instance.Get(bigName, BuffObject.BuffType.Gold, GoldBuff.GoldType.Big);
+                        BuffObject goldObject = SceneObjectPool<BuffObjectPool, BuffObject>.Instance.Get(bigName, BuffObject.BuffType.Gold, GoldBuff.GoldType.Big);
 
                         var v = fallHexagonBlock.Mesh.bounds.center;
-                        powerBuffObject.transform.position = new Vector3(v.x, 5f, v.z);
+                        goldObject.transform.position = new Vector3(v.x, 5f, v.z);
                     }
                 }
             }
@@ -627,10 +627,10 @@ public class GameMap : MonoBehaviour
                     HexagonBlock fallHexagonBlock = list[index];
                     if (fallHexagonBlock)
                     {
-                        BuffObject powerBuffObject = SceneObjectPool<BuffObjectPool, BuffObject>.Instance.Get(smallName, BuffObject.BuffType.Gold, GoldBuff.GoldType.Small);
+                        BuffObject goldObject = SceneObjectPool<BuffObjectPool, BuffObject>.Instance.Get(smallName, BuffObject.BuffType.Gold, GoldBuff.GoldType.Small);
 
                         var v = fallHexagonBlock.Mesh.bounds.center;
-                        powerBuffObject.transform.position = new Vector3(v.x, 5f, v.z);
+                        goldObject.transform.position = new Vector3(v.x, 5f, v.z);
                     }
                 }
             }

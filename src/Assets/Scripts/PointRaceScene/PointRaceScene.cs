@@ -199,8 +199,8 @@ public class PointRaceScene : MonoBehaviour
         var players = PlayerManager.Instance.GetPlayers();
         for (int i = 0; i < players.Count; i++)
         {
-            Transform tag = players[i].playerObject.playerRoot.transform;
-            wordView.WordPlayerOfRank(i, tag, new Vector2(0, 200));
+            Transform playerRoot = players[i].playerObject.playerRoot.transform;
+            wordView.WordPlayerOfRank(i, playerRoot, new Vector2(0, 200));
         }
     }
     #endregion

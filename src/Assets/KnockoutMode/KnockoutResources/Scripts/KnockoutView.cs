@@ -306,9 +306,9 @@ public class KnockoutView : MonoBehaviour
                 return pointDiff;
             }
 
-            var aLv = (KnockoutBonus)b.GetPropertyAttach();
-            var bLv = (KnockoutBonus)a.GetPropertyAttach();
-            return aLv.Level.CompareTo(bLv.Level);
+            var bBonus = (KnockoutBonus)b.GetPropertyAttach();
+            var aBonus = (KnockoutBonus)a.GetPropertyAttach();
+            return bBonus.Level.CompareTo(aBonus.Level);
         });
         rank = Singleton<PlayerManager>.Instance.GetPlayerRank(Singleton<PlayerManager>.Instance.GetMajor()) + 1;
         if (player.HelthPoint <= 0)
@@ -433,9 +433,9 @@ public class KnockoutView : MonoBehaviour
                 return pointDiff;
             }
 
-            var aLv = (KnockoutBonus)b.GetPropertyAttach();
-            var bLv = (KnockoutBonus)a.GetPropertyAttach();
-            return aLv.Level.CompareTo(bLv.Level);
+            var bBonus = (KnockoutBonus)b.GetPropertyAttach();
+            var aBonus = (KnockoutBonus)a.GetPropertyAttach();
+            return bBonus.Level.CompareTo(aBonus.Level);
         });
         for (int i = 0; i < Singleton<PlayerManager>.Instance.GetPlayers().Count; i++)
         {
@@ -511,9 +511,9 @@ public class KnockoutView : MonoBehaviour
                 return pointDiff;
             }
 
-            var aLv = (KnockoutBonus)b.GetPropertyAttach();
-            var bLv = (KnockoutBonus)a.GetPropertyAttach();
-            return aLv.Level.CompareTo(bLv.Level);
+            var bBonus = (KnockoutBonus)b.GetPropertyAttach();
+            var aBonus = (KnockoutBonus)a.GetPropertyAttach();
+            return bBonus.Level.CompareTo(aBonus.Level);
         });
         for (int i = 0; i < rankItems.Count; i++)
         {
@@ -830,9 +830,9 @@ public class KnockoutView : MonoBehaviour
         openingTxt.text = victoryLeague.ToString();
         openingTxt.DOColor(new Color(color.r, color.g, color.b, 1), 0.5f);
         openingParentTxt.DOColor(new Color(1, 1, 1, 1), 0.5f);
-        StartCoroutine(ShowNewUIUI());
+        StartCoroutine(HideOpening());
 
-        IEnumerator ShowNewUIUI()
+        IEnumerator HideOpening()
         {
             yield return new WaitForSeconds(1.5f);
             badge.GetBadgeAnim(round).gameObject.SetActive(false);

@@ -107,8 +107,8 @@ public class PlayerData
         _currentSkillEnergy = 0;
     }
 
-    public void InitBasic(int modeId) {
-        PlayerSkill = Player.PlayerSkill.PlayerSkills.FirstOrDefault(s => s.ID == modeId)?.Clone();
+    public void InitBasic(int roleId) {
+        PlayerSkill = Player.PlayerSkill.PlayerSkills.FirstOrDefault(s => s.ID == roleId)?.Clone();
     }
 
     public Action<bool> OnPlayerDead;

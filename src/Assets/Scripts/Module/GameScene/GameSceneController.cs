@@ -579,13 +579,13 @@ public class GameSceneController : MonoBehaviour
             {
                 knockoutAIAddHpTimer = 0F;
 
-                var highHpPlayers = playersCache.Where(x => x.HelthPoint < 3).ToList();
-                if (highHpPlayers.Count <= 0)
+                var woundedPlayers = playersCache.Where(x => x.HelthPoint < 3).ToList();
+                if (woundedPlayers.Count <= 0)
                 {
                     return;
                 }
-                int randomIndex = UnityEngine.Random.Range(0, highHpPlayers.Count);
-                var playerData = highHpPlayers[randomIndex];
+                int randomIndex = UnityEngine.Random.Range(0, woundedPlayers.Count);
+                var playerData = woundedPlayers[randomIndex];
                 playerData.HelthPoint += aICheating.addHpValue;
                 UnityEngine.Debug.Log("<color=cyan>玩家:"+ playerData.ally + "增加血量:"+ aICheating.addHpValue + "</color>");
             }

@@ -13,19 +13,19 @@ public class KnockoutMap : GameMap
     protected override void Start()
     {
         base.Start();
-        foreach (var v in mapBlockGroups)
+        foreach (var group in mapBlockGroups)
         {
-            foreach (var v1 in v.blocks)
+            foreach (var block in group.blocks)
             {
-                blockList.Add(v1);
-                blockReviveTimer[v1] = 0f;
+                blockList.Add(block);
+                blockReviveTimer[block] = 0f;
             }
         }
         blockList.Add(mainHex);
         blockReviveTimer[mainHex] = 0f;
-        foreach (var v in mapBlockGroups)
+        foreach (var group in mapBlockGroups)
         {
-            Utils.Tools.Shuffle(v.blocks, 100);
+            Utils.Tools.Shuffle(group.blocks, 100);
         }
         ShowOpeningObstacle(openingPropsShowPoints);
     }
@@ -33,10 +33,10 @@ public class KnockoutMap : GameMap
     protected override void Update()
     {
         BlocksFall();
-        foreach (var v in blockList)
+        foreach (var block in blockList)
         {
-            if (blockReviveTimer.ContainsKey(v))
-                blockReviveTimer[v] -= Time.deltaTime;
+            if (blockReviveTimer.ContainsKey(block))
+                blockReviveTimer[block] -= Time.deltaTime;
         }
 
         if (GameSceneController.instance.CurrentGameState == GameState.End)
@@ -85,16 +85,16 @@ public class KnockoutMap : GameMap
     public override Vector3 GetRandomRevivePlayerPos()
     {
         Tools.Shuffle(blockList, 3);
-        foreach (var v in blockList)
+        foreach (var block in blockList)
         {
-            if (!v.isAutoFall && !v.IsTwinkleing)
+            if (!block.isAutoFall && !block.IsTwinkleing)
             {
-                if (blockReviveTimer[v] > 0)
+                if (blockReviveTimer[block] > 0)
                 {
                     continue;
                 }
-                var randomPos = v.Mesh.bounds.center;
-                blockReviveTimer[v] = 1f;
+                var randomPos = block.Mesh.bounds.center;
+                blockReviveTimer[block] = 1f;
                 return new Vector3(randomPos.x + 2f, randomPos.y + 20f, randomPos.z + 2f);
             }
         }
@@ -103,12 +103,12 @@ public class KnockoutMap : GameMap
     }
     public override bool IsPositionSafe(Vector3 target)
     {
-        foreach(var v in blockList)
+        foreach(var block in blockList)
         {
-            if (!v.isAutoFall && !v.IsTwinkleing)
+            if (!block.isAutoFall && !block.IsTwinkleing)
             {
-                Vector3 vec3Y = new Vector3(target.x, v.Mesh.bounds.center.y, target.z);
-                if (v.Mesh.bounds.Contains(vec3Y))
+                Vector3 vec3Y = new Vector3(target.x, block.Mesh.bounds.center.y, target.z);
+                if (block.Mesh.bounds.Contains(vec3Y))
                 {
                     return true;
                 }
