@@ -599,7 +599,7 @@ public class KnockoutView : MonoBehaviour
             }
 
             go.HelthPointItemRenderers.Clear();
-            for (int j = 0; j < 3; j++)
+            for (int j = 0; j < PlayerData.TOTAL_HP; j++)
             {
                 var item = Instantiate(go.hpItem, go.hpItemParent);
                 go.HelthPointItemRenderers.Add(item);
@@ -678,7 +678,7 @@ public class KnockoutView : MonoBehaviour
             PlayerData player = Singleton<PlayerManager>.Instance.GetPlayer(item.Ally);
             if (player != null && player.ally == 1)
             {
-                if ((UnityEngine.Object)player.playerObject != (UnityEngine.Object)null)
+                if (player.playerObject != null)
                 {
                     Vector3 vector3 = Camera.main.WorldToScreenPoint(player.playerObject.playerRoot.transform.position);//把世界坐标转换为摄像机坐标
                     item.transform.position = vector3 + offset;
@@ -744,7 +744,7 @@ public class KnockoutView : MonoBehaviour
             }
             if (player != null)
             {
-                if ((UnityEngine.Object)player.playerObject != (UnityEngine.Object)null)
+                if (player.playerObject != null)
                 {
                     Vector3 vector3 = Camera.main.WorldToScreenPoint(player.playerObject.playerRoot.transform.position);//把世界坐标转换为摄像机坐标
                     item.transform.position = vector3 + offset;

@@ -579,7 +579,7 @@ public class GameSceneController : MonoBehaviour
             {
                 knockoutAIAddHpTimer = 0F;
 
-                var woundedPlayers = playersCache.Where(x => x.HelthPoint < 3).ToList();
+                var woundedPlayers = playersCache.Where(x => x.HelthPoint < PlayerData.TOTAL_HP).ToList();
                 if (woundedPlayers.Count <= 0)
                 {
                     return;
