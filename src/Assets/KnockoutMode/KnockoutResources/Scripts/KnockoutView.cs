@@ -306,9 +306,9 @@ public class KnockoutView : MonoBehaviour
                 return pointDiff;
             }
 
-            var aLv = (KnockoutBonus)b.GetPropertyAttach();
-            var bLv = (KnockoutBonus)a.GetPropertyAttach();
-            return aLv.Level.CompareTo(bLv.Level);
+            var bBonus = (KnockoutBonus)b.GetPropertyAttach();
+            var aBonus = (KnockoutBonus)a.GetPropertyAttach();
+            return bBonus.Level.CompareTo(aBonus.Level);
         });
         rank = Singleton<PlayerManager>.Instance.GetPlayerRank(Singleton<PlayerManager>.Instance.GetMajor()) + 1;
         if (player.HelthPoint <= 0)
@@ -433,9 +433,9 @@ public class KnockoutView : MonoBehaviour
                 return pointDiff;
             }
 
-            var aLv = (KnockoutBonus)b.GetPropertyAttach();
-            var bLv = (KnockoutBonus)a.GetPropertyAttach();
-            return aLv.Level.CompareTo(bLv.Level);
+            var bBonus = (KnockoutBonus)b.GetPropertyAttach();
+            var aBonus = (KnockoutBonus)a.GetPropertyAttach();
+            return bBonus.Level.CompareTo(aBonus.Level);
         });
         for (int i = 0; i < Singleton<PlayerManager>.Instance.GetPlayers().Count; i++)
         {
@@ -511,9 +511,9 @@ public class KnockoutView : MonoBehaviour
                 return pointDiff;
             }
 
-            var aLv = (KnockoutBonus)b.GetPropertyAttach();
-            var bLv = (KnockoutBonus)a.GetPropertyAttach();
-            return aLv.Level.CompareTo(bLv.Level);
+            var bBonus = (KnockoutBonus)b.GetPropertyAttach();
+            var aBonus = (KnockoutBonus)a.GetPropertyAttach();
+            return bBonus.Level.CompareTo(aBonus.Level);
         });
         for (int i = 0; i < rankItems.Count; i++)
         {
@@ -599,7 +599,7 @@ public class KnockoutView : MonoBehaviour
             }
 
             go.HelthPointItemRenderers.Clear();
-            for (int j = 0; j < 3; j++)
+            for (int j = 0; j < PlayerData.TOTAL_HP; j++)
             {
                 var item = Instantiate(go.hpItem, go.hpItemParent);
                 go.HelthPointItemRenderers.Add(item);
@@ -678,7 +678,7 @@ public class KnockoutView : MonoBehaviour
             PlayerData player = Singleton<PlayerManager>.Instance.GetPlayer(item.Ally);
             if (player != null && player.ally == 1)
             {
-                if ((UnityEngine.Object)player.playerObject != (UnityEngine.Object)null)
+                if (player.playerObject != null)
                 {
                     Vector3 vector3 = Camera.main.WorldToScreenPoint(player.playerObject.playerRoot.transform.position);//把世界坐标转换为摄像机坐标
                     item.transform.position = vector3 + offset;
@@ -744,7 +744,7 @@ public class KnockoutView : MonoBehaviour
             }
             if (player != null)
             {
-                if ((UnityEngine.Object)player.playerObject != (UnityEngine.Object)null)
+                if (player.playerObject != null)
                 {
                     Vector3 vector3 = Camera.main.WorldToScreenPoint(player.playerObject.playerRoot.transform.position);//把世界坐标转换为摄像机坐标
                     item.transform.position = vector3 + offset;
@@ -830,9 +830,9 @@ public class KnockoutView : MonoBehaviour
         openingTxt.text = victoryLeague.ToString();
         openingTxt.DOColor(new Color(color.r, color.g, color.b, 1), 0.5f);
         openingParentTxt.DOColor(new Color(1, 1, 1, 1), 0.5f);
-        StartCoroutine(ShowNewUIUI());
+        StartCoroutine(HideOpening());
 
-        IEnumerator ShowNewUIUI()
+        IEnumerator HideOpening()
         {
             yield return new WaitForSeconds(1.5f);
             badge.GetBadgeAnim(round).gameObject.SetActive(false);
